@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using UnityEngine;
+using N_combat_path;
+using N_game;
+
+namespace N_combat_path{
+public class Deal_Total_Damage_Objective_Data : Objective_Data{
+
+  private const int C_DAMAGE_AMOUNT_INDEX = 0;
+  private const int C_REQUIRED_DAMAGE_AMOUNT_INDEX = 1;
+
+  [SerializeField] private int m_damage_amount;
+  [SerializeField] private List<Character_Definition> m_source_actor_constraints;
+  [SerializeField] private List<Character_Definition> m_target_actor_constraints;
+  [SerializeField] private List<Effect> m_effect_constraints;
+  [SerializeField] private List<E_Damage_Type> m_damage_type_constraints;
+
+  public Deal_Total_Damage_Objective_Data(){
+  }
+
+  public override void initialize_buffer(ref Objective_Instance_Buffer buffer){
+    buffer.ints[C_DAMAGE_AMOUNT_INDEX] = 0;
+    buffer.ints[C_REQUIRED_DAMAGE_AMOUNT_INDEX] = m_damage_amount;
+  }
+
+  public override void notify_damage_dealt(ref Objective_Instance_Buffer buffer, ref Event_Listener.event_damage_dealt e){
+    //We're only concerned about units on the enemy team taking damage.
+    //  It gets confusing otherwise.
+    if(e.target.get_team() == E_team.enemy_npc){
+      bool conflict = false;
+      if(m_source_actor_constraints.Count > 0){
+        if(e.source == null || !m_source_actor_constraints.Contains(e.source.get_character_definition())){
+          conflict = true;
+        }
+      }
+
+      if(m_target_actor_constraints.Count > 0){
+        if(e.target == null || !m_target_actor_constraints.Contains(e.target.get_character_definition())){
+          conflict = true;
+        }
+      }
+
+      if(m_effect_constraints.Count > 0 && !m_effect_constraints.Contains(e.effect)){
+        conflict = true;
+      }
+
+      if(m_damage_type_constraints.Count > 0 && !m_damage_type_constraints.Contains(e.effect.get_effect_damage_type())){
+        conflict = true;
+      }
+
+      if(!conflict){
+        buffer.ints[C_DAMAGE_AMOUNT_INDEX] += (int)e.damage;
+
+        if(buffer.ints[C_DAMAGE_AMOUNT_INDEX] >= buffer.ints[C_REQUIRED_DAMAGE_AMOUNT_INDEX]){
+          buffer.is_satisfied = true;
+        }
+      }
+    }
+  }
+
+} // class Deal_Total_Damage_Objective_Data
+
+} // namespace N_combat_path

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+using N_combat_path;
+
+public class Blue_Fire_Heal_Effect : Heal_Effect
+{
+    [SerializeField]
+    Combat_Resource[] m_required_resources;
+
+    [SerializeField]
+    int m_increased_healing;
+
+    public override int get_effect_healing(Actor source_actor)
+    {
+        Combat_Resource_Package resource_package = source_actor.get_combat_resource_package();
+        bool can_pay_resources = resource_package.can_pay_resources(m_required_resources);
+        if (can_pay_resources)
+        {
+            return m_increased_healing;
+        }
+
+        return base.get_effect_healing(source_actor);
+    }
+}

@@ -1,0 +1,36 @@
+using N_application;
+
+namespace N_game
+{
+    public class State_Combat_Path_Planning_Ai : State
+    {
+        public State_Combat_Path_Planning_Ai(State_Machine sm)
+        : base(sm)
+        {
+        }
+
+        protected override void on_enter(object args)
+        {
+            Combat_Path.GS().initialize_planning();
+
+            Combat_Path.GS().begin_ai_planning();
+        }
+
+        public override bool on_event(State_Machine_Event sm_event, object args = null)
+        {
+            bool event_consumed = false;
+
+            E_Game_State_Event_Type event_type = (E_Game_State_Event_Type)sm_event.type();
+            switch(event_type)
+            {
+                case E_Game_State_Event_Type.AI_PLANNING_COMPLETE:
+                {
+                    m_state_machine.go_to_state(typeof(State_Combat_Path_Execution));
+                    event_consumed = true;
+                    break;
+                }
+            }
+            return event_consumed;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using N_application;
+
+namespace N_game
+{
+    public class State_Combat_Path_Pre_Planning : State
+    {
+        public State_Combat_Path_Pre_Planning(State_Machine sm)
+        : base(sm)
+        {
+
+        }
+
+        protected override void on_enter(object args)
+        {
+            Combat_Path_UI.GS().display_planning_banner();
+        }
+
+        public override bool on_event(State_Machine_Event sm_event, object args = null)
+        {
+            bool event_consumed = false;
+
+            E_Game_State_Event_Type event_type = (E_Game_State_Event_Type)sm_event.type();
+            switch (event_type)
+            {
+                case E_Game_State_Event_Type.PRE_PLANNING_COMPLETE:
+                    {
+                        m_state_machine.go_to_state(typeof(State_Combat_Path_Turn_Intro), E_team.player);
+                        event_consumed = true;
+                        break;
+                    }
+            }
+            return event_consumed;
+        }
+
+        public override void on_exit()
+        {
+
+        }
+    }
+}
