@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using N_game;
-using N_bbs_level;
 using N_combat_path;
 
 public class Ai : MonoBehaviour

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Analytics;
 
 using N_application;
-using N_avatar;
 using N_combat_path;
 using N_detail_manager;
 using N_dialogue_internal;

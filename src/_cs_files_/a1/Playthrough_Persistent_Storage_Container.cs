@@ -1,7 +1,7 @@
 using N_player_progress_data;
 using N_application;
 using N_combat_path;
-using N_application.Persistent_Storage;
+using static N_application.Persistent_Storage;
 using System.Collections.Generic;
 using System;
 
@@ -78,7 +78,7 @@ namespace N_game
 
         // Public Methods:
         
-        public Generic_Data_Store get_data_to_persist()
+        public override Generic_Data_Store get_data_to_persist()
         {
             //
             // Get the data for what we're supposed to store.
@@ -312,7 +312,7 @@ namespace N_game
         }
         
         
-        public bool load_from_data(Generic_Data_Store data)
+        public override bool load_from_data(Generic_Data_Store data)
         {
             if (!data.is_initialized())
             {

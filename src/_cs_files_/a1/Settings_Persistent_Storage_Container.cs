@@ -1,5 +1,5 @@
 using N_application;
-using N_application.Persistent_Storage;
+using static N_application.Persistent_Storage;
 
 namespace N_game
 {
@@ -29,7 +29,7 @@ namespace N_game
         
         // Public Methods:
         
-        public Generic_Data_Store get_data_to_persist()
+        public override Generic_Data_Store get_data_to_persist()
         {
             //
             // Get the data for what we're supposed to store.
@@ -47,7 +47,7 @@ namespace N_game
         }
         
         
-        public bool load_from_data(Generic_Data_Store data)
+        public override bool load_from_data(Generic_Data_Store data)
         {
             if (!data.is_initialized())
             {

@@ -8,7 +8,6 @@ using N_dialogue_loader;
 using N_dialogue;
 using N_dialogue_internal;
 using N_criteria_shared;
-using N_combat_path_interface;
 
 namespace N_dialogue_resolution
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using N_utilities;
 using N_combat_path;
 
 

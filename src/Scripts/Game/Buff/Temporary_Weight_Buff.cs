@@ -1,5 +1,5 @@
 using UnityEngine;
-using N_application.Persistent_Storage;
+using static N_application.Persistent_Storage;
 
 namespace N_combat_path
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using WellFired;
 
 using N_combat_path;
-using N_dialogue_system;
 
 public class Sequence_Controller : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using N_application.Persistent_Storage;
+using static N_application.Persistent_Storage;
 using N_game;
 
 namespace N_combat_path

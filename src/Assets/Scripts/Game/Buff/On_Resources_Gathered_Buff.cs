@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using N_game;
-using N_application.Persistent_Storage;
+using static N_application.Persistent_Storage;
 
 namespace N_combat_path
 {

@@ -1,5 +1,4 @@
 using N_combat_path;
-using N_decision_system;
 using UnityEngine;
 
 public class UI_Facing_Indicator : MonoBehaviour {

@@ -4,8 +4,6 @@ using N_criteria_shared;
 using N_dialogue_internal;
 using N_detail_manager;
 using N_dialogue_resolution;
-using N_playback_system;
-using N_inventory_loot;
 
 namespace N_game
 {

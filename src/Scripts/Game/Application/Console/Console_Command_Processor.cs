@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using N_application;
-using N_art_resource;
 using N_game;
 using N_social_hub;
-using N_platforming;
 using N_dialogue_resolution;
 using N_player_progress_data;
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using N_language_util;
-using N_geographic_map;
 using N_social_hub;
 using N_dialogue_resolution;
 using N_combat_path;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using N_ability_system;
 using N_combat_path;
 
 public class Target_Pattern : ScriptableObject

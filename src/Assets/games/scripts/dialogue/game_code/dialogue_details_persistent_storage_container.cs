@@ -89,7 +89,7 @@ namespace N_game
 			}
 		}
 		
-		public N_application.Persistent_Storage.Generic_Data_Store get_data_to_persist()
+		public override N_application.Persistent_Storage.Generic_Data_Store get_data_to_persist()
 		{
 			N_application.Persistent_Storage.Generic_Data_Store data = new N_application.Persistent_Storage.Generic_Data_Store();
 			
@@ -107,7 +107,7 @@ namespace N_game
 			return data;
 		}
 		
-		public bool load_from_data( N_application.Persistent_Storage.Generic_Data_Store data )
+		public override bool load_from_data( N_application.Persistent_Storage.Generic_Data_Store data )
 		{
 			if( !data.is_initialized() )
 			{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using N_art_resource;
 using N_game;
 using N_combat_path;
 
