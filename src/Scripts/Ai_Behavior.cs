@@ -143,7 +143,7 @@ namespace N_combat_path
                     switch (condition.type)
                     {
                         case Ai_Ability_Condition.E_Type.ET_Resources_Available:
-                            Game_Resource_Buff[] ability_costs = get_actor_ability(option.m_ability_index).get_ability(m_actor).get_costs();
+                            Combat_Resource[] ability_costs = get_actor_ability(option.m_ability_index).get_ability(m_actor).get_costs();
                             if (!actor_resources.can_pay_resources(ability_costs))
                             {
                                 conditions_satisfied = false;

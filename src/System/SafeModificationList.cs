@@ -6,11 +6,15 @@ public class SafeModificationList<T> {
 	private List<T> m_elements;
 	private bool m_is_inside_iteration_loop;
 	private int m_iteration_index;
+	private List<int> m_outer_iteration_indices = new List<int>();
 	
 	public SafeModificationList() {
 		m_elements = new List<T>();
 	}
 	public void iteration_start() {
+		if (m_is_inside_iteration_loop == true) {
+			m_outer_iteration_indices.Add(m_iteration_index);
+		}
 		m_is_inside_iteration_loop = true;
 		m_iteration_index = -1;
 	}
@@ -22,6 +26,11 @@ public class SafeModificationList<T> {
 		return m_elements[m_iteration_index];
 	}
 	public void iteration_end() {
+		if (m_outer_iteration_indices.Count > 0) {
+			m_iteration_index = m_outer_iteration_indices[m_outer_iteration_indices.Count - 1];
+			m_outer_iteration_indices.RemoveAt(m_outer_iteration_indices.Count - 1);
+			return;
+		}
 		m_is_inside_iteration_loop = false;
 	}
 
@@ -36,6 +45,11 @@ public class SafeModificationList<T> {
 			int idx = m_iteration_index;
 			if (index != -1 && index <= idx) {
 				--m_iteration_index;
+			}
+			for (int i = 0; i < m_outer_iteration_indices.Count; ++i) {
+				if (index != -1 && index <= m_outer_iteration_indices[i]) {
+					--m_outer_iteration_indices[i];
+				}
 			}
 		}
 		

@@ -9,7 +9,7 @@ public class Actor : MonoBehaviour
 {
 	public static E_team get_enemy_team(E_team team) 
 	{
-		return team == E_team.ET_player ? E_team.ET_enemy : E_team.ET_player;
+		return team == E_team.player ? E_team.enemy_npc : E_team.player;
 	}
 
     private static readonly string C_ROLE_FIGHTER_SPRITE_NAME = "fighter_icon";

@@ -509,9 +509,9 @@ namespace N_game
             }
             
             //  Attributes.
-            int attribute_count = iterator.get_next_value_int();
+            int detail_count = iterator.get_next_value_int();
             this.m_data.details = new N_detail_manager.detail_manager();
-            for (int i = 0; i < attribute_count; ++i )
+            for (int i = 0; i < detail_count; ++i )
             {
                 int attribute = iterator.get_next_value_int();
                 int value = iterator.get_next_value_int();
@@ -818,7 +818,7 @@ namespace N_game
             foreach (Actor_Persistent_Data actor_data in this.m_data.actor_data_list)
             {
                 Actor actor = Combat_Path.GS().find_actor_by_name(actor_data.name);
-                if (actor != null && actor.get_team() == E_team.PLAYER)
+                if (actor != null && actor.get_team() == E_team.player)
                 {
                     push_resource_data_for_actor(actor, actor_data.health, actor_data.resource_data_list);
                 }

@@ -26,7 +26,7 @@ namespace N_game
                 bool is_start_of_player_turn = (Combat_Path.GS().get_active_team() == E_team.enemy_npc || !Combat_Path.GS().team_has_living_actors(E_team.enemy_npc));
                 if (is_start_of_player_turn && !Combat_Path.GS().has_queued_sequences())
                 {
-                    Game_Storage.save_combat_state(N_game.Profile.GS().get_active_profile_name());
+                    Game_Storage.save_combat_state(Profile.GS().get_active_profile_name());
                 }
 
                 if (is_start_of_player_turn && Combat_Path.GS().has_queued_sequences())

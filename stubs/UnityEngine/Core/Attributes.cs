@@ -31,4 +31,7 @@ namespace UnityEngine.Serialization {
 	}
 }
 
-namespace UnityEngine.Assertions {}
+// A namespace with no type is not in the assembly, so `using UnityEngine.Assertions;` needs one; nothing in src calls it.
+namespace UnityEngine.Assertions {
+	public static class Assert {}
+}

@@ -17,7 +17,8 @@ namespace UnityEngine {
 			get {
 				string env = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 				if (!string.IsNullOrEmpty(env)) return env;
-				string start = Path.GetDirectoryName(typeof(Application).Assembly.Location);
+				// CodeBase is where the assembly was loaded from before a test runner shadow-copied it.
+				string start = Path.GetDirectoryName(new Uri(typeof(Application).Assembly.CodeBase).LocalPath);
 				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent) {
 					string assets = Path.Combine(Path.Combine(d.FullName, "src"), "Assets");
 					if (Directory.Exists(assets)) return assets.Replace('\\', '/');

@@ -292,7 +292,7 @@ public class Combat_Path : MonoBehaviour {
         actor.set_ability_set(abilities);
     }
 
-    public Actor spawn_actor(string actor_name, Game_Position[] alternate_spawn_positions) {
+    public Actor spawn_actor(string actor_name, Game_Position[] alternate_spawn_positions = null) {
         foreach (Combat_Path_Data.Actor_Group actor_group in m_data.actor_groups) {
             foreach (Combat_Path_Data.Actor_Data actor_data in actor_group.actors) {
                 if (actor_name == actor_data.get_actor_name()) {
@@ -305,7 +305,7 @@ public class Combat_Path : MonoBehaviour {
         return null;
     }
 
-    public void spawn_actor_group(string group_id, Game_Position[] alternate_spawn_positions) {
+    public void spawn_actor_group(string group_id, Game_Position[] alternate_spawn_positions = null) {
         foreach (Combat_Path_Data.Actor_Group actor_group in m_data.actor_groups) {
             if (actor_group.id == group_id) {
                 spawn_actor_group(actor_group, alternate_spawn_positions);

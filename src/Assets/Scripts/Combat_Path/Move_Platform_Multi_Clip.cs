@@ -257,7 +257,7 @@ namespace N_combat_path {
 						}
 						m_inhabitant.set_facing( new_facing );
 					}
-					m_inhabitant.set_position( m_destination_slot.get_platform_position() );
+					m_inhabitant.set_position( m_source_slot.get_platform_position() );
 					m_inhabitant.commit_position_change(true);
 				}
 				

@@ -560,9 +560,9 @@ namespace N_combat_path
 					event_type = Actor_Model.E_Animation_Event.EAE_process;
 				}
 
-				List<Game_Position> affected_tiles = get_affected_tiles( source_actor, target_tile );
+				List<Game_Position> animation_affected_tiles = get_affected_tiles( source_actor, target_tile );
 				List<Actor> affected_actors = new List<Actor>();
-				foreach ( Game_Position tile in affected_tiles )
+				foreach ( Game_Position tile in animation_affected_tiles )
 				{
 					Actor target = Base_Level.GS().get_inhabitant( tile );
 					if ( target != null && target != source_actor )

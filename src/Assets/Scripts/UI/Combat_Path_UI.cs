@@ -399,7 +399,7 @@ public class Combat_Path_UI : Event_Listener
 	{
 		UI_Actor_Stand new_stand = null;
 		
-		if( actor.get_team() == Team.ally )
+		if( actor.get_team() == E_team.player )
 		{
 			m_planning_status_panel.increase_unplanned_actor_count();
 			new_stand = Instantiate< UI_Actor_Stand >( m_ally_ui_actor_stand_prefab );

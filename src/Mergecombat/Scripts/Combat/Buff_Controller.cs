@@ -77,7 +77,7 @@ namespace N_combat_path
             return entries;
         }
 
-        public Buff apply_buff(Buff buff, Actor source_actor, Actor actor, int duration)
+        public Buff apply_buff(Buff buff, Actor source_actor, Actor actor, int duration = -1)
         {
             if (actor.get_team() == E_team.neutral && !buff.get_is_allowed_on_neutral_actors())
             {

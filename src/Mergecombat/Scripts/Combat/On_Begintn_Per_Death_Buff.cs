@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using N_application;
 using UnityEngine;
 
 namespace N_combat_path

@@ -567,14 +567,14 @@ namespace N_combat_path {
 				}
 
 				if (ability.modifies_gadget_list(step.actor, target_position)) {
-					Combat_Path_Data.Gadget_Data[] gadgets_to_spawn = ability.get_spawned_gadgets(step.actor, target_position);
+					List<Combat_Path_Data.Gadget_Data> gadgets_to_spawn = ability.get_spawned_gadgets(step.actor, target_position);
 					foreach (Combat_Path_Data.Gadget_Data data in gadgets_to_spawn) {
 						Combat_Path.GS().get_gadget_controller().spawn_planning_gadget(data.info, data.position, step.actor, true);
 					}
 				}
 
 				if (ability.modifies_actor_list(step.actor, target_position)) {
-					Combat_Path_Data.Actor_Data[] actors_to_spawn = ability.get_spawned_actors(step.actor, target_position);
+					List<Combat_Path_Data.Actor_Data> actors_to_spawn = ability.get_spawned_actors(step.actor, target_position);
 					foreach (Combat_Path_Data.Actor_Data data in actors_to_spawn) {
 						Actor actor = Combat_Path.GS().get_temporary_fate_actor(data);
 						add_new_actor(actor);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using N_extensions;
 
 namespace N_combat_path {
 	public struct Reposition_Path_Segment {
@@ -119,7 +120,7 @@ namespace N_combat_path {
 									tint = Actor_Model.E_Tint.Dark_None;
 								}
 								else if (!step.is_modified()) {
-									tint = is_controlled_actor ? Actor_Model.E_Tint.Dark_Past : Actor_Model.E_Tint.None;
+									tint = is_controlled_actor ? Actor_Model.E_Tint.Dark_None : Actor_Model.E_Tint.None;
 								}
 								else {
 									tint = is_controlled_actor ? Actor_Model.E_Tint.Dark_Future : Actor_Model.E_Tint.Future;

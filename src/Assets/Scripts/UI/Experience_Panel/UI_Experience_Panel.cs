@@ -98,7 +98,7 @@ public class UI_Experience_Panel : MonoBehaviour {
 		var audio_source = Sound_Manager.GS().play_UI_SFX_clip(m_soundFX_XP_filling);
 		
 		int duration = (int)((1000 * point_increase) / m_points_per_second);
-		EasedValue point_value = new EasedValue(Ease.FromType(m_anim_easing), duration);
+		EasedValue point_value = new EasedValue(Ease.FromType(m_anim_easing), duration, 0.0f, 1.0f);
 		uint unlocks_gained = 0;
 		uint prev_points = m_victory_anim_details.prev_points;
 		while(!point_value.is_finished()) {

@@ -77,7 +77,7 @@ namespace N_game
 					if (!is_diona || (((is_primary_slot && option.get_is_primary_ability()) || (is_secondary_slot && !option.get_is_primary_ability()))))
 					{
 						m_current_ability_options.Add(ability_info);
-						m_coins[coin_index].initialize(ability_info.get_sprite(), false, !is_unlocked);
+						m_coins[coin_index].initialize(ability_info.get_sprite(null), false, !is_unlocked);
 						
 						if (ability_id.Equals(target_id))
 						{
@@ -142,14 +142,14 @@ namespace N_game
 						}
 						
 						// Ability name/description
-						m_ability_name.text = info.get_ability_title();
-						m_ability_description.text = info.get_ability_description();
+						m_ability_name.text = info.get_ability_title(null);
+						m_ability_description.text = info.get_ability_description(null);
 						
-						Effect_Control_Wrapper wrapper = info.get_ability();
+						Effect_Control_Wrapper wrapper = info.get_ability(null);
 						if (wrapper != null)
 						{
-							int healing = wrapper.get_ability_healing();
-							int damage = wrapper.get_ability_damage();
+							int healing = wrapper.get_ability_healing(null);
+							int damage = wrapper.get_ability_damage(null);
 							
 							if (healing > 0)
 							{

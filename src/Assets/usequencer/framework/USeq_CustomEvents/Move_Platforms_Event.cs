@@ -65,7 +65,7 @@ public class Move_Platforms_Event : USEventBase
                 float v_clip_start_time = v_clip_wrapper.get_start_time() / 1000.0f;
                 float v_clip_end_time = v_clip_wrapper.get_end_time() / 1000.0f;
 
-                if(v_clip.get_type() == Timeline_Clip.E_Type.Instant)
+                if(v_clip.get_type() == Timeline_Clip.E_Type.Instantaneous)
                 {
                     if(v_current_time <= v_clip_start_time && v_next_time >= v_clip_start_time)
                     {

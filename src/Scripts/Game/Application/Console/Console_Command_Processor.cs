@@ -8,7 +8,7 @@ using N_dialogue_resolution;
 using N_player_progress_data;
 
 
-public class Console_Command_Processor : Console.Command_Processor
+public class Console_Command_Processor : N_application.Console.Command_Processor
 {
     #region Protected Functions
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using N_application;
+using N_combat_path;
 
 public class Jump_Effect : Effect
 {
@@ -24,8 +25,8 @@ public class Jump_Effect : Effect
     public override Timeline get_effect_timeline(Actor source_actor,
                                                  Game_Position ability_target_tile,
                                                  Game_Position effect_tile,
-                                                 ref N_combat_path.Actor_Position_Sequence position_sequence,
-                                                 ref N_combat_path.Timeline_Dependency_List dependencies)
+                                                 ref Actor_Position_Sequence position_sequence,
+                                                 ref Timeline_Dependency_List dependencies)
     {
         Timeline t = new Timeline();
 
@@ -43,7 +44,7 @@ public class Jump_Effect : Effect
         t.add_clip(jump_end_time, new N_combat_path.Process_Game_Logic_Clip(this, source_actor, ability_target_tile, actor_final_position));
         position_sequence.add_event(jump_end_time, source_actor, actor_initial_position, actor_final_position);
         source_actor.set_position(actor_final_position);
-        List<N_combat_path.Gadget> gadgets = N_combat_path.Combat_Path.GS().get_gadget_controller().get_gadgets_for_position(actor_final_position);
+        List<N_combat_path.Gadget> gadgets = Combat_Path.GS().get_gadget_controller().get_gadgets_for_position(actor_final_position);
         if (gadgets != null && gadgets.Count > 0)
         {
             foreach (N_combat_path.Gadget gadget in gadgets)

@@ -28,7 +28,7 @@ public class Defeat_In_Turns_Objective_Data : Objective_Data{
 
   public override void notify_end_turn(ref Objective_Instance_Buffer buffer, ref Event_Listener.event_end_turn e){
     if(!buffer.is_satisfied){
-      if(e.team == E_team.ally){
+      if(e.team == E_team.player){
         buffer.ints[C_CURRENT_TURN_COUNT_INDEX]++;
       }
     }

@@ -17,7 +17,7 @@ public class No_Damage_Taken_Objective_Data : Objective_Data{
   public override void notify_damage_dealt(ref Objective_Instance_Buffer buffer, ref Event_Listener.event_damage_dealt e){
     //We're only concerned about units on the ally team taking damage.
     //  It gets confusing otherwise.
-    if(e.target.get_team() == E_team.ally && e.damage > 0){
+    if(e.target.get_team() == E_team.player && e.damage > 0){
       buffer.ints[C_HAS_TAKEN_DAMAGE_INDEX] = 1;
     }
   }

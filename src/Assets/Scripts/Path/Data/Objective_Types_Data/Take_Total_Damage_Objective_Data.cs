@@ -26,7 +26,7 @@ public class Take_Total_Damage_Objective_Data : Objective_Data{
   public override void notify_damage_dealt(ref Objective_Instance_Buffer buffer, ref Event_Listener.event_damage_dealt e){
     //We're only concerned against units on the ally team taking damage.
     //  It gets confusing otherwise.
-    if(e.target.get_team() == E_team.ally){
+    if(e.target.get_team() == E_team.player){
       bool conflict = false;
 
       if(m_source_actor_constraints.Count > 0){

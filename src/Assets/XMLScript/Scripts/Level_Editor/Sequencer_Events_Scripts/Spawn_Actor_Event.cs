@@ -77,7 +77,7 @@ public class Spawn_Actor_Event : USEventBase
             if( spawned_actor != null )
             {
                 spawned_actor.set_position( m_spawn_position );
-                spawned_actor.commit_position_change( force: true );
+                spawned_actor.commit_position_change( is_final_position: true );
                 spawned_actor.set_facing( m_facing );
             }
 	  }

@@ -20,7 +20,7 @@ namespace N_combat_path
 
         public bool notify ( ref Event_Listener.event_end_turn e )
         {
-            if (e.team == Team.E_Type.Potentia)
+            if (e.team == E_team.player)
             {
                 List< Actor > active_characters =
                     Combat_Path.GS().get_active_actor_list();

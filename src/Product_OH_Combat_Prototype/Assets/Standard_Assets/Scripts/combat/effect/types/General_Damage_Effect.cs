@@ -163,7 +163,7 @@ namespace N_combat_path
 
             target.process_target_pre_adjustment_damage_callbacks(ref damage);
 
-            if (m_damage_info.damage_category == E_Damage_Category.Melee)
+            if (m_damage_info.damage_category == E_Damage_Category.Normal)
             {
                 if (m_damage_info.damage_types != null && target.m_defensive_types != null)
                 {
@@ -232,9 +232,9 @@ namespace N_combat_path
 
                 Event_System.GS().notify_actor_died(ref eva);
 
-                if(target.get_team() == E_Team.ET_PARTY && Combat_Path.GS().get_active_team() == E_Team.ET_PARTY)
+                if(target.get_team() == E_team.player && Combat_Path.GS().get_active_team() == E_team.player)
                 {
-                    if (source_actor == null || source_actor.get_team() == E_Team.ET_PARTY)
+                    if (source_actor == null || source_actor.get_team() == E_team.player)
                     {
                         Game_Achievements.on_combat_event(Game_Achievements.E_Combat_Event.ECE_Kill_Ally);
                     }

@@ -1,0 +1,8 @@
+public enum E_Direction
+{
+	Up,
+	Down,
+	Right,
+	Left,
+	INVALID
+}

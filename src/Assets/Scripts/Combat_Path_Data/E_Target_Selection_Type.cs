@@ -1,0 +1,7 @@
+namespace N_combat_path
+{
+	public enum E_Target_Selection_Type
+	{
+		ETST_Auto_Select_Self_Position
+	}
+}

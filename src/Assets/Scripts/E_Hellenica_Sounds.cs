@@ -1,0 +1,6 @@
+namespace N_game
+{
+	public enum E_Hellenica_Sounds
+	{
+	}
+}

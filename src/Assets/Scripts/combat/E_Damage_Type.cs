@@ -1,0 +1,11 @@
+namespace N_combat_path
+{
+	public enum E_Damage_Type
+	{
+		None,
+		Physical,
+		Piercing,
+		Magic,
+		Ethereal
+	}
+}

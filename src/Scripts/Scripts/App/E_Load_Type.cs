@@ -1,0 +1,10 @@
+namespace N_game
+{
+	public enum E_Load_Type
+	{
+		ELT_NORMAL_PROGRESS_LOAD,
+		ELT_LOAD_FROM_PROFILE,
+		ELT_LOAD_FROM_PROFILE_AND_DEPART,
+		ELT_LOAD_FROM_NARRATIVE_MAP
+	}
+}

@@ -1,0 +1,7 @@
+public enum E_team
+{
+	player,
+	enemy_npc,
+	neutral,
+	INVALID
+}

@@ -1,0 +1,6 @@
+public enum E_Portrait_Anim
+{
+	EPA_APPEAR,
+	EPA_TRANSITION_TO_TARGET,
+	EPA_SLIDING_OFF_SCREEN
+}
