@@ -50,6 +50,7 @@ namespace UnityEngine {
 				if (file != null) {
 					TextAsset ta = new TextAsset(File.ReadAllBytes(file));
 					ta.name = Path.GetFileNameWithoutExtension(file);
+					Debug.Log("Resources: loaded " + path);
 					return ta;
 				}
 			}
@@ -60,6 +61,8 @@ namespace UnityEngine {
 				blank.name = slash < 0 ? path : path.Substring(slash + 1);
 				return blank;
 			}
+			// The game's data that is not in this checkout: say so, as a player without it would show nothing.
+			Debug.LogWarning("Resources: nothing at " + path + " (" + type.Name + ")");
 			return null;
 		}
 
