@@ -53,7 +53,7 @@ namespace N_combat_path {
 			Platform platform = Instantiate(prefab);
 			platform.set_prefab(prefab);
 			platform.set_position(Base_Level.GS().get_world_position(slot.get_position()));
-			platform.set_rotation(get_rotation_for_direction(slot.get_direction()));
+			platform.set_rotation(90.0f * Base_Level.get_CW_rotations_between(E_Direction.Up, slot.get_direction()));
 			Tile_Cap_Controller.GS().install_tile_cap_on_platform(platform);
 			slot.set_platform(platform);
 		}
@@ -134,19 +134,6 @@ namespace N_combat_path {
 				}
 			}
 			return timeline;
-		}
-
-		private static float get_rotation_for_direction(E_Direction direction) {
-			switch (direction) {
-				case E_Direction.Right:
-					return 90.0f;
-				case E_Direction.Down:
-					return 180.0f;
-				case E_Direction.Left:
-					return 270.0f;
-				default:
-					return 0.0f;
-			}
 		}
 	}
 }
