@@ -104,8 +104,19 @@ namespace UnityEngine {
 namespace UnityEngine.SceneManagement {
 	public enum LoadSceneMode { Single = 0, Additive = 1 }
 
+	// A loaded scene: its name, and a handle that a new load of the same scene changes.
+	public struct Scene {
+		internal Scene(string name, int handle) { this.name = name; this.handle = handle; }
+		public string name { get; }
+		public int handle { get; }
+	}
+
 	public static class SceneManager {
 		static Action<string> s_builder;
+		static Scene s_active = new Scene("", 0);
+		static int s_last_handle;
+
+		public static Scene GetActiveScene() { return s_active; }
 		static readonly List<KeyValuePair<string, LoadSceneMode>> s_pending = new List<KeyValuePair<string, LoadSceneMode>>();
 
 		// The host's scene builder: called with the scene name, it creates the scene's objects.
@@ -128,6 +139,7 @@ namespace UnityEngine.SceneManagement {
 				if (load.Value == LoadSceneMode.Single)
 					foreach (Transform root in Player_Loop.s_roots.ToArray())
 						if (!root.gameObject.m_dont_destroy) Object.DestroyImmediate(root.gameObject);
+				if (load.Value == LoadSceneMode.Single) s_active = new Scene(load.Key, ++s_last_handle);
 				try {
 					s_builder(load.Key);
 				} catch (Exception e) {
@@ -138,6 +150,7 @@ namespace UnityEngine.SceneManagement {
 		internal static void reset() {
 			s_builder = null;
 			s_pending.Clear();
+			s_active = new Scene("", 0);
 		}
 	}
 }

@@ -10,9 +10,11 @@ namespace N_game
 {
   // Loads the scene that Game_Map names for a level, hands the level its data once the scene is up, then tells the game state machine.
   // A combat path's data is the Combat_Path_Data asset of the same name under Directories.combat_path_data_path.
+  // A level is played in the open scene of its name if no level has used that scene yet (the title scene "intro" holds cp_0_intro).
   public class Level_Load_System : MonoBehaviour
   {
     private static Level_Load_System m_self_reference;
+    private int m_level_scene_handle;
 
     public static Level_Load_System GS()
     {
@@ -58,9 +60,15 @@ namespace N_game
     // The scene is built at the end of a frame (this one, or the next if no frame is running): its objects are awake two frames on.
     private IEnumerator load_level(string scene_name, Action on_scene_loaded)
     {
-      SceneManager.LoadScene(scene_name);
+      Scene open_scene = SceneManager.GetActiveScene();
+      if (open_scene.name != scene_name || open_scene.handle == m_level_scene_handle)
+      {
+        SceneManager.LoadScene(scene_name);
+      }
       yield return null;
       yield return null;
+
+      m_level_scene_handle = SceneManager.GetActiveScene().handle;
 
       on_scene_loaded();
       Game_State_Machine.GS().fire_event(new game_state_machine_event(E_Game_State_Event_Type.Level_Load_Complete));
