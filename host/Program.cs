@@ -12,7 +12,7 @@ static class Program
 {
 	const float C_FRAME_SECONDS = 1f / 30f;
 	const int C_FRAMES_PER_COMMAND = 10;
-	const string C_USAGE = "commands: click <object name or path> | key <letter> [up] | frames <n> | quit";
+	const string C_USAGE = "commands: click <object name or path | tile x z | actor x z> | hover <same> | key <letter> [up] | frames <n> | quit";
 
 	static readonly Dictionary<string, string> s_in_view = new Dictionary<string, string>();
 
@@ -34,6 +34,7 @@ static class Program
 			int count;
 			if (words[0] == "quit") break;
 			else if (words[0] == "click") click(arg);
+			else if (words[0] == "hover") hover(arg);
 			else if (words[0] == "key") key(arg);
 			else if (words[0] == "frames" && int.TryParse(arg, out count)) { run_frames(count); continue; }
 			else Console.WriteLine(C_USAGE);
@@ -44,9 +45,20 @@ static class Program
 
 	static void click(string name)
 	{
-		GameObject target = GameObject.Find(name);
+		GameObject target = Scenes.find(name);
 		if (target == null || slid_in(target.transform)) Console.WriteLine("no " + name + " in view");
 		else if (!EventSystem.click(target)) Console.WriteLine("nothing takes a click on " + name);
+	}
+
+	// The pointer moves onto the object (leaving the one it was on).
+	static GameObject s_hovered;
+	static void hover(string name)
+	{
+		GameObject target = Scenes.find(name);
+		if (target == null || slid_in(target.transform)) { Console.WriteLine("no " + name + " in view"); return; }
+		if (s_hovered != null) EventSystem.hover(s_hovered, false);
+		s_hovered = target;
+		if (!EventSystem.hover(target, true)) Console.WriteLine("nothing takes the pointer on " + name);
 	}
 
 	static void key(string arg)
@@ -73,7 +85,7 @@ static class Program
 		foreach (Graphic graphic in Object.FindObjectsOfType(typeof(Graphic)))
 		{
 			Text text = graphic as Text;
-			if (graphic.color.a > 0f && (text == null || text.text != "") && !slid_in(graphic.transform)) now[path(graphic.transform)] = text == null ? "" : " \"" + text.text + "\"";
+			if (graphic.enabled && graphic.color.a > 0f && (text == null || text.text != "") && !slid_in(graphic.transform)) now[path(graphic.transform)] = text == null ? "" : " \"" + text.text + "\"";
 		}
 		foreach (Button button in Object.FindObjectsOfType(typeof(Button)))
 			if (!slid_in(button.transform)) now[path(button.transform)] = " [button]";

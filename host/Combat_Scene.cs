@@ -1,0 +1,542 @@
+// The Unity player's part: the combat scene of the combat paths ("cp_..." scenes, and the title scene "intro", which holds cp_0_intro's).
+// The objects the combat code finds or has serialized into it, with blank art; the level itself comes from its Combat_Path_Data.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using N_combat_path;
+using N_game;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static partial class Scenes
+{
+	// The combat objects, beside the scene's cameras (Isometric_Camera on cameras/main_camera).
+	static void build_combat(GameObject cameras)
+	{
+		List<GameObject> roots = new List<GameObject>();
+		GameObject camera = node("combat_camera", null, typeof(Combat_Camera));
+		object[][] modes = new object[(int)Combat_Camera.E_Camera_Mode.ECM_COUNT][];
+		for (int mode = 0; mode < modes.Length; mode++)
+			modes[mode] = new object[] { "mode", (Combat_Camera.E_Camera_Mode)mode, "easing_parameters", new Isometric_Camera.Easing_Parameters(), "follow_speed", 5f };
+		fill(camera.GetComponent<Combat_Camera>(), "m_iso_camera", cameras.GetComponentInChildren<Isometric_Camera>(), "m_min_zoom_factor", 4f,
+		  "m_default_zoom_factor", 7f, "m_max_zoom_factor", 12f, "m_camera_mode_definitions", records(typeof(Combat_Camera), "Camera_Mode_Definition", modes));
+		roots.Add(camera);
+		roots.Add(node("sequence_controller", null, typeof(Sequence_Controller)));
+		roots.Add(node("tutorial_system", null, typeof(Tutorial_System)));
+
+		GameObject level = node("combat_path", null, typeof(Combat_Path), typeof(Combat_Path_Event_Listener), typeof(Buff_Controller), typeof(Gadget_Controller),
+		  typeof(Platform_Controller), typeof(Objective_Controller), typeof(Base_Level), typeof(Tile_Cap_Controller), typeof(Effects_Controller), typeof(Particle_Controller));
+		Light light = node("light", level, typeof(Light)).GetComponent<Light>();
+		GameObject mesh = node("level_mesh", level, typeof(Block_Mesh_Renderer));
+		fill(mesh.GetComponent<Block_Mesh_Renderer>(), "m_default_material", new Material(), "m_occluding_material", new Material());
+		fill(level.GetComponent<Base_Level>(), "m_scene_light", light, "m_mesh_renderer", mesh.GetComponent<Block_Mesh_Renderer>());
+		fill(level.GetComponent<Buff_Controller>(), "m_buff_root", node("buffs", level).transform);
+		fill(level.GetComponent<Gadget_Controller>(), "m_planning_gadget_prefab", prefab(node("planning_gadget", null)), "m_anchor", node("gadgets", level).transform);
+		Tile_Cap[] caps = new Tile_Cap[(int)Block_Mesh_Level.E_Block_Surface_Type.EBST_COUNT];
+		for (int index = 0; index < caps.Length; index++) caps[index] = tile_cap((Block_Mesh_Level.E_Block_Surface_Type)index);
+		fill(level.GetComponent<Tile_Cap_Controller>(), "m_tile_cap_prefabs", caps, "m_collider_anchor", node("tile_caps", level).transform);
+		fill(level.GetComponent<Effects_Controller>(), "m_scene_light", light, "m_source_actor_material", new Material(), "m_target_actors_material", new Material(),
+		  "m_others_material", new Material(), "EDITOR_target_renderers", new SpriteRenderer[0], "EDITOR_other_renderers", new SpriteRenderer[0]);
+		Particle particle = particle_prefab();
+		List<Particle_Controller.Particle_Entry> particles = new List<Particle_Controller.Particle_Entry>();
+		foreach (E_Particle_Type type in Enum.GetValues(typeof(E_Particle_Type)))
+			particles.Add(new Particle_Controller.Particle_Entry { type = type, prefab = particle });
+		fill(level.GetComponent<Particle_Controller>(), "m_particle_anchor", node("particles", level).transform, "m_particle_entries", particles);
+		fill(level.GetComponent<Combat_Path>(), "m_combat_fate_prefab", fate_prefab(), "m_waypoint_prefab", prefab(node("waypoint", null)),
+		  "m_exit_prefab", prefab(node("exit", null)), "m_buff_controller", level.GetComponent<Buff_Controller>(), "m_gadget_controller", level.GetComponent<Gadget_Controller>(),
+		  "m_platform_controller", level.GetComponent<Platform_Controller>(), "m_objective_controller", level.GetComponent<Objective_Controller>(),
+		  "m_soundFX_move", new AudioClip(), "m_achievement_events", new Game_Achievements.E_Combat_Event[0], "m_achievement_objectives", new Objective_Data[0]);
+		roots.Add(level);
+		roots.Add(combat_ui(cameras.transform.Find("main_camera/camera").GetComponent<Camera>()));
+		foreach (GameObject root in roots) root.SetActive(true);
+	}
+
+	// Combat_Path_UI and what it holds: the HUD, the menus, the turn banners and the prefabs of the per-actor stands and panels.
+	static GameObject combat_ui(Camera camera)
+	{
+		GameObject ui = node("combat_ui", null, typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(Combat_Path_UI));
+		((RectTransform)ui.transform).sizeDelta = new Vector2(1920f, 1080f);
+		Combat_Path_UI combat_ui = ui.GetComponent<Combat_Path_UI>();
+		GameObject cinematic = node("cinematic", ui);
+		GameObject interactive = node("interactive", ui);
+
+		UI_Slide_Panel top_left = panel("top_left", interactive);
+		UI_Character_Bar ally_bar = character_bar("ally_bar", top_left.gameObject, false);
+		UI_Slide_Panel bottom_right = panel("bottom_right", interactive);
+		UI_Character_Bar complete_bar = character_bar("planned_bar", bottom_right.gameObject, true);
+		GameObject status = node("planning_status", bottom_right.gameObject, typeof(UI_Planning_Status_Panel));
+		UI_Slide_Panel confirm = panel("confirm", status);
+		trigger(status, EventTriggerType.PointerEnter, status.GetComponent<UI_Planning_Status_Panel>(), "on_hover_enter");
+		trigger(status, EventTriggerType.PointerExit, status.GetComponent<UI_Planning_Status_Panel>(), "on_hover_exit");
+		fill(status.GetComponent<UI_Planning_Status_Panel>(), "m_confirm_button", confirm, "m_countdown_count", text("countdown", status), "m_countdown_label", label("left_to_plan", status, "left to plan"),
+		  "m_confirm_label", label("label", button("confirm_plan", confirm.gameObject, status.GetComponent<UI_Planning_Status_Panel>(), "on_confirm"), "confirm plan"));
+		UI_Slide_Panel rotate = panel("rotate", interactive);
+		foreach (string direction in new[] { "left", "right" })
+		{
+			GameObject rotate_button = button("rotate_" + direction, rotate.gameObject);
+			rotate_button.AddComponent<UI_Rotate_Button>();
+			fill(rotate_button.GetComponent<UI_Rotate_Button>(), "m_rotate_direction", direction == "left" ? 0 : 1);
+			rotate_button.GetComponent<Button>().onClick.add_persistent_listener(rotate_button.GetComponent<UI_Rotate_Button>(), "on_press");
+		}
+		button("pause", interactive, combat_ui, "toggle_combat_menu");
+		GameObject exit_view_map = button("exit_view_map", interactive);
+		forwarder(exit_view_map, E_Game_State_Event_Type.EXIT_VIEW_MAP);
+		exit_view_map.GetComponent<Button>().onClick.add_persistent_listener(exit_view_map.GetComponent<State_Machine_Event_Forwarder>(), "forward_event");
+		exit_view_map.SetActive(false);
+
+		Sprite[] status_icons = new Sprite[(int)Buff.E_Buff_Category.EBC_COUNT];
+		for (int index = 0; index < status_icons.Length; index++) status_icons[index] = new Sprite();
+		fill(combat_ui, "m_canvas", ui.GetComponent<Canvas>(), "m_canvas_scaler", ui.GetComponent<CanvasScaler>(), "m_camera", camera,
+		  "m_ally_ui_actor_stand_prefab", prefab(actor_stand("ally_stand").gameObject).GetComponent<UI_Actor_Stand>(),
+		  "m_enemy_ui_actor_stand_prefab", prefab(actor_stand("enemy_stand").gameObject).GetComponent<UI_Actor_Stand>(),
+		  "m_damage_stand_anchor", node("damage_stands", interactive).transform, "m_damage_stand_prefab", damage_stand(),
+		  "m_interactive_anchor", interactive.transform, "m_cinematic_anchor", cinematic.transform, "m_planning_anchor", node("planning", interactive).transform,
+		  "m_top_left_panel", top_left, "m_bottom_right_panel", bottom_right, "m_ally_character_bar", ally_bar, "m_ally_complete_character_bar", complete_bar,
+		  "m_action_detail_prefab", action_detail(), "m_action_detail_anchor", node("action_detail", interactive).transform,
+		  "m_planning_status_panel", status.GetComponent<UI_Planning_Status_Panel>(),
+		  "m_conversation_ui_prefab", conversation_ui(), "m_conversation_ui_anchor", node("conversation", cinematic).transform,
+		  "m_tutorial_slide_prefab", tutorial_slide(), "m_tutorial_slide_anchor", node("tutorial", ui).transform,
+		  "m_battle_menu", battle_menu(ui), "m_exit_view_map_button", exit_view_map, "m_customization_ui", skill_menu(ui),
+		  "m_planning_banner", banner("player_turn_banner", interactive, E_Game_State_Event_Type.PRE_PLANNING_COMPLETE),
+		  "m_execution_banner", banner("execution_banner", interactive, E_Game_State_Event_Type.PRE_EXECUTION_COMPLETE),
+		  "m_enemy_turn_banner", banner("enemy_turn_banner", interactive, E_Game_State_Event_Type.PRE_ENEMY_TURN_COMPLETE),
+		  "m_rotate_menu_panel", rotate, "m_status_icon_sprites", status_icons);
+		return ui;
+	}
+
+	// The pre-battle, pause, victory and defeat menu: a banner that slides out first, then up to four buttons; objectives and experience on the banner.
+	static UI_Battle_Menu battle_menu(GameObject parent)
+	{
+		GameObject go = node("battle_menu", parent, typeof(UI_Battle_Menu), typeof(Animator));
+		UI_Battle_Menu menu = go.GetComponent<UI_Battle_Menu>();
+		GameObject mask = node("mask", go, typeof(Mask));
+		GameObject blocker = node("blocker", go, typeof(Mask), typeof(Button));
+		Image blocker_image = image("image", blocker, 0.5f);
+		blocker.GetComponent<Button>().onClick.add_persistent_listener(menu, "on_blocker_click");
+		UI_Slide_Panel banner = panel("banner", go);
+		UI_Slide_Panel buttons = panel("buttons", go, typeof(Menu_Button_Clips));
+		fill(buttons, "m_slide_out_dependencies", new List<UI_Slide_Panel> { banner });
+		fill(banner, "m_slide_in_dependencies", new List<UI_Slide_Panel> { buttons });
+		Text[] labels = new Text[4];
+		Button[] button_list = new Button[4];
+		for (int index = 0; index < 4; index++)
+		{
+			GameObject menu_button = button("button_" + index, buttons.gameObject, menu, "on_button_" + index);
+			labels[index] = text("label", menu_button);
+			button_list[index] = menu_button.GetComponent<Button>();
+		}
+		UI_Objective_Icon[] icons = new UI_Objective_Icon[3];
+		UI_Objective_Message_Panel[] messages = new UI_Objective_Message_Panel[3];
+		string[] kinds = { "main", "bonus", "hard" };
+		for (int index = 0; index < 3; index++)
+		{
+			GameObject icon = node(kinds[index] + "_icon", banner.gameObject, typeof(UI_Objective_Icon));
+			fill(icon.GetComponent<UI_Objective_Icon>(), "m_highlight", image("highlight", icon, 1f), "m_icon", image("filled", icon, 1f), "m_soundFX_objective_complete", new AudioClip());
+			icons[index] = icon.GetComponent<UI_Objective_Icon>();
+			UI_Slide_Panel message = panel(kinds[index] + "_objective", banner.gameObject, typeof(UI_Objective_Message_Panel));
+			fill(message.GetComponent<UI_Objective_Message_Panel>(), "m_panel", message, "m_message_text", text("text", message.gameObject));
+			messages[index] = message.GetComponent<UI_Objective_Message_Panel>();
+		}
+		UI_Experience_Panel experience = experience_panel(banner.gameObject);
+		UnityEvent revealed = new UnityEvent();
+		revealed.add_persistent_listener(menu, "turn_on_objective_highlights");
+		revealed.add_persistent_listener(experience, "start_animation");
+		fill(buttons, "m_on_slide_out_complete", new List<UnityEvent> { revealed });
+		fill(menu, "m_banner_panel", banner, "m_button_panel", buttons, "m_banner", image("banner", banner.gameObject, 1f),
+		  "m_mask", mask.GetComponent<Mask>(), "m_mask_image", image("image", mask, 0f),
+		  "m_click_blocker", blocker.GetComponent<Mask>(), "m_click_blocker_image", blocker_image, "m_experience_panel", experience,
+		  "m_button_labels", labels, "m_buttons", button_list, "m_icons", icons, "m_panels", messages, "m_skills_button_animator", go.GetComponent<Animator>(),
+		  "m_pre_battle_banner_sprite", new Sprite(), "m_pause_banner_sprite", new Sprite(), "m_victory_banner_sprite", new Sprite(), "m_defeat_banner_sprite", new Sprite(),
+		  "m_pre_battle_menu_button_definitions", menu_buttons(menu, "start", "on_start_battle", "customize", "on_customize", "view map", "on_view_map"),
+		  "m_pause_menu_button_definitions", menu_buttons(menu, "restart", "on_restart_level", "quit to title", "on_quit_to_main_menu"),
+		  "m_victory_menu_button_definitions", menu_buttons(menu, "continue", "on_continue"),
+		  "m_defeat_menu_button_definitions", menu_buttons(menu, "retry", "on_restart_level", "quit to title", "on_quit_to_main_menu"));
+		return menu;
+	}
+
+	// Menu_Button_Definition[]: label, UI_Battle_Menu method, label, method...
+	static Array menu_buttons(UI_Battle_Menu menu, params string[] labels_and_methods)
+	{
+		object[][] definitions = new object[labels_and_methods.Length / 2][];
+		for (int index = 0; index < definitions.Length; index++)
+		{
+			UnityEvent action = new UnityEvent();
+			action.add_persistent_listener(menu, labels_and_methods[2 * index + 1]);
+			definitions[index] = new object[] { "label", labels_and_methods[2 * index], "action", action };
+		}
+		return records(typeof(UI_Battle_Menu), "Menu_Button_Definition", definitions);
+	}
+
+	static UI_Experience_Panel experience_panel(GameObject parent)
+	{
+		GameObject go = node("experience", parent, typeof(UI_Experience_Panel));
+		fill(go.GetComponent<UI_Experience_Panel>(), "m_fill_image", image("fill", go, 1f), "m_highlight_image", image("highlight", go, 1f),
+		  "m_xp_progress_label", text("progress", go), "m_xp_label", label("xp", go, "xp"), "m_unlock_label", text("unlocks", go), "m_current_level_label", text("level", go),
+		  "m_soundFX_XP_filling", new AudioClip(), "m_soundFX_level_up", new AudioClip());
+		return go.GetComponent<UI_Experience_Panel>();
+	}
+
+	// A turn banner: its slide-out clip ends by forwarding its event to the game state machine; the panel then slides back in.
+	static UI_Slide_Panel banner(string name, GameObject parent, E_Game_State_Event_Type completes)
+	{
+		UI_Slide_Panel banner = panel(name, parent);
+		forwarder(banner.gameObject, completes);
+		label("text", banner.gameObject, name.Replace("_banner", "").Replace('_', ' '));
+		UnityEvent slid_out = new UnityEvent();
+		slid_out.add_persistent_listener(banner, "slide_in");
+		fill(banner, "m_slide_in_anim_id", "banner_slide_in", "m_slide_out_anim_id", "banner_slide_out", "m_on_slide_out_complete", new List<UnityEvent> { slid_out });
+		return banner;
+	}
+
+	static void forwarder(GameObject go, E_Game_State_Event_Type forwarded)
+	{
+		fill(go.AddComponent<State_Machine_Event_Forwarder>(), "m_event_to_forward", forwarded);
+	}
+
+	// A bar of actor portraits (prefab instanced per actor); the planned bar's portraits have a cancel button shown on hover.
+	static UI_Character_Bar character_bar(string name, GameObject parent, bool with_cancel)
+	{
+		GameObject bar = node(name, parent, typeof(UI_Character_Bar));
+		GameObject portrait = node("portrait", null, typeof(UI_Character_Bar_Portrait), typeof(CanvasGroup), typeof(Button));
+		UI_Character_Bar_Portrait portrait_ui = portrait.GetComponent<UI_Character_Bar_Portrait>();
+		portrait.GetComponent<Button>().onClick.add_persistent_listener(portrait_ui, "on_press");
+		trigger(portrait, EventTriggerType.PointerEnter, portrait_ui, "on_hover_enter");
+		trigger(portrait, EventTriggerType.PointerExit, portrait_ui, "on_hover_exit");
+		UI_Slide_Panel cancel = null;
+		if (with_cancel)
+		{
+			cancel = panel("cancel", portrait);
+			button("cancel", cancel.gameObject, portrait_ui, "on_cancel");
+		}
+		fill(portrait_ui, "m_slide_panel", add_panel(portrait), "m_portrait", image("image", portrait, 1f), "m_highlight", image("highlight", portrait, 1f),
+		  "m_canvas_group", portrait.GetComponent<CanvasGroup>(), "m_cancel_button", cancel);
+		fill(bar.GetComponent<UI_Character_Bar>(), "m_corner", with_cancel ? UI_Character_Bar.E_Corner.EC_Bottom_Right : UI_Character_Bar.E_Corner.EC_Top_Left,
+		  "m_is_interactive", true, "m_highlight_behavior", with_cancel ? UI_Character_Bar.E_Highlight_Behavior.EHB_Highlight_Sequence : UI_Character_Bar.E_Highlight_Behavior.EHB_Highlight_Individual,
+		  "m_character_root", bar.transform, "m_portrait_prefab", prefab(portrait).GetComponent<UI_Character_Bar_Portrait>());
+		return bar.GetComponent<UI_Character_Bar>();
+	}
+
+	// The stand over an actor (hit points, status icons, facing, info) and, in ui mode, in the action detail.
+	static UI_Actor_Stand actor_stand(string name, GameObject parent = null)
+	{
+		GameObject go = node(name, parent, typeof(UI_Actor_Stand));
+		GameObject healthbar = node("healthbar", go, typeof(UI_Healthbar));
+		fill(healthbar.GetComponent<UI_Healthbar>(), "m_health_label", text("hit_points", healthbar), "m_color_mask", node("bar", healthbar, typeof(Mask)).GetComponent<Mask>());
+		GameObject visuals = node("visuals", go);
+		GameObject status = node("status", visuals, typeof(UI_Status_Panel));
+		GameObject icons = node("icons", status);
+		fill(status.GetComponent<UI_Status_Panel>(), "m_root_object", icons, "m_reference_element", image("icon", icons, 1f).gameObject);
+		GameObject facing = node("facing", visuals, typeof(UI_Facing_Indicator));
+		fill(facing.GetComponent<UI_Facing_Indicator>(), "m_no_facing_bar", node("none", facing), "m_top_facing_bar", node("top", facing), "m_bottom_facing_bar", node("bottom", facing));
+		GameObject info = node("info", go, typeof(UI_Info_Panel));
+		GameObject damage = node("damage", info);
+		GameObject armor = node("armor", info);
+		fill(info.GetComponent<UI_Info_Panel>(), "m_damage_anchor", damage, "m_damage_info", text("text", damage), "m_armor_anchor", armor, "m_armor_info", text("text", armor));
+		fill(go.GetComponent<UI_Actor_Stand>(), "m_healthbar", healthbar.GetComponent<UI_Healthbar>(), "m_health_panel", node("health", visuals), "m_status_panel", status.GetComponent<UI_Status_Panel>(),
+		  "m_facing_indicator", facing.GetComponent<UI_Facing_Indicator>(), "m_visuals_anchor", visuals, "m_info_panel", info.GetComponent<UI_Info_Panel>());
+		return go.GetComponent<UI_Actor_Stand>();
+	}
+
+	static UI_Damage_Stand damage_stand()
+	{
+		GameObject callout = node("callout", null, typeof(UI_Damage_Callout));
+		fill(callout.GetComponent<UI_Damage_Callout>(), "m_value_label", text("value", callout), "m_type_label", text("type", callout), "m_lifetime", 1500);
+		GameObject go = node("damage_stand", null, typeof(RectTransform), typeof(UI_Damage_Stand));
+		fill(go.GetComponent<UI_Damage_Stand>(), "m_callout_anchor", go.transform, "m_callout_prefab", prefab(callout).GetComponent<UI_Damage_Callout>());
+		return prefab(go).GetComponent<UI_Damage_Stand>();
+	}
+
+	// The planning panel of the selected actor: its abilities, their description and the preview of the planned action on its target.
+	static UI_Action_Detail action_detail()
+	{
+		GameObject go = node("action_detail", null, typeof(UI_Action_Detail));
+		UI_Action_Detail detail = go.GetComponent<UI_Action_Detail>();
+		UI_Slide_Panel main = panel("main", go);
+		GameObject source = node("source", main.gameObject);
+		GameObject resource = node("resource", source);
+		GameObject picker = node("abilities", main.gameObject, typeof(UI_Ability_Picker));
+		UI_Ability_Button[] abilities = new UI_Ability_Button[4];
+		for (int index = 0; index < abilities.Length; index++)
+		{
+			GameObject ability = node("ability_" + index, picker, typeof(UI_Ability_Button), typeof(EventTrigger));
+			UI_Ability_Button ability_button = ability.GetComponent<UI_Ability_Button>();
+			trigger(ability, EventTriggerType.PointerClick, ability_button, "on_click");
+			trigger(ability, EventTriggerType.PointerEnter, ability_button, "on_hover_enter");
+			trigger(ability, EventTriggerType.PointerExit, ability_button, "on_hover_exit");
+			GameObject counter = node("counter", ability, typeof(UI_Ability_Button_Resource_Counter));
+			fill(counter.GetComponent<UI_Ability_Button_Resource_Counter>(), "m_text", text("text", counter));
+			fill(ability_button, "m_ability_image", image("image", ability, 1f), "m_disabled_filter_image", image("disabled", ability, 1f), "m_is_selected_highlight", image("selected", ability, 1f),
+			  "m_is_passive_ability_highlight", image("passive", ability, 1f), "m_event_trigger", ability.GetComponent<EventTrigger>(),
+			  "m_resource_counter", counter.GetComponent<UI_Ability_Button_Resource_Counter>());
+			abilities[index] = ability_button;
+			ability.SetActive(false);
+		}
+		fill(picker.GetComponent<UI_Ability_Picker>(), "m_ability_buttons", abilities);
+		GameObject ability_panel = node("ability", main.gameObject);
+		GameObject description = node("description", main.gameObject);
+		GameObject matchup = node("matchup", main.gameObject);
+		button("cancel", main.gameObject, detail, "on_cancel_click");
+		UI_Slide_Panel target = panel("target", go);
+		GameObject single = node("one_target", target.gameObject);
+		GameObject two = node("two_targets", target.gameObject);
+		GameObject three = node("three_targets", target.gameObject);
+		UI_Slide_Panel confirm = panel("confirm", go);
+		button("confirm", confirm.gameObject, detail, "on_confirm_click");
+		fill(detail, "m_left_sprite", image("sprite", main.gameObject, 1f), "m_left_name", text("name", main.gameObject), "m_left_actor_stand", actor_stand("stand", main.gameObject),
+		  "m_ability_picker", picker.GetComponent<UI_Ability_Picker>(), "m_source_actor_description_panel", source, "m_ability_description_panel", ability_panel,
+		  "m_description_panel", description, "m_matchup_panel", matchup, "m_name_label", text("name", source), "m_current_health_label", text("hit_points", source),
+		  "m_max_health_label", text("max_hit_points", source), "m_defense_label", text("defense", source), "m_resource_root", resource,
+		  "m_resource_label", text("name", resource), "m_current_resource_label", text("amount", resource), "m_max_resource_label", text("max", resource),
+		  "m_ability_panel_ability_name", text("name", ability_panel), "m_ability_description_damage_health", text("amount", ability_panel),
+		  "m_ability_description_damage_health_label", text("amount_label", ability_panel),
+		  "m_status_modifier_sprites", images(ability_panel, "status", 2), "m_status_modifier_labels", texts(ability_panel, "status_label", 2),
+		  "m_ability_panel_ability_description", text("text", description), "m_positive_effect_sprite", new Sprite(), "m_neutral_effect_sprite", new Sprite(),
+		  "m_ability_description_armor_matchup_sprite", image("sprite", matchup, 1f), "m_ability_description_armor_matchup", text("text", matchup),
+		  "m_action_modifier_sprites", images(matchup, "modifier", 4), "m_action_modifier_labels", texts(matchup, "modifier_label", 4),
+		  "m_right_name", text("name", target.gameObject), "m_soundFX_target", new AudioClip(), "m_target_instruction", text("instruction", target.gameObject),
+		  "m_single_target_root", single, "m_single_target_sprite", image("sprite", single, 1f), "m_single_target_actor_stand", actor_stand("stand", single),
+		  "m_two_targets_root", two, "m_two_targets_sprites", images(two, "sprite", 2), "m_two_targets_sprites_default_positions", new Vector3[2],
+		  "m_three_targets_root", three, "m_three_targets_sprites", images(three, "sprite", 3), "m_three_targets_sprites_default_positions", new Vector3[3],
+		  "m_many_targets_image", image("many_targets", target.gameObject, 1f), "m_main_slide_panel", main, "m_confirm_untargeted_button", panel("confirm_untargeted", go),
+		  "m_target_slide_panel", target, "m_confirm_targeted_button", confirm);
+		return prefab(go).GetComponent<UI_Action_Detail>();
+	}
+
+	// The conversation panels: portraits, a dialogue panel on each side, the background tint and the skip button.
+	static Conversation_UI_Controller conversation_ui()
+	{
+		GameObject portrait = node("portrait", null, typeof(UI_Character_Portrait));
+		fill(portrait.GetComponent<UI_Character_Portrait>(), "m_image", image("image", portrait, 1f));
+		GameObject dialogue = node("dialogue_panel", null, typeof(UI_Dialogue_Panel));
+		GameObject root = node("panel", dialogue);
+		UI_Slide_Panel slide = panel("slide", root);
+		GameObject glossary = node("glossary", root, typeof(UI_Glossary_Panel));
+		fill(glossary.GetComponent<UI_Glossary_Panel>(), "m_slide_panel", add_panel(glossary), "m_definition_label", text("definition", glossary));
+		fill(dialogue.GetComponent<UI_Dialogue_Panel>(), "m_root_object", root, "m_slide_panel", slide, "m_speaker_text_ui", text("speaker", slide.gameObject),
+		  "m_dialogue_text_ui", text("text", slide.gameObject), "m_glossary_panel", glossary.GetComponent<UI_Glossary_Panel>(), "m_soundFX_text_change", new AudioClip());
+		GameObject go = node("conversation_ui", null, typeof(Conversation_UI_Controller));
+		GameObject skip = node("skip", go, typeof(UI_Skip_Button));
+		fill(skip.GetComponent<UI_Skip_Button>(), "m_parent_panel", go.GetComponent<Conversation_UI_Controller>(), "m_highlight_image", image("highlight", skip, 1f));
+		fill(go.GetComponent<Conversation_UI_Controller>(), "m_portrait_prefab", prefab(portrait).GetComponent<UI_Character_Portrait>(), "m_portrait_anchor", node("portraits", go).transform,
+		  "m_dialogue_panel_prefab", prefab(dialogue).GetComponent<UI_Dialogue_Panel>(), "m_epilogue_panel_prefab", dialogue.GetComponent<UI_Dialogue_Panel>(),
+		  "m_left_side_dialogue_anchor", node("left", go).transform, "m_right_side_dialogue_anchor", node("right", go).transform,
+		  "m_background_tint", image("tint", go, 0.5f).gameObject, "m_skip_button", skip.GetComponent<UI_Skip_Button>());
+		return prefab(go).GetComponent<Conversation_UI_Controller>();
+	}
+
+	static UI_Tutorial_Slide tutorial_slide()
+	{
+		GameObject go = node("tutorial_slide", null, typeof(UI_Tutorial_Slide));
+		UI_Slide_Panel slide = panel("slide", go);
+		UnityEvent closed = new UnityEvent();
+		closed.add_persistent_listener(go.GetComponent<UI_Tutorial_Slide>(), "on_finished_closing");
+		fill(slide, "m_on_slide_in_complete", new List<UnityEvent> { closed });
+		button("close", slide.gameObject, go.GetComponent<UI_Tutorial_Slide>(), "on_close");
+		GameObject collider = button("background", go, go.GetComponent<UI_Tutorial_Slide>(), "on_close");
+		collider.SetActive(false);
+		fill(go.GetComponent<UI_Tutorial_Slide>(), "m_slide_panel", slide, "m_title", text("title", slide.gameObject), "m_label", text("text", slide.gameObject),
+		  "m_bg_collider", collider, "m_soundFX_panel_appear", new AudioClip());
+		return prefab(go).GetComponent<UI_Tutorial_Slide>();
+	}
+
+	// The customisation menu before a battle: the party, the skill slots of the selected member and the coins of a slot.
+	static UI_Skill_Menu skill_menu(GameObject parent)
+	{
+		GameObject go = node("skill_menu", parent, typeof(UI_Skill_Menu));
+		UI_Skill_Menu menu = go.GetComponent<UI_Skill_Menu>();
+		UI_Slide_Panel party = panel("party", go);
+		button("close", party.gameObject, menu, "close_skill_menu");
+		string[] members = { "diona", "nephele", "brasidas", "scylax" };
+		UI_Slide_Panel[] member_panels = new UI_Slide_Panel[4];
+		UI_Slide_Panel[] selected_panels = new UI_Slide_Panel[4];
+		List<N_combat_path.Character_Definition> characters = new List<N_combat_path.Character_Definition>();
+		for (int index = 0; index < 4; index++)
+		{
+			member_panels[index] = panel(members[index], party.gameObject);
+			button("select", member_panels[index].gameObject, menu, "select_" + members[index]);
+			selected_panels[index] = panel("selected", member_panels[index].gameObject);
+			label("name", selected_panels[index].gameObject, members[index]);
+			characters.Add(Resources.Load<N_combat_path.Character_Definition>("Party/" + members[index]));
+		}
+		UI_Slide_Panel[] portrait_panels = { panel("portrait_0", go), panel("portrait_1", go) };
+		GameObject slots = node("slots", go, typeof(UI_Skill_Slot_Menu));
+		UI_Slide_Panel slots_panel = add_panel(slots);
+		UI_Skill_Slot[] slot_list = new UI_Skill_Slot[4];
+		for (int index = 0; index < 4; index++)
+		{
+			GameObject slot = button("slot_" + index, slots);
+			slot.GetComponent<Button>().onClick.add_persistent_listener(menu, "select_slot", index);
+			slot.AddComponent<UI_Skill_Slot>();
+			fill(slot.GetComponent<UI_Skill_Slot>(), "m_coin", image("coin", slot, 1f), "m_label", text("label", slot), "m_empty_coin_sprite", new Sprite(), "m_slot_index", index);
+			slot_list[index] = slot.GetComponent<UI_Skill_Slot>();
+		}
+		fill(slots.GetComponent<UI_Skill_Slot_Menu>(), "m_slide_panel", slots_panel, "m_skill_slots", slot_list);
+		GameObject coins = node("coins", go, typeof(UI_Skill_Coin_Menu));
+		UI_Slide_Panel coins_panel = add_panel(coins);
+		UI_Skill_Coin[] coin_list = new UI_Skill_Coin[6];
+		for (int index = 0; index < coin_list.Length; index++)
+		{
+			GameObject coin = button("coin_" + index, coins);
+			coin.GetComponent<Button>().onClick.add_persistent_listener(coins.GetComponent<UI_Skill_Coin_Menu>(), "select_coin", index);
+			coin.AddComponent<UI_Skill_Coin>();
+			fill(coin.GetComponent<UI_Skill_Coin>(), "m_coin", image("image", coin, 1f), "m_highlight", image("highlight", coin, 1f), "m_lock", image("lock", coin, 1f));
+			coin_list[index] = coin.GetComponent<UI_Skill_Coin>();
+		}
+		UI_Slide_Panel exit = panel("exit", coins);
+		button("exit", exit.gameObject, menu, "exit_coin_menu");
+		UI_Slide_Panel equip = panel("equip", coins);
+		button("equip", equip.gameObject, coins.GetComponent<UI_Skill_Coin_Menu>(), "equip");
+		UI_Slide_Panel unlock = panel("unlock", coins);
+		button("unlock", unlock.gameObject, coins.GetComponent<UI_Skill_Coin_Menu>(), "unlock");
+		fill(coins.GetComponent<UI_Skill_Coin_Menu>(), "m_skill_menu", menu, "m_coins", coin_list, "m_slide_panel", coins_panel, "m_exit_slide_panel", exit,
+		  "m_equip_slide_panel", equip, "m_unlock_slide_panel", unlock, "m_ability_name", text("name", coins), "m_ability_description", text("description", coins),
+		  "m_ability_damage_healing", text("amount", coins), "m_ability_damage_healing_label", text("amount_label", coins),
+		  "m_status_modifier_sprites", images(coins, "status", 2), "m_status_modifier_labels", texts(coins, "status_label", 2),
+		  "m_status_sprites", new Sprite[(int)Buff.E_Buff_Category.EBC_COUNT], "m_soundFX_unlock", new AudioClip(), "m_soundFX_locked", new AudioClip());
+		fill(menu, "m_customizable_characters", characters, "m_experience_panel", experience_panel(party.gameObject), "m_available_skill_points_label", text("points", party.gameObject),
+		  "m_party_slide_panel", party, "m_party_member_slide_panels", member_panels, "m_diona_slide_panel", selected_panels[0], "m_nephele_slide_panel", selected_panels[1],
+		  "m_brasidas_slide_panel", selected_panels[2], "m_scylax_slide_panel", selected_panels[3], "m_slots_menu", slots.GetComponent<UI_Skill_Slot_Menu>(),
+		  "m_slots_menu_slide_panel", slots_panel, "m_coins_menu", coins.GetComponent<UI_Skill_Coin_Menu>(), "m_coins_menu_slide_panel", coins_panel,
+		  "m_portraits", new[] { image("portrait", portrait_panels[0].gameObject, 1f), image("portrait", portrait_panels[1].gameObject, 1f) },
+		  "m_portrait_slide_panels", portrait_panels, "m_character_sprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+		return menu;
+	}
+
+	// A tile cap prefab: its highlight renderers and the collider a click on the tile reaches (Tile_Hover_Helper through an EventTrigger).
+	static Tile_Cap tile_cap(Block_Mesh_Level.E_Block_Surface_Type surface)
+	{
+		GameObject go = node("tile_cap_" + surface, null, typeof(Tile_Cap));
+		GameObject collider = node("collider", go, typeof(Collider), typeof(Tile_Hover_Helper), typeof(EventTrigger));
+		collider.GetComponent<Collider>().enabled = false;
+		trigger(collider, EventTriggerType.PointerClick, collider.GetComponent<Tile_Hover_Helper>(), "touch_click");
+		trigger(collider, EventTriggerType.Drag, collider.GetComponent<Tile_Hover_Helper>(), "touch_drag");
+		trigger(collider, EventTriggerType.EndDrag, collider.GetComponent<Tile_Hover_Helper>(), "touch_drag_end");
+		fill(go.GetComponent<Tile_Cap>(), "m_target_renderer", node("target", go, typeof(MeshRenderer)).GetComponent<MeshRenderer>(),
+		  "m_ally_movement_renderer", node("ally_movement", go, typeof(MeshRenderer)).GetComponent<MeshRenderer>(),
+		  "m_enemy_movement_renderer", node("enemy_movement", go, typeof(MeshRenderer)).GetComponent<MeshRenderer>(), "m_collider", collider.GetComponent<Collider>());
+		return prefab(go).GetComponent<Tile_Cap>();
+	}
+
+	// The combat fate (planning) with its view and the reposition path visualizer it shows moves with.
+	static Combat_Fate fate_prefab()
+	{
+		GameObject visualizer = node("reposition_path", null, typeof(Reposition_Path_Visualizer), typeof(MeshFilter), typeof(MeshRenderer));
+		AnimationCurve curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		fill(visualizer.GetComponent<Reposition_Path_Visualizer>(), "m_mesh_filter", visualizer.GetComponent<MeshFilter>(), "m_renderer", visualizer.GetComponent<MeshRenderer>(),
+		  "m_translate_curve", curve, "m_alpha_curve", curve);
+		GameObject go = node("combat_fate", null, typeof(Combat_Fate), typeof(Combat_Fate_View));
+		fill(go.GetComponent<Combat_Fate_View>(), "m_reposition_path_visualizer_prefab", prefab(visualizer).GetComponent<Reposition_Path_Visualizer>(),
+		  "m_reposition_path_visualizer_anchor", go.transform);
+		return prefab(go).GetComponent<Combat_Fate>();
+	}
+
+	// One particle for every type: a short clip; it is also the model (Actor_Model with a collider) an actor takes when it dies.
+	static Particle particle_prefab()
+	{
+		GameObject go = node("particle", null, typeof(Particle), typeof(Animation), typeof(Actor_Model));
+		go.GetComponent<Animation>().clip = new AnimationClip { length = 0.5f };
+		node("collider", go, typeof(Collider));
+		fill(go.GetComponent<Particle>(), "m_animation", go.GetComponent<Animation>(), "m_renderers", new List<Renderer>(), "m_texture_swappers", new List<Particle_Facing_Texture_Swapper>());
+		return prefab(go).GetComponent<Particle>();
+	}
+
+	// A registered prefab (out of the scene); instances are active.
+	static GameObject prefab(GameObject root)
+	{
+		Resources.add("combat_scene/" + root.name, root);
+		root.SetActive(true);
+		return root;
+	}
+
+	// A panel that slides with its animator, slid in at first; its clips' end events come from Clip_Events.
+	static UI_Slide_Panel panel(string name, GameObject parent, params Type[] components)
+	{
+		return add_panel(node(name, parent, components));
+	}
+
+	static UI_Slide_Panel add_panel(GameObject go)
+	{
+		UI_Slide_Panel panel = go.AddComponent<UI_Slide_Panel>();
+		fill(panel, "m_animator", go.AddComponent<Animator>(), "m_slide_out_dependencies", new List<UI_Slide_Panel>(), "m_slide_in_dependencies", new List<UI_Slide_Panel>(),
+		  "m_on_slide_out_complete", new List<UnityEvent>(), "m_on_slide_in_complete", new List<UnityEvent>());
+		go.AddComponent<Clip_Events>();
+		return panel;
+	}
+
+	static Text label(string name, GameObject parent, string value)
+	{
+		Text label = text(name, parent);
+		label.text = value;
+		return label;
+	}
+
+	static Image[] images(GameObject parent, string name, int count)
+	{
+		Image[] list = new Image[count];
+		for (int index = 0; index < count; index++) list[index] = image(name + "_" + index, parent, 1f);
+		return list;
+	}
+
+	static Text[] texts(GameObject parent, string name, int count)
+	{
+		Text[] list = new Text[count];
+		for (int index = 0; index < count; index++) list[index] = text(name + "_" + index, parent);
+		return list;
+	}
+
+	// An EventTrigger entry of the object calling target's method.
+	static void trigger(GameObject go, EventTriggerType type, Object target, string method)
+	{
+		EventTrigger events = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
+		EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
+		entry.callback.add_persistent_listener(target, method);
+		events.triggers.Add(entry);
+	}
+
+	// An array of a nested [Serializable] type (private ones too), one field list (as fill takes) per element.
+	static Array records(Type owner, string nested, params object[][] elements)
+	{
+		Type type = owner.GetNestedType(nested, BindingFlags.Public | BindingFlags.NonPublic);
+		Array array = Array.CreateInstance(type, elements.Length);
+		for (int index = 0; index < elements.Length; index++)
+		{
+			object element = Activator.CreateInstance(type);
+			fill(element, elements[index]);
+			array.SetValue(element, index);
+		}
+		return array;
+	}
+
+	// The battle menu's button clips "battle_menu_buttons_slide_out_N" show its last N buttons.
+	class Menu_Button_Clips : MonoBehaviour
+	{
+		void LateUpdate()
+		{
+			int state = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash;
+			for (int count = 1; count <= transform.childCount; count++)
+			{
+				if (state != Animator.StringToHash("battle_menu_buttons_slide_out_" + count)) continue;
+				for (int index = 0; index < transform.childCount; index++) transform.GetChild(index).gameObject.SetActive(index >= transform.childCount - count);
+			}
+		}
+	}
+
+	// What a click or the pointer is on: "tile X Z" (the collider of the tile cap there, while it takes clicks), "actor X Z" (the collider
+	// of the actor model standing there), else the object of that name or path.
+	public static GameObject find(string name)
+	{
+		string[] words = name.Split(' ');
+		int x, z;
+		if (words.Length != 3 || (words[0] != "tile" && words[0] != "actor") || !int.TryParse(words[1], out x) || !int.TryParse(words[2], out z)) return GameObject.Find(name);
+		foreach (Collider collider in Object.FindObjectsOfType(typeof(Collider)))
+		{
+			Vector3 at = collider.transform.position;
+			bool kind = words[0] == "tile" ? collider.GetComponent<Tile_Hover_Helper>() != null : collider.GetComponent<Actor_Hover_Helper>() != null;
+			if (kind && collider.enabled && Mathf.RoundToInt(at.x / Base_Level.m_block_size.x) == x && Mathf.RoundToInt(at.z / Base_Level.m_block_size.z) == z) return collider.gameObject;
+		}
+		return null;
+	}
+}
