@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Resources, TextAsset and UnityEngine.SceneManagement: assets registered by the host, text files under Resources folders, blank art placeholders, scenes built by a host callback.
+// Stand-in for Unity's UnityEngine.Resources, TextAsset and UnityEngine.SceneManagement: assets registered by the host or read from JSON (Json_Assets.cs), text files under Resources folders, blank art placeholders, scenes built by a host callback.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,7 +35,9 @@ namespace UnityEngine {
 		public static Object Load(string path, Type systemTypeInstance) {
 			Type type = systemTypeInstance;
 			Object asset;
-			if (s_assets.TryGetValue(path, out asset) && asset) {
+			if (!(s_assets.TryGetValue(path, out asset) && asset) && type != typeof(TextAsset)) asset = Json_Assets.load(path);
+			// A TextAsset request reads the file's text even when its asset was loaded.
+			if (asset && (type != typeof(TextAsset) || asset is TextAsset)) {
 				if (type.IsInstanceOfType(asset)) return asset;
 				GameObject go = asset as GameObject;
 				if ((object)go == null && asset is Component) go = ((Component)asset).gameObject;
@@ -46,7 +48,7 @@ namespace UnityEngine {
 				return null;
 			}
 			if (type.IsAssignableFrom(typeof(TextAsset))) {
-				string file = find_text_file(path);
+				string file = find_file(path, s_text_extensions);
 				if (file != null) {
 					TextAsset ta = new TextAsset(File.ReadAllBytes(file));
 					ta.name = Path.GetFileNameWithoutExtension(file);
@@ -66,14 +68,14 @@ namespace UnityEngine {
 			return null;
 		}
 
-		// <dataPath>/Resources/<path>.<text extension>; folder and file names are matched ignoring case, as on the platforms Unity runs on.
-		static string find_text_file(string path) {
+		// <dataPath>/Resources/<path>.<extension>; folder and file names are matched ignoring case, as on the platforms Unity runs on.
+		internal static string find_file(string path, params string[] extensions) {
 			string dir = find_ci(Application.dataPath, "Resources");
 			if (dir == null) return null;
 			string[] parts = path.Replace('\\', '/').Split('/');
 			for (int i = 0; dir != null && i < parts.Length - 1; i++) dir = find_ci(dir, parts[i]);
 			if (dir == null) return null;
-			foreach (string ext in s_text_extensions) {
+			foreach (string ext in extensions) {
 				string file = find_ci(dir, parts[parts.Length - 1] + ext);
 				if (file != null && File.Exists(file)) return file;
 			}

@@ -143,8 +143,8 @@ namespace UnityEngine {
 	public sealed class RectTransform : Transform {
 		public enum Axis { Horizontal = 0, Vertical = 1 }
 
-		Vector2 m_size_delta = new Vector2(100f, 100f);
-		Vector2 m_pivot = new Vector2(0.5f, 0.5f);
+		[SerializeField] Vector2 m_size_delta = new Vector2(100f, 100f);
+		[SerializeField] Vector2 m_pivot = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchoredPosition {
 			get { Vector3 p = localPosition; return new Vector2(p.x, p.y); }
