@@ -81,7 +81,7 @@ public static partial class Scenes
 			fill(rotate_button.GetComponent<UI_Rotate_Button>(), "m_rotate_direction", direction == "left" ? 0 : 1);
 			rotate_button.GetComponent<Button>().onClick.add_persistent_listener(rotate_button.GetComponent<UI_Rotate_Button>(), "on_press");
 		}
-		button("pause", interactive, combat_ui, "toggle_combat_menu");
+		button("pause", top_left.gameObject, combat_ui, "toggle_combat_menu");
 		GameObject exit_view_map = button("exit_view_map", interactive);
 		forwarder(exit_view_map, E_Game_State_Event_Type.EXIT_VIEW_MAP);
 		exit_view_map.GetComponent<Button>().onClick.add_persistent_listener(exit_view_map.GetComponent<State_Machine_Event_Forwarder>(), "forward_event");
@@ -113,8 +113,10 @@ public static partial class Scenes
 		GameObject go = node("battle_menu", parent, typeof(UI_Battle_Menu), typeof(Animator));
 		UI_Battle_Menu menu = go.GetComponent<UI_Battle_Menu>();
 		GameObject mask = node("mask", go, typeof(Mask));
-		GameObject blocker = node("blocker", go, typeof(Mask), typeof(Button));
-		Image blocker_image = image("image", blocker, 0.5f);
+		GameObject blocker = node("blocker", go, typeof(Mask), typeof(Image), typeof(Button));
+		Image blocker_image = blocker.GetComponent<Image>();
+		blocker_image.color = new Color(0f, 0f, 0f, 0.5f);
+		blocker_image.enabled = false;
 		blocker.GetComponent<Button>().onClick.add_persistent_listener(menu, "on_blocker_click");
 		UI_Slide_Panel banner = panel("banner", go);
 		UI_Slide_Panel buttons = panel("buttons", go, typeof(Menu_Button_Clips));
@@ -127,6 +129,7 @@ public static partial class Scenes
 			GameObject menu_button = button("button_" + index, buttons.gameObject, menu, "on_button_" + index);
 			labels[index] = text("label", menu_button);
 			button_list[index] = menu_button.GetComponent<Button>();
+			menu_button.SetActive(false);
 		}
 		UI_Objective_Icon[] icons = new UI_Objective_Icon[3];
 		UI_Objective_Message_Panel[] messages = new UI_Objective_Message_Panel[3];
@@ -243,7 +246,10 @@ public static partial class Scenes
 	static UI_Damage_Stand damage_stand()
 	{
 		GameObject callout = node("callout", null, typeof(UI_Damage_Callout));
-		fill(callout.GetComponent<UI_Damage_Callout>(), "m_value_label", text("value", callout), "m_type_label", text("type", callout), "m_lifetime", 1500);
+		UI_Damage_Callout callout_ui = callout.GetComponent<UI_Damage_Callout>();
+		fill(callout_ui, "m_value_label", text("value", callout), "m_type_label", text("type", callout), "m_lifetime", 1500);
+		foreach (string kind in new[] { "physical", "piercing", "magic", "ethereal", "fall", "collision", "bounce" }) fill(callout_ui, "m_damage_" + kind + "_color", Color.white);
+		fill(callout_ui, "m_backstab_color", Color.white, "m_healing_color", Color.white, "m_resource_color", Color.white);
 		GameObject go = node("damage_stand", null, typeof(RectTransform), typeof(UI_Damage_Stand));
 		fill(go.GetComponent<UI_Damage_Stand>(), "m_callout_anchor", go.transform, "m_callout_prefab", prefab(callout).GetComponent<UI_Damage_Callout>());
 		return prefab(go).GetComponent<UI_Damage_Stand>();
@@ -414,10 +420,16 @@ public static partial class Scenes
 		trigger(collider, EventTriggerType.PointerClick, collider.GetComponent<Tile_Hover_Helper>(), "touch_click");
 		trigger(collider, EventTriggerType.Drag, collider.GetComponent<Tile_Hover_Helper>(), "touch_drag");
 		trigger(collider, EventTriggerType.EndDrag, collider.GetComponent<Tile_Hover_Helper>(), "touch_drag_end");
-		fill(go.GetComponent<Tile_Cap>(), "m_target_renderer", node("target", go, typeof(MeshRenderer)).GetComponent<MeshRenderer>(),
-		  "m_ally_movement_renderer", node("ally_movement", go, typeof(MeshRenderer)).GetComponent<MeshRenderer>(),
-		  "m_enemy_movement_renderer", node("enemy_movement", go, typeof(MeshRenderer)).GetComponent<MeshRenderer>(), "m_collider", collider.GetComponent<Collider>());
+		fill(go.GetComponent<Tile_Cap>(), "m_target_renderer", highlight("target", go), "m_ally_movement_renderer", highlight("ally_movement", go),
+		  "m_enemy_movement_renderer", highlight("enemy_movement", go), "m_collider", collider.GetComponent<Collider>());
 		return prefab(go).GetComponent<Tile_Cap>();
+	}
+
+	static MeshRenderer highlight(string name, GameObject tile_cap)
+	{
+		MeshRenderer renderer = node(name, tile_cap, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+		renderer.enabled = false;
+		return renderer;
 	}
 
 	// The combat fate (planning) with its view and the reposition path visualizer it shows moves with.
@@ -510,7 +522,7 @@ public static partial class Scenes
 		return array;
 	}
 
-	// The battle menu's button clips "battle_menu_buttons_slide_out_N" show its last N buttons.
+	// The battle menu's button clips: "battle_menu_buttons_slide_out_N" shows its last N buttons, "..._slide_in_N" ends with none shown.
 	class Menu_Button_Clips : MonoBehaviour
 	{
 		void LateUpdate()
@@ -518,8 +530,9 @@ public static partial class Scenes
 			int state = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash;
 			for (int count = 1; count <= transform.childCount; count++)
 			{
-				if (state != Animator.StringToHash("battle_menu_buttons_slide_out_" + count)) continue;
-				for (int index = 0; index < transform.childCount; index++) transform.GetChild(index).gameObject.SetActive(index >= transform.childCount - count);
+				bool sliding_out = state == Animator.StringToHash("battle_menu_buttons_slide_out_" + count);
+				if (!sliding_out && (state != Animator.StringToHash("battle_menu_buttons_slide_in_" + count) || GetComponent<UI_Slide_Panel>().is_revealed())) continue;
+				for (int index = 0; index < transform.childCount; index++) transform.GetChild(index).gameObject.SetActive(sliding_out && index >= transform.childCount - count);
 			}
 		}
 	}

@@ -78,7 +78,8 @@ static class Program
 		}
 	}
 
-	// The text-mode screen: what came into view or left it this frame (graphics not fully transparent, texts, buttons) outside slid-in panels.
+	// The text-mode screen: what came into view or left it this frame (graphics not fully transparent, texts, buttons) outside slid-in panels,
+	// and the renderers of the world with the tile (x,z) they are over.
 	static void print_view_changes()
 	{
 		Dictionary<string, string> now = new Dictionary<string, string>();
@@ -87,8 +88,10 @@ static class Program
 			Text text = graphic as Text;
 			if (graphic.enabled && graphic.color.a > 0f && (text == null || text.text != "") && !slid_in(graphic.transform)) now[path(graphic.transform)] = text == null ? "" : " \"" + text.text + "\"";
 		}
+		foreach (Renderer renderer in Object.FindObjectsOfType(typeof(Renderer)))
+			if (renderer.enabled) now[path(renderer.transform) + string.Format(" at {0:0},{1:0}", renderer.transform.position.x, renderer.transform.position.z)] = "";
 		foreach (Button button in Object.FindObjectsOfType(typeof(Button)))
-			if (!slid_in(button.transform)) now[path(button.transform)] = " [button]";
+			if (!slid_in(button.transform) && (button.GetComponent<Graphic>() == null || button.GetComponent<Graphic>().enabled)) now[path(button.transform)] = " [button]";
 		foreach (KeyValuePair<string, string> shown in new List<KeyValuePair<string, string>>(s_in_view))
 			if (!now.ContainsKey(shown.Key)) { Console.WriteLine(string.Format("[{0:0.00}s] - {1}", Time.time, shown.Key)); s_in_view.Remove(shown.Key); }
 		foreach (KeyValuePair<string, string> shown in now)

@@ -5,12 +5,15 @@ using UnityEngine;
 namespace WellFired {
 	public abstract class USEventBase : MonoBehaviour {
 		GameObject m_affected_object;
+		// Serialized, as in uSequencer.
+		[SerializeField] float firetime;
+		[SerializeField] float duration;
 		USSequencer m_sequence;
 
 		// Seconds into the sequence at which the event fires.
-		public float FireTime { get; set; }
+		public float FireTime { get { return firetime; } set { firetime = value; } }
 		// Seconds the event runs after firing; 0 or less: it only fires. Events may set it in FireEvent.
-		public float Duration { get; set; }
+		public float Duration { get { return duration; } set { duration = value; } }
 		// Whether USSequencer.Skip fires the event if it has not fired yet. False unless the event sets it (the game's events
 		// that must happen on a skip set it to true in their constructor).
 		public bool FireOnSkip { get; set; }

@@ -21,8 +21,9 @@ namespace WellFired {
 		bool m_complete;
 		float m_running_time;
 
-		// Seconds the sequence lasts.
-		public float Duration { get; set; } = 10f;
+		// Seconds the sequence lasts (serialized, as in uSequencer).
+		[SerializeField] float duration = 10f;
+		public float Duration { get { return duration; } set { duration = value; } }
 		public float RunningTime { get { return m_running_time; } }
 		public bool IsPlaying { get { return m_playing; } }
 		public bool IsComplete { get { return m_complete; } }

@@ -2,10 +2,10 @@ namespace N_combat_path
 {
 	public enum E_Damage_Type
 	{
-		None,
 		Physical,
 		Piercing,
 		Magic,
-		Ethereal
+		Ethereal,
+		None
 	}
 }
