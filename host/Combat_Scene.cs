@@ -316,13 +316,18 @@ public static partial class Scenes
 	{
 		GameObject portrait = node("portrait", null, typeof(UI_Character_Portrait));
 		fill(portrait.GetComponent<UI_Character_Portrait>(), "m_image", image("image", portrait, 1f));
-		GameObject dialogue = node("dialogue_panel", null, typeof(UI_Dialogue_Panel));
+		GameObject dialogue = node("dialogue_panel", null, typeof(UI_Dialogue_Panel), typeof(Sound_Manager_Anim_Event_Helper));
 		GameObject root = node("panel", dialogue);
 		UI_Slide_Panel slide = panel("slide", root);
 		GameObject glossary = node("glossary", root, typeof(UI_Glossary_Panel));
 		fill(glossary.GetComponent<UI_Glossary_Panel>(), "m_slide_panel", add_panel(glossary), "m_definition_label", text("definition", glossary));
+		button("frame", slide.gameObject, dialogue.GetComponent<UI_Dialogue_Panel>(), "on_frame_click");
+		UnityEvent hidden = new UnityEvent();
+		hidden.add_persistent_listener(dialogue.GetComponent<UI_Dialogue_Panel>(), "animation_complete_hide_root");
+		fill(slide, "m_on_slide_in_complete", new List<UnityEvent> { hidden });
 		fill(dialogue.GetComponent<UI_Dialogue_Panel>(), "m_root_object", root, "m_slide_panel", slide, "m_speaker_text_ui", text("speaker", slide.gameObject),
-		  "m_dialogue_text_ui", text("text", slide.gameObject), "m_glossary_panel", glossary.GetComponent<UI_Glossary_Panel>(), "m_soundFX_text_change", new AudioClip());
+		  "m_dialogue_text_ui", text("text", slide.gameObject), "m_glossary_panel", glossary.GetComponent<UI_Glossary_Panel>(), "m_soundFX_text_change", new AudioClip(),
+		  "m_audio_event_helper", dialogue.GetComponent<Sound_Manager_Anim_Event_Helper>());
 		GameObject go = node("conversation_ui", null, typeof(Conversation_UI_Controller));
 		GameObject skip = node("skip", go, typeof(UI_Skip_Button));
 		fill(skip.GetComponent<UI_Skip_Button>(), "m_parent_panel", go.GetComponent<Conversation_UI_Controller>(), "m_highlight_image", image("highlight", skip, 1f));

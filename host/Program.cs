@@ -79,7 +79,7 @@ static class Program
 	}
 
 	// The text-mode screen: what came into view or left it this frame (graphics not fully transparent, texts, buttons) outside slid-in panels,
-	// and the renderers of the world with the tile (x,z) they are over.
+	// the renderers of the world with the tile (x,z) they are over, and where the cameras look.
 	static void print_view_changes()
 	{
 		Dictionary<string, string> now = new Dictionary<string, string>();
@@ -90,6 +90,12 @@ static class Program
 		}
 		foreach (Renderer renderer in Object.FindObjectsOfType(typeof(Renderer)))
 			if (renderer.enabled) now[path(renderer.transform) + string.Format(" at {0:0},{1:0}", renderer.transform.position.x, renderer.transform.position.z)] = "";
+		foreach (Camera camera in Object.FindObjectsOfType(typeof(Camera)))
+		{
+			Vector3 at = camera.transform.position, forward = camera.transform.forward;
+			if (forward.y < -0.01f) at -= forward * (at.y / forward.y);
+			if (camera.enabled) now[path(camera.transform)] = string.Format(" looks at {0:0},{1:0} turned {2:0} zoom {3:0}", at.x, at.z, camera.transform.eulerAngles.y, camera.orthographicSize);
+		}
 		foreach (Button button in Object.FindObjectsOfType(typeof(Button)))
 			if (!slid_in(button.transform) && (button.GetComponent<Graphic>() == null || button.GetComponent<Graphic>().enabled)) now[path(button.transform)] = " [button]";
 		foreach (KeyValuePair<string, string> shown in new List<KeyValuePair<string, string>>(s_in_view))
