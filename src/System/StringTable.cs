@@ -66,6 +66,7 @@ namespace N_application {
 				string current_value = null;
 				while ((line = string_reader.ReadLine ()) != null) {
 
+					if(line.Length == 0) continue;
 					if(line[0] != ';'){
 						if(key == null) {
 							key = line;
