@@ -41,6 +41,8 @@ namespace N_dialogue_resolution
 		private dialogue_resolution_system()
 		{
 			reset();
+            List< dialogue_chunk > auto_load_chunks = m_dialogue_chunks;
+            m_dialogue_chunks = new List< dialogue_chunk >();
             load_dialogue_chunks_and_set_initial_details( Directories.narrative_social_hub_descriptions + "base_descriptions" );
             load_dialogue_chunks_and_set_initial_details( Directories.narrative_social_hub_descriptions + "sh4_descriptions" );
             load_dialogue_chunks_and_set_initial_details( Directories.narrative_social_hub_descriptions + "sh5_descriptions" );
@@ -62,7 +64,7 @@ namespace N_dialogue_resolution
 
             m_geographic_map_destination_descriptions = m_dialogue_chunks;
 
-            m_dialogue_chunks = new List< dialogue_chunk >();
+            m_dialogue_chunks = auto_load_chunks;
 
             m_last_line_played = null;
 		}
@@ -180,7 +182,7 @@ namespace N_dialogue_resolution
 			//
 			if ( matched_dialogue_chunks.Count > 0 )
 			{
-				Int32 random_index = (Int32) UnityEngine.Random.Range( 0.0f, (float) matched_dialogue_chunks.Count );
+				Int32 random_index = UnityEngine.Random.Range( 0, matched_dialogue_chunks.Count );
                 m_detail_manager.wipe_reply();
                 return matched_dialogue_chunks[ random_index ];
 			}
