@@ -12,7 +12,7 @@ static class Program
 {
 	const float C_FRAME_SECONDS = 1f / 30f;
 	const int C_FRAMES_PER_COMMAND = 10;
-	const string C_USAGE = "commands: click <object name or path> | key <letter> [up] | frames <n> | quit";
+	const string C_USAGE = "commands: click <object name or path, or GUI button text> | key <letter> [up] | frames <n> | console <command line> | quit";
 
 	static readonly Dictionary<string, string> s_in_view = new Dictionary<string, string>();
 
@@ -35,6 +35,7 @@ static class Program
 			if (words[0] == "quit") break;
 			else if (words[0] == "click") click(arg);
 			else if (words[0] == "key") key(arg);
+			else if (words[0] == "console") console(arg);
 			else if (words[0] == "frames" && int.TryParse(arg, out count)) { run_frames(count); continue; }
 			else Console.WriteLine(C_USAGE);
 			run_frames(C_FRAMES_PER_COMMAND);
@@ -45,7 +46,7 @@ static class Program
 	static void click(string name)
 	{
 		GameObject target = GameObject.Find(name);
-		if (target == null || slid_in(target.transform)) Console.WriteLine("no " + name + " in view");
+		if (target == null || slid_in(target.transform)) { if (!GUI.press(name)) Console.WriteLine("no " + name + " in view"); }
 		else if (!EventSystem.click(target)) Console.WriteLine("nothing takes a click on " + name);
 	}
 
@@ -57,6 +58,13 @@ static class Program
 		else Console.WriteLine("no key " + words[0]);
 	}
 
+	// The game's debug console has commands but no window: the line goes to its command processor as the window would send it.
+	static void console(string line)
+	{
+		try { N_application.Console.get_command_processor().process_command(line); }
+		catch (Exception e) { Debug.LogError(e.ToString()); }
+	}
+
 	static void run_frames(int count)
 	{
 		for (int frame = 0; frame < count && !Application.quit_requested; frame++)
@@ -66,7 +74,8 @@ static class Program
 		}
 	}
 
-	// The text-mode screen: what came into view or left it this frame (graphics not fully transparent, texts, buttons) outside slid-in panels.
+	// The text-mode screen: what came into view or left it this frame (graphics not fully transparent, texts, buttons) outside slid-in panels,
+	// what OnGUI drew, the clip each audio source plays and the audio mixer's volumes.
 	static void print_view_changes()
 	{
 		Dictionary<string, string> now = new Dictionary<string, string>();
@@ -77,6 +86,10 @@ static class Program
 		}
 		foreach (Button button in Object.FindObjectsOfType(typeof(Button)))
 			if (!slid_in(button.transform)) now[path(button.transform)] = " [button]";
+		foreach (GUI.Drawn drawn in GUI.drawn) now[path(drawn.owner.transform) + "/" + drawn.text] = drawn.button ? " [GUI button]" : " [GUI label]";
+		foreach (AudioSource source in Object.FindObjectsOfType(typeof(AudioSource)))
+			if (source.isPlaying) now[path(source.transform) + "/AudioSource[" + Array.IndexOf(source.GetComponents<AudioSource>(), source) + "]"] = " plays " + source.clip.name;
+		foreach (KeyValuePair<string, float> volume in Scenes.s_master_mixer.parameters) now["master_mixer/" + volume.Key] = string.Format(" {0:0.0} dB", volume.Value);
 		foreach (KeyValuePair<string, string> shown in new List<KeyValuePair<string, string>>(s_in_view))
 			if (!now.ContainsKey(shown.Key)) { Console.WriteLine(string.Format("[{0:0.00}s] - {1}", Time.time, shown.Key)); s_in_view.Remove(shown.Key); }
 		foreach (KeyValuePair<string, string> shown in now)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop and UnityEngine.Time: the host runs frames (Start, Update, coroutines, Invoke, LateUpdate, end-of-frame destroys and scene loads).
+// Stand-in for Unity's player loop and UnityEngine.Time: the host runs frames (Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame destroys and scene loads).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -75,6 +75,7 @@ namespace UnityEngine {
 
 			foreach (Component c in live)
 				if (!c.m_destroyed && c.m_on && c.m_started) c.send("LateUpdate");
+			GUI.run_pass(live);
 
 			flush_destroys();
 			SceneManagement.SceneManager.run_pending_loads();
@@ -107,6 +108,7 @@ namespace UnityEngine {
 			Screen.reset();
 			Cursor.reset();
 			GUILayout.reset();
+			GUI.reset();
 			GUIUtility.reset();
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.AudioSource and AudioClip, and UnityEngine.Audio's AudioMixer and AudioMixerGroup: no sound,
-// only the playback clock. A source plays its clip for clip.length seconds (never loops), advancing itself in a private Update().
+// only the playback clock. A source plays its clip for clip.length seconds from the frame after Play() (again and again if loop is set),
+// advancing itself in a private Update().
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
@@ -14,9 +15,11 @@ namespace UnityEngine {
 		bool m_playing;
 		bool m_paused;
 		float m_time;
+		int m_play_frame;
 
 		public AudioClip clip { get; set; }
 		public bool playOnAwake { get; set; } = true;
+		public bool loop { get; set; }
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		// Playing and not paused.
@@ -33,6 +36,7 @@ namespace UnityEngine {
 			m_paused = false;
 			m_time = 0f;
 			m_playing = clip != null;
+			m_play_frame = Time.frameCount;
 		}
 
 		public void Pause() { if (m_playing) m_paused = true; }
@@ -47,10 +51,11 @@ namespace UnityEngine {
 		void OnDisable() { Stop(); }
 
 		void Update() {
-			if (!isPlaying) return;
+			if (!isPlaying || m_play_frame == Time.frameCount) return;
 			if (clip == null) { Stop(); return; }
 			m_time += Time.deltaTime;
-			if (m_time >= clip.length) Stop();
+			if (m_time >= clip.length && loop) m_time = clip.length > 0f ? m_time % clip.length : 0f;
+			else if (m_time >= clip.length) Stop();
 		}
 	}
 }
@@ -59,6 +64,9 @@ namespace UnityEngine.Audio {
 	// Keeps exposed parameters by name.
 	public class AudioMixer : Object {
 		readonly Dictionary<string, float> m_parameters = new Dictionary<string, float>();
+
+		// Host API: the parameters set so far.
+		public Dictionary<string, float> parameters { get { return m_parameters; } }
 
 		public bool SetFloat(string name, float value) { m_parameters[name] = value; return true; }
 
