@@ -1,9 +1,27 @@
 using System.Collections.Generic;
 using N_application;
 using N_game;
+using UnityEngine;
+using WellFired;
 using Xunit;
 
 public class Achievement_Tracker_Tests {
+
+	[Fact]
+	public void a_skipped_cinematic_still_reports_its_achievement() {
+		Player_Loop.reset();
+		Achievement_Tracker.GS().import_tracking_data(new Dictionary<string, int>());
+		GameObject cinematic = new GameObject("cinematic");
+		USSequencer sequencer = cinematic.AddComponent<USSequencer>();
+		GameObject track = new GameObject("achievement");
+		track.transform.SetParent(cinematic.transform);
+		track.AddComponent<Unlock_Achievement_Event>().FireTime = 5f;
+
+		sequencer.Play();
+		Player_Loop.run_frame(0.1f);
+		sequencer.Skip();
+		Assert.Equal(new Dictionary<string, int> { { "THROWN_IN_LABYRINTH", 1 } }, Achievement_Tracker.GS().export_tracking_data());
+	}
 
 	[Fact]
 	public void each_reported_achievement_event_is_counted_under_its_id() {

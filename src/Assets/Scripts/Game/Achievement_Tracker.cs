@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace N_application
 {
-	/// <summary> Counts each achievement event by id; the counts are saved with the playthrough. </summary>
+	/// <summary> Counts each achievement event by id (no platform back end: each is logged); the counts are saved with the playthrough. </summary>
 	public class Achievement_Tracker
 	{
 		private static Achievement_Tracker m_self_reference;
@@ -28,6 +28,7 @@ namespace N_application
 			int count;
 			m_event_counts.TryGetValue(achievement_id, out count);
 			m_event_counts[achievement_id] = count + 1;
+			UnityEngine.Debug.Log("Achievement event: " + achievement_id + " (" + (count + 1) + ")");
 		}
 
 		public Dictionary<string, int> export_tracking_data()
