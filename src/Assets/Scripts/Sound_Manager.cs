@@ -37,6 +37,7 @@ namespace N_game
 		private static Sound_Manager m_self_reference;
 		private AudioClip m_combat_music_clip;
 		private AudioClip m_combat_music_outro_clip;
+		private AudioClip m_combat_end_loop_clip;
 
 		private float m_fade_time = 0.0f;
 		private float m_fade_time_elapsed = 0.0f;
@@ -325,15 +326,20 @@ namespace N_game
 			if( victory )
 			{
 				m_music_source.clip = m_combat_victory_stinger;
-				m_combat_music_clip = m_combat_victory_loop;
+				m_combat_end_loop_clip = m_combat_victory_loop;
 			}
 			else
 			{
 				m_music_source.clip = m_combat_fail_stinger;
-				m_combat_music_clip = m_combat_fail_loop;
+				m_combat_end_loop_clip = m_combat_fail_loop;
 			}
 			m_music_source.Play();
-			Invoke( "play_combat_music_clip", m_music_source.clip.length );
+			Invoke( "play_combat_end_loop_clip", m_music_source.clip.length );
+		}
+
+		private void play_combat_end_loop_clip()
+		{
+			play_music_clip( m_combat_end_loop_clip );
 		}
 		
 		private void play_combat_music_clip()
