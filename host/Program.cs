@@ -86,9 +86,10 @@ static class Program
 		}
 		foreach (Button button in Object.FindObjectsOfType(typeof(Button)))
 			if (!slid_in(button.transform)) now[path(button.transform)] = " [button]";
-		foreach (GUI.Drawn drawn in GUI.drawn) now[path(drawn.owner.transform) + "/" + drawn.text] = drawn.button ? " [GUI button]" : " [GUI label]";
+		foreach (GUI.Drawn drawn in GUI.drawn)
+			if (drawn.owner != null) now[path(drawn.owner.transform) + "/" + drawn.text] = drawn.button ? " [GUI button]" : " [GUI label]";
 		foreach (AudioSource source in Object.FindObjectsOfType(typeof(AudioSource)))
-			if (source.isPlaying) now[path(source.transform) + "/AudioSource[" + Array.IndexOf(source.GetComponents<AudioSource>(), source) + "]"] = " plays " + source.clip.name;
+			if (source.isPlaying && source.clip != null) now[path(source.transform) + "/AudioSource[" + Array.IndexOf(source.GetComponents<AudioSource>(), source) + "]"] = " plays " + source.clip.name;
 		foreach (KeyValuePair<string, float> volume in Scenes.s_master_mixer.parameters) now["master_mixer/" + volume.Key] = string.Format(" {0:0.0} dB", volume.Value);
 		foreach (KeyValuePair<string, string> shown in new List<KeyValuePair<string, string>>(s_in_view))
 			if (!now.ContainsKey(shown.Key)) { Console.WriteLine(string.Format("[{0:0.00}s] - {1}", Time.time, shown.Key)); s_in_view.Remove(shown.Key); }
