@@ -51,6 +51,7 @@ public static partial class Scenes
 		  "m_soundFX_move", new AudioClip(), "m_achievement_events", new Game_Achievements.E_Combat_Event[0], "m_achievement_objectives", new Objective_Data[0]);
 		roots.Add(level);
 		roots.Add(combat_ui(cameras.transform.Find("main_camera/camera").GetComponent<Camera>()));
+		roots.Add(node("debug_menu", null, typeof(Debug_Menu)));
 		foreach (GameObject root in roots) root.SetActive(true);
 	}
 
