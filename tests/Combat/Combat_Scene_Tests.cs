@@ -1,0 +1,290 @@
+using System.Reflection;
+using N_application;
+using N_combat_path;
+using N_game;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary> cp_0_intro played from a new game in the host's scenes, as a player clicks it. </summary>
+public class Combat_Scene_Tests : System.IDisposable {
+
+	// The combat's listeners stay registered with the Event_System singleton: the next test gets a new one.
+	public void Dispose() {
+		Player_Loop.reset();
+		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+	}
+
+	// A new game in slot 0: the title, the profile menu, cp_0_intro's intro resumed, up to its pre-battle menu.
+	private static void new_game() {
+		Test_Setup.ensure();
+		Game_Storage.erase_profile_data("0");
+		Player_Loop.reset();
+		typeof(Game_State_Machine).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		SceneManager.set_scene_builder(Scenes.build);
+		SceneManager.LoadScene("intro");
+		frames(240);
+		click("intro_ui/collider");
+		click("intro_ui/title_menu/begin");
+		click("intro_ui/profile_menu/slot_0/select");
+		frames(60);
+	}
+
+	private static void frames(int count) {
+		for (int frame = 0; frame < count; frame++) Player_Loop.run_frame(1f / 30f);
+	}
+
+	private static void click(string name) {
+		Assert.True(EventSystem.click(Scenes.find(name)), name);
+		frames(10);
+	}
+
+	private static string text(string path) {
+		return GameObject.Find(path).GetComponent<Text>().text;
+	}
+
+	private static void start_battle() {
+		click("battle_menu/buttons/button_1");
+		frames(30);
+	}
+
+	// Diona moves next to the soldier and strikes it; the plan is confirmed.
+	private static void plan_the_strike() {
+		click("actor 1 1");
+		click("tile 3 2");
+		click("action_detail(Clone)/main/abilities/ability_0");
+		click("actor 3 3");
+		click("action_detail(Clone)/confirm/confirm");
+	}
+
+	// The confirm button shows when the pointer enters the planning status.
+	private static void confirm_plan() {
+		EventSystem.hover(GameObject.Find("planning_status"), false);
+		EventSystem.hover(GameObject.Find("planning_status"), true);
+		frames(10);
+		click("planning_status/confirm/confirm_plan");
+	}
+
+	[Fact]
+	public void cp_0_intro_loads_its_level_party_enemy_and_objectives_under_the_title() {
+		new_game();
+		Combat_Path combat_path = Combat_Path.GS();
+		Assert.Equal("cp_0_intro", combat_path.get_id());
+		Actor diona = combat_path.find_actor_by_name("Diona"), soldier = combat_path.find_actor_by_name("Soldier");
+		Assert.Equal(new Game_Position(1, 0, 1), diona.get_position());
+		Assert.Equal(20, diona.get_health());
+		Assert.Equal("team_enemy", soldier.transform.parent.name);
+		Assert.Equal(25, Object.FindObjectsOfType(typeof(Tile_Cap)).Length);
+		Assert.Equal("Defeat all enemies", Objective_Controller.GS().get_main_objective_description());
+		Assert.NotNull(GameObject.Find("intro_ui/title"));
+	}
+
+	[Fact]
+	public void the_pre_battle_menu_starts_views_the_map_and_back_and_customises() {
+		new_game();
+		Assert.Equal("start", text("battle_menu/buttons/button_1/label"));
+		Assert.Equal("Defeat all enemies", text("battle_menu/banner/main_objective/text"));
+		click("battle_menu/buttons/button_3");
+		frames(30);
+		Assert.True(Game_State_Machine.GS().is_in_view_map());
+		click("exit_view_map");
+		frames(20);
+		Assert.False(Game_State_Machine.GS().is_in_view_map());
+		click("battle_menu/buttons/button_2");
+		frames(30);
+		Assert.True(GameObject.Find("skill_menu").GetComponent<UI_Skill_Menu>().is_visible());
+		click("skill_menu/party/close");
+		frames(30);
+		Assert.False(GameObject.Find("skill_menu").GetComponent<UI_Skill_Menu>().is_visible());
+		start_battle();
+		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
+	}
+
+	[Fact]
+	public void the_player_turn_banner_begins_turn_one_and_an_empty_plan_hands_turn_two_to_the_enemy() {
+		new_game();
+		start_battle();
+		Assert.Equal(1, Combat_Path.GS().get_turn_count());
+		Assert.Equal(E_team.player, Combat_Path.GS().get_active_team());
+		Assert.Equal("Diona", Combat_Path.GS().get_active_actor_list()[0].get_name());
+		confirm_plan();
+		frames(20);
+		Assert.Equal(2, Combat_Path.GS().get_turn_count());
+		Assert.Equal(E_team.enemy_npc, Combat_Path.GS().get_active_team());
+		frames(200);
+		Assert.Equal(3, Combat_Path.GS().get_turn_count());
+		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
+	}
+
+	[Fact]
+	public void planning_selects_moves_targets_confirms_and_a_cancelled_plan_is_undone() {
+		new_game();
+		start_battle();
+		plan_the_strike();
+		Actor diona = Combat_Path.GS().find_actor_by_name("Diona");
+		Combat_Fate.fate_step step = Combat_Path.GS().get_fate().get_step_for_actor(diona);
+		Assert.True(Combat_Path.GS().get_fate().is_finalized_for_actor(diona));
+		Assert.Equal(new Game_Position(3, 0, 2), step.get_move_target_position());
+		Assert.Equal(new Game_Position(3, 0, 3), step.get_ability_target_position());
+		Assert.Equal("strike", step.ability_info.get_id());
+
+		EventSystem.hover(GameObject.Find("planned_bar/portrait0"), true);
+		frames(10);
+		click("planned_bar/portrait0/cancel/cancel");
+		Assert.False(Combat_Path.GS().get_fate().is_finalized_for_actor(diona));
+		Assert.False(Combat_Path.GS().get_fate().get_step_for_actor(diona).is_modified());
+	}
+
+	[Fact]
+	public void the_enemy_ai_plans_a_walk_next_to_diona_and_a_strike_on_her() {
+		new_game();
+		start_battle();
+		confirm_plan();
+		frames(40);
+		Combat_Fate.fate_step step = Combat_Path.GS().find_actor_by_name("Soldier").get_ai().get_fate_step();
+		Assert.Equal(new Game_Position(1, 0, 2), step.target_move_position);
+		Assert.Equal(new Game_Position(1, 0, 1), step.get_ability_target_position());
+		frames(120);
+		Assert.Equal(8, Combat_Path.GS().find_actor_by_name("Diona").get_health());
+	}
+
+	[Fact]
+	public void execution_plays_the_move_then_the_strike_and_the_director_hands_over_to_resolution() {
+		new_game();
+		start_battle();
+		plan_the_strike();
+		confirm_plan();
+		Actor diona = Combat_Path.GS().find_actor_by_name("Diona"), soldier = Combat_Path.GS().find_actor_by_name("Soldier");
+		frames(40);
+		Assert.Equal(Combat_Path.E_Combat_State.Execution, Combat_Path.GS().get_combat_state());
+		Assert.True(soldier.is_alive());
+		frames(100);
+		Assert.Equal(new Game_Position(3, 0, 2), diona.get_position());
+		Assert.Equal(E_Direction.Up, diona.get_facing());
+		Assert.False(soldier.is_alive());
+		Assert.Equal(Combat_Path.E_Combat_State.Resolution, Combat_Path.GS().get_combat_state());
+	}
+
+	[Fact]
+	public void victory_shows_its_menu_with_the_points_won_then_its_outro_line_and_the_next_level() {
+		new_game();
+		start_battle();
+		plan_the_strike();
+		confirm_plan();
+		frames(170);
+		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
+		Assert.Equal("continue", text("battle_menu/buttons/button_3/label"));
+		Assert.Equal(500u, N_player_progress_data.Player_Progress_Data.get_active().get_combat_ability_points());
+		click("battle_menu/buttons/button_3");
+		frames(60);
+		Assert.Equal("DIONA", text("left/dialogue_panel(Clone)/panel/slide/speaker"));
+		click("left/dialogue_panel(Clone)/panel/slide/frame");
+		frames(20);
+		Assert.Equal("cp_level", SceneManager.GetActiveScene().name);
+		Assert.Equal("cp_0_start_1_athens_agora", Combat_Path.GS().get_id());
+	}
+
+	[Fact]
+	public void defeat_shows_its_menu_and_retry_plays_the_combat_path_again() {
+		new_game();
+		start_battle();
+		plan_the_strike();
+		confirm_plan();
+		frames(170);
+		click("battle_menu/buttons/button_3");
+		frames(60);
+		click("left/dialogue_panel(Clone)/panel/slide/frame");
+		frames(40);
+		start_battle();
+		confirm_plan();
+		frames(200);
+		confirm_plan();
+		frames(220);
+		Assert.Equal(E_team.enemy_npc, Combat_Path.GS().get_winning_team());
+		Assert.Equal("retry", text("battle_menu/buttons/button_2/label"));
+		click("battle_menu/buttons/button_2");
+		frames(30);
+		Assert.Equal(20, Combat_Path.GS().find_actor_by_name("Diona").get_health());
+		Assert.Equal("start", text("battle_menu/buttons/button_1/label"));
+	}
+
+	[Fact]
+	public void the_camera_pans_with_d_and_turns_with_e_while_planning() {
+		new_game();
+		start_battle();
+		Isometric_Camera camera = GameObject.Find("cameras/main_camera").GetComponent<Isometric_Camera>();
+		Vector3 position = camera.get_current_position();
+		Input.set_key(KeyCode.D, true);
+		frames(5);
+		Input.set_key(KeyCode.D, false);
+		Assert.NotEqual(position, camera.get_current_position());
+		float turn = camera.get_current_rotation().y;
+		Input.set_key(KeyCode.E, true);
+		frames(30);
+		Input.set_key(KeyCode.E, false);
+		Assert.Equal(Mathf.Repeat(turn - 90f, 360f), camera.get_current_rotation().y, 1);
+	}
+
+	[Fact]
+	public void the_hud_shows_each_actors_hit_points_the_selected_ability_its_preview_and_the_damage_dealt() {
+		new_game();
+		start_battle();
+		Assert.Equal("10", text("team_enemy/Soldier/actor_model(Clone)/sprite/enemy_stand(Clone)/healthbar/hit_points"));
+		click("actor 1 1");
+		Assert.Equal("20", text("action_detail(Clone)/main/source/hit_points"));
+		click("action_detail(Clone)/main/abilities/ability_0");
+		Assert.Equal("Strike", text("action_detail(Clone)/main/ability/name"));
+		Assert.Equal("12", text("action_detail(Clone)/main/ability/amount"));
+		click("tile 3 2");
+		click("actor 3 3");
+		Assert.Equal("Soldier", text("action_detail(Clone)/target/name"));
+		Assert.Equal("Physical vs Light", text("action_detail(Clone)/main/matchup/text"));
+		click("action_detail(Clone)/confirm/confirm");
+		confirm_plan();
+		frames(100);
+		Assert.Equal("-12", text("damage_stand(Clone)/callout(Clone)/value"));
+	}
+
+	[Fact]
+	public void the_pause_menu_opens_from_planning_and_its_background_resumes() {
+		new_game();
+		start_battle();
+		click("top_left/pause");
+		frames(20);
+		Assert.Equal("restart", text("battle_menu/buttons/button_2/label"));
+		Assert.True(GameObject.Find("battle_menu/buttons").GetComponent<UI_Slide_Panel>().is_revealed());
+		click("battle_menu/blocker");
+		frames(20);
+		Assert.False(GameObject.Find("battle_menu/banner").GetComponent<UI_Slide_Panel>().is_revealed());
+		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
+	}
+
+	[Fact]
+	public void planning_takes_only_player_actors_offers_only_tiles_in_reach_and_its_cancel_undoes_the_partial_plan() {
+		new_game();
+		start_battle();
+		click("actor 3 3");
+		Assert.Null(Combat_Path.GS().get_selected_actor());
+		click("actor 1 1");
+		Actor diona = Combat_Path.GS().get_selected_actor();
+		Assert.Null(Scenes.find("tile 4 4"));
+		Assert.NotNull(Scenes.find("tile 1 4"));
+		click("tile 3 2");
+		Assert.Equal(new Game_Position(3, 0, 2), Combat_Path.GS().get_fate().get_step_for_actor(diona).get_move_target_position());
+		click("action_detail(Clone)/main/cancel");
+		Assert.Null(Combat_Path.GS().get_selected_actor());
+		Assert.False(Combat_Path.GS().get_fate().get_step_for_actor(diona).is_modified());
+	}
+
+	[Fact]
+	public void the_end_conditions_hold_while_both_teams_live_and_a_defeat_checkpoint_loses() {
+		new_game();
+		start_battle();
+		Assert.False(Combat_Path.GS().process_end_conditions());
+		Combat_Path.GS().track_checkpoint("defeat");
+		Assert.True(Combat_Path.GS().process_end_conditions());
+		Assert.Equal(E_team.enemy_npc, Combat_Path.GS().get_winning_team());
+	}
+}
