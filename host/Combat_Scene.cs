@@ -234,7 +234,9 @@ public static partial class Scenes
 		GameObject icons = node("icons", status);
 		fill(status.GetComponent<UI_Status_Panel>(), "m_root_object", icons, "m_reference_element", image("icon", icons, 1f).gameObject);
 		GameObject facing = node("facing", visuals, typeof(UI_Facing_Indicator));
-		fill(facing.GetComponent<UI_Facing_Indicator>(), "m_no_facing_bar", node("none", facing), "m_top_facing_bar", node("top", facing), "m_bottom_facing_bar", node("bottom", facing));
+		GameObject[] bars = { image("none", facing, 1f).gameObject, image("top", facing, 1f).gameObject, image("bottom", facing, 1f).gameObject };
+		foreach (GameObject bar in bars) bar.SetActive(false);
+		fill(facing.GetComponent<UI_Facing_Indicator>(), "m_no_facing_bar", bars[0], "m_top_facing_bar", bars[1], "m_bottom_facing_bar", bars[2]);
 		GameObject info = node("info", go, typeof(UI_Info_Panel));
 		GameObject damage = node("damage", info);
 		GameObject armor = node("armor", info);
