@@ -267,7 +267,7 @@ public static partial class Scenes
 		GameObject source = node("source", main.gameObject);
 		GameObject resource = node("resource", source);
 		GameObject picker = node("abilities", main.gameObject, typeof(UI_Ability_Picker));
-		UI_Ability_Button[] abilities = new UI_Ability_Button[4];
+		UI_Ability_Button[] abilities = new UI_Ability_Button[7];
 		for (int index = 0; index < abilities.Length; index++)
 		{
 			GameObject ability = node("ability_" + index, picker, typeof(UI_Ability_Button), typeof(EventTrigger));
