@@ -40,10 +40,9 @@ public static partial class Scenes
 		fill(level.GetComponent<Tile_Cap_Controller>(), "m_tile_cap_prefabs", caps, "m_collider_anchor", node("tile_caps", level).transform);
 		fill(level.GetComponent<Effects_Controller>(), "m_scene_light", light, "m_source_actor_material", new Material(), "m_target_actors_material", new Material(),
 		  "m_others_material", new Material(), "EDITOR_target_renderers", new SpriteRenderer[0], "EDITOR_other_renderers", new SpriteRenderer[0]);
-		Particle particle = particle_prefab();
 		List<Particle_Controller.Particle_Entry> particles = new List<Particle_Controller.Particle_Entry>();
 		foreach (E_Particle_Type type in Enum.GetValues(typeof(E_Particle_Type)))
-			particles.Add(new Particle_Controller.Particle_Entry { type = type, prefab = particle });
+			particles.Add(new Particle_Controller.Particle_Entry { type = type, prefab = particle_prefab(type.ToString()) });
 		fill(level.GetComponent<Particle_Controller>(), "m_particle_anchor", node("particles", level).transform, "m_particle_entries", particles);
 		fill(level.GetComponent<Combat_Path>(), "m_combat_fate_prefab", fate_prefab(), "m_waypoint_prefab", prefab(node("waypoint", null)),
 		  "m_exit_prefab", prefab(node("exit", null)), "m_buff_controller", level.GetComponent<Buff_Controller>(), "m_gadget_controller", level.GetComponent<Gadget_Controller>(),
@@ -89,7 +88,7 @@ public static partial class Scenes
 		exit_view_map.SetActive(false);
 
 		Sprite[] status_icons = new Sprite[(int)Buff.E_Buff_Category.EBC_COUNT];
-		for (int index = 0; index < status_icons.Length; index++) status_icons[index] = new Sprite();
+		for (int index = 0; index < status_icons.Length; index++) status_icons[index] = new Sprite { name = ((Buff.E_Buff_Category)index).ToString() };
 		fill(combat_ui, "m_canvas", ui.GetComponent<Canvas>(), "m_canvas_scaler", ui.GetComponent<CanvasScaler>(), "m_camera", camera,
 		  "m_ally_ui_actor_stand_prefab", prefab(actor_stand("ally_stand").gameObject).GetComponent<UI_Actor_Stand>(),
 		  "m_enemy_ui_actor_stand_prefab", prefab(actor_stand("enemy_stand").gameObject).GetComponent<UI_Actor_Stand>(),
@@ -453,13 +452,17 @@ public static partial class Scenes
 		return prefab(go).GetComponent<Combat_Fate>();
 	}
 
-	// One particle for every type: a short clip; it is also the model (Actor_Model with a collider) an actor takes when it dies.
-	static Particle particle_prefab()
+	// The particle of a type: a short clip, its sprite and a particle system whose texture faces the followed actor's way; it is also
+	// the model (Actor_Model with a collider) an actor takes when it dies.
+	static Particle particle_prefab(string type)
 	{
-		GameObject go = node("particle", null, typeof(Particle), typeof(Animation), typeof(Actor_Model));
+		GameObject go = node(type, null, typeof(Particle), typeof(Animation), typeof(Actor_Model), typeof(SpriteRenderer));
 		go.GetComponent<Animation>().clip = new AnimationClip { length = 0.5f };
 		node("collider", go, typeof(Collider));
-		fill(go.GetComponent<Particle>(), "m_animation", go.GetComponent<Animation>(), "m_renderers", new List<Renderer>(), "m_texture_swappers", new List<Particle_Facing_Texture_Swapper>());
+		GameObject system = node("system", go, typeof(ParticleSystem), typeof(ParticleSystemRenderer), typeof(Particle_Facing_Texture_Swapper));
+		fill(system.GetComponent<Particle_Facing_Texture_Swapper>(), "m_left_facing_texture", new Texture2D(), "m_right_facing_texture", new Texture2D());
+		fill(go.GetComponent<Particle>(), "m_animation", go.GetComponent<Animation>(), "m_sprite_renderer", go.GetComponent<SpriteRenderer>(), "m_renderers", new List<Renderer>(),
+		  "m_texture_swappers", new List<Particle_Facing_Texture_Swapper> { system.GetComponent<Particle_Facing_Texture_Swapper>() });
 		return prefab(go).GetComponent<Particle>();
 	}
 

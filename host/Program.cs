@@ -95,10 +95,12 @@ static class Program
 		foreach (Graphic graphic in Object.FindObjectsOfType(typeof(Graphic)))
 		{
 			Text text = graphic as Text;
-			if (graphic.enabled && graphic.color.a > 0f && (text == null || text.text != "") && !slid_in(graphic.transform)) now[path(graphic.transform)] = text == null ? "" : " \"" + text.text + "\"";
+			Image image = graphic as Image;
+			if (graphic.enabled && graphic.color.a > 0f && (text == null || text.text != "") && !slid_in(graphic.transform))
+				now[path(graphic.transform)] = text != null ? " \"" + text.text + "\"" : image != null && image.sprite != null && image.sprite.name != "" ? " " + image.sprite.name : "";
 		}
 		foreach (Renderer renderer in Object.FindObjectsOfType(typeof(Renderer)))
-			if (renderer.enabled) now[path(renderer.transform) + string.Format(" at {0:0},{1:0}", renderer.transform.position.x, renderer.transform.position.z)] = "";
+			if (renderer.enabled) now[path(renderer.transform) + string.Format(" at {0:0},{1:0}", renderer.transform.position.x, renderer.transform.position.z)] = look(renderer);
 		foreach (Camera camera in Object.FindObjectsOfType(typeof(Camera)))
 		{
 			Vector3 at = camera.transform.position, forward = camera.transform.forward;
@@ -121,6 +123,23 @@ static class Program
 			Console.WriteLine(string.Format("[{0:0.00}s] + {1}{2}", Time.time, shown.Key, shown.Value));
 			s_in_view[shown.Key] = shown.Value;
 		}
+	}
+
+	// A sprite's tint, the colour its property block replaces it with, and an outline's colour.
+	static string look(Renderer renderer)
+	{
+		SpriteRenderer sprite = renderer as SpriteRenderer;
+		MaterialPropertyBlock block = new MaterialPropertyBlock();
+		renderer.GetPropertyBlock(block);
+		string look = sprite != null && sprite.color != Color.white ? " tint " + rgb(sprite.color) : "";
+		if (block.GetFloat("_ReplacePercent") > 0f) look += " replaced by " + rgb(block.GetColor("_ReplaceColor"));
+		if (renderer.name == "outline") look += " outline " + rgb(renderer.material.color);
+		return look;
+	}
+
+	static string rgb(Color color)
+	{
+		return string.Format("{0:0.##},{1:0.##},{2:0.##}", color.r, color.g, color.b);
 	}
 
 	static bool slid_in(Transform transform)

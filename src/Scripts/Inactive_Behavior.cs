@@ -24,7 +24,8 @@ public class Inactive_Behavior : Ai_Behavior
 
 		Ai_Behavior new_behavior_ai = m_actor.get_ai().get_behavior();
 		new_behavior_ai = new_behavior.GetComponent<Ai_Behavior>();
-		new_behavior_ai.set_actor(m_actor);
+		m_actor.get_ai().set_behavior(new_behavior_ai);
+		new_behavior_ai.reset();
 
 		Destroy(gameObject);
 
@@ -58,6 +59,6 @@ public class Inactive_Behavior : Ai_Behavior
 				break;
 			}
 		}
-        return null;
+        yield break;
     }
 }
