@@ -1,0 +1,94 @@
+using System.Reflection;
+using N_application;
+using N_combat_path;
+using N_game;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary> The training level cp_training (cp_5_6_thebes), chosen from the title's level chooser of a new game: the party's abilities, the enemies' AI, buffs and particles. </summary>
+public class Effects_Tests : System.IDisposable {
+
+	public void Dispose() {
+		Player_Loop.reset();
+		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+	}
+
+	private static void frames(int count) {
+		for (int frame = 0; frame < count; frame++) Player_Loop.run_frame(1f / 30f);
+	}
+
+	private static void click(string name) {
+		Assert.True(EventSystem.click(Scenes.find(name)), name);
+		frames(10);
+	}
+
+	private static Actor actor(string name) {
+		return Combat_Path.GS().find_actor_by_name(name);
+	}
+
+	// A new game in slot 0, then the training level from the level chooser, started.
+	private static void training() {
+		Test_Setup.ensure();
+		Game_Storage.erase_profile_data("0");
+		Player_Loop.reset();
+		typeof(Game_State_Machine).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		SceneManager.set_scene_builder(Scenes.build);
+		SceneManager.LoadScene("intro");
+		frames(240);
+		click("intro_ui/collider");
+		click("intro_ui/title_menu/begin");
+		click("intro_ui/profile_menu/slot_0/select");
+		frames(60);
+		GUI.press("cp_5_6_thebes");
+		frames(150);
+		click("battle_menu/buttons/button_1");
+		frames(30);
+	}
+
+	// The actor standing at x,z uses its ability of that button on the actor (or tile) at the target (none: on itself).
+	private static void plan(string source, int ability, string target = null) {
+		click(source);
+		click("action_detail(Clone)/main/abilities/ability_" + ability);
+		if (target != null) click(target);
+		click("action_detail(Clone)/confirm/confirm");
+	}
+
+	private static void confirm_plan() {
+		EventSystem.hover(GameObject.Find("planning_status"), false);
+		EventSystem.hover(GameObject.Find("planning_status"), true);
+		frames(10);
+		click("planning_status/confirm/confirm_plan");
+	}
+
+	// Turn one: Brasidas rages, Diona tosses him onto the Sentry (he bounces off it), Nephele's volley hits the Crusader, Scylax gathers intensity.
+	private static void first_turn() {
+		training();
+		plan("actor 2 1", 3);
+		plan("actor 1 1", 1, "actor 2 1");
+		plan("actor 1 5", 0, "actor 2 3");
+		plan("actor 0 3", 1);
+		confirm_plan();
+	}
+
+	[Fact]
+	public void the_party_s_first_turn_tosses_bounces_shoots_and_gathers() {
+		first_turn();
+		frames(220);
+		Assert.Equal(new Game_Position(0, 0, 2), actor("Brasidas").get_position());
+		Assert.Equal(2, actor("Sentry").get_health());
+		Assert.Equal(9, actor("Crusader").get_health());
+		Assert.Equal(1f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
+		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
+	}
+
+	[Fact]
+	public void the_enemy_turn_activates_the_sentry_and_the_king_spends_his_command() {
+		first_turn();
+		frames(700);
+		Assert.IsType<Greedy_Behavior>(actor("Sentry").get_ai().get_behavior());
+		Assert.Equal(0f, actor("Artaxerxes").get_combat_resource_package().get_resource("command").m_amount);
+		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
+	}
+}
