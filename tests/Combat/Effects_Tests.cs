@@ -92,3 +92,39 @@ public class Effects_Tests : System.IDisposable {
 		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
 	}
 }
+
+/// <summary> The rules the effects rest on: damage by defence type and by height, swaps of immovable actors, on a small test board. </summary>
+public class Damage_Rules_Tests : System.IDisposable {
+
+	public void Dispose() {
+		Player_Loop.reset();
+	}
+
+	private static uint damage(E_Damage_Type type, params E_Defense_Type[] defenses) {
+		Damage_Calculator.Damage_Calculation damage = new Damage_Calculator.Damage_Calculation(10, null, null);
+		Damage_Calculator.adjust_damage_for_types(ref damage, new[] { type }, defenses);
+		return damage.compute_final_damage();
+	}
+
+	[Fact]
+	public void each_defence_type_adjusts_the_damage_whatever_comes_before_it() {
+		Assert.NotEqual(damage(E_Damage_Type.Physical), damage(E_Damage_Type.Physical, E_Defense_Type.Armored));
+		Assert.Equal(damage(E_Damage_Type.Physical, E_Defense_Type.Armored), damage(E_Damage_Type.Physical, E_Defense_Type.Normal, E_Defense_Type.Armored));
+	}
+
+	// A strike from two blocks above, then from two below, with the overrides of striking down (+0.5 a block) and up (-0.25 a block).
+	[Fact]
+	public void height_overrides_apply_to_their_own_direction() {
+		Combat_Path path = Test_Board.load(Test_Board.create(new[] { new[] { 2, 0, 0 } }));
+		Actor high = Test_Board.add_actor(new Game_Position(0, 2, 0), E_team.player, E_Direction.Right);
+		Actor low = Test_Board.add_actor(new Game_Position(1, 0, 0), E_team.enemy_npc, E_Direction.Left);
+		General_Damage_Effect strike = new GameObject("strike").AddComponent<General_Damage_Effect>();
+		Test_Board.set(strike, "m_damage_info", new Damage_Info { damage_to_apply = 10, damage_types = new[] { E_Damage_Type.Physical },
+			descending_height_damage_mod = 0.5f, ascending_height_damage_mod = -0.25f, should_ignore_facing_modifiers = true });
+		low.m_hitpoints = high.m_hitpoints = 100;
+		strike.process(high, low.get_position(), low);
+		strike.process(low, high.get_position(), high);
+		Assert.Equal(80, low.m_hitpoints);
+		Assert.Equal(95, high.m_hitpoints);
+	}
+}

@@ -187,7 +187,7 @@ namespace N_combat_path
                         damage_function = new Adjust_Damage_Function(Damage_Calculator.adjust_damage_for_super_spartan);
                         break;
                     default:
-                        return;
+                        continue;
                 }
                 foreach (E_Damage_Type damage_type in damage_types)
                 {

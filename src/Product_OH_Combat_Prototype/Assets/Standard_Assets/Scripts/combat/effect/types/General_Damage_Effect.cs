@@ -75,9 +75,9 @@ namespace N_combat_path
             if (Damage_Calculator.is_above_damage(source_position, target.get_position()))
             {
                 float height_modifier = m_damage_info.is_projectile_damage ? global_ranged_descending_height_damage_mod : global_melee_descending_height_damage_mod;
-                if (m_damage_info.ascending_height_damage_mod != 0)
+                if (m_damage_info.descending_height_damage_mod != 0)
                 {
-                    height_modifier = m_damage_info.ascending_height_damage_mod;
+                    height_modifier = m_damage_info.descending_height_damage_mod;
                 }
 
                 float damage_percent_modifier = height_difference * height_modifier;
@@ -86,9 +86,9 @@ namespace N_combat_path
             else if (Damage_Calculator.is_below_damage(source_position, target.get_position()))
             {
                 float height_modifier = m_damage_info.is_projectile_damage ? global_ranged_ascending_height_damage_mod : global_melee_ascending_height_damage_mod;
-                if (m_damage_info.descending_height_damage_mod != 0)
+                if (m_damage_info.ascending_height_damage_mod != 0)
                 {
-                    height_modifier = m_damage_info.descending_height_damage_mod;
+                    height_modifier = m_damage_info.ascending_height_damage_mod;
                 }
 
                 float damage_percent_modifier = -1 * height_difference * height_modifier;
