@@ -65,6 +65,10 @@ public class Effects_Tests : System.IDisposable {
 	// Turn one: Brasidas rages, Diona tosses him onto the Sentry (he bounces off it), Nephele's volley hits the Crusader, Scylax gathers intensity.
 	private static void first_turn() {
 		training();
+		first_turn_plan();
+	}
+
+	private static void first_turn_plan() {
 		plan("actor 2 1", 3);
 		plan("actor 1 1", 1, "actor 2 1");
 		plan("actor 1 5", 0, "actor 2 3");
@@ -90,6 +94,66 @@ public class Effects_Tests : System.IDisposable {
 		Assert.IsType<Greedy_Behavior>(actor("Sentry").get_ai().get_behavior());
 		Assert.Equal(0f, actor("Artaxerxes").get_combat_resource_package().get_resource("command").m_amount);
 		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
+	}
+
+	// Unique buffs are applied once; a buff of one turn ends with it and takes its change back; a temporary health buff reloads over its saved maximum (as the save loader reads it back).
+	[Fact]
+	public void buffs_stack_once_when_unique_end_with_their_turns_and_reload() {
+		training();
+		Buff_Controller buffs = Combat_Path.GS().get_buff_controller();
+		Actor brasidas = actor("Brasidas"), nephele = actor("Nephele");
+		Buff rage = Resources.Load<Buff>("Buffs/super_spartan");
+		buffs.apply_buff(rage, brasidas, brasidas, 1);
+		buffs.apply_buff(rage, brasidas, brasidas, 1);
+		buffs.resolve_buff_changes();
+		Assert.Single(buffs.get_active_buff_entries().FindAll(entry => entry.instance.is_instance_of(rage)));
+		Assert.Equal(E_Defense_Type.SuperSpartan, brasidas.m_defensive_types[0]);
+		buffs.on_end_turn();
+		buffs.resolve_buff_changes();
+		Assert.False(buffs.actor_has_buff_category(brasidas, Buff.E_Buff_Category.EBC_Defense_Up));
+		Assert.Equal(E_Defense_Type.Armored, brasidas.m_defensive_types[0]);
+		nephele.set_health(10);
+		Buff blessed = buffs.apply_buff(Resources.Load<Buff>("Buffs/blessed"), nephele, nephele, 2);
+		Persistent_Storage.Generic_Data_Store saved = new Persistent_Storage.Generic_Data_Store();
+		saved.add_entry("health", "10");
+		saved.add_entry("max_health", "16");
+		blessed.load_state_data(saved.get_iterator());
+		Assert.Equal(21, nephele.get_max_hitpoints());
+	}
+
+	private static string clips(Timeline timeline) {
+		string names = "";
+		foreach (object wrapper in (System.Collections.IEnumerable)typeof(Timeline).GetField("m_clip_wrappers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timeline))
+			names += wrapper.GetType().GetMethod("get_clip").Invoke(wrapper, null).GetType().Name + " ";
+		return names;
+	}
+
+	// The clips the party's abilities build: Diona's toss of Brasidas onto the Sentry, Nephele's volley, Scylax's gathering, Brasidas's uppercut.
+	[Fact]
+	public void abilities_build_their_timelines_of_clips() {
+		training();
+		Actor_Position_Sequence sequence = new Actor_Position_Sequence();
+		Timeline_Dependency_List dependencies = new Timeline_Dependency_List();
+		string toss = clips(Resources.Load<Ability_Info>("Abilities/toss").get_ability(actor("Diona")).get_effect_timeline(actor("Diona"), new Game_Position(2, 0, 1), ref sequence, ref dependencies));
+		foreach (string clip in new[] { "Set_Facing_Clip", "Prepare_Effects_Playback_Clip", "Animate_Actor_Model_Clip", "Jump_Actor_Model_Clip", "Set_Achievement_Clip", "Process_Damage_Override_Game_Logic_Clip", "Set_Position_Clip" })
+			Assert.Contains(clip, toss);
+		Assert.Contains("Move_Projectile_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/volley").get_ability(actor("Nephele")).get_effect_timeline(actor("Nephele"), new Game_Position(2, 0, 3), ref sequence, ref dependencies)));
+		Assert.Contains("Modify_Resources_Clip", clips(Resources.Load<Ability_Info>("Abilities/gather").get_ability(actor("Scylax")).get_effect_timeline(actor("Scylax"), new Game_Position(0, 0, 3), ref sequence, ref dependencies)));
+		Assert.Contains("Knock_Up_Actor_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/uppercut").get_ability(actor("Brasidas")).get_effect_timeline(actor("Brasidas"), new Game_Position(1, 0, 1), ref sequence, ref dependencies)));
+	}
+
+	// Planning tints the other actors dark; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
+	[Fact]
+	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {
+		training();
+		click("actor 1 1");
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
+		click("actor 1 1");
+		first_turn_plan();
+		frames(220);
+		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hop(Clone)"));
+		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
+		Assert.True(GameObject.Find("team_player/Scylax/orbs").transform.GetChild(0).gameObject.activeSelf);
 	}
 }
 

@@ -14,7 +14,15 @@ namespace N_combat_path
             }
 
             // first one is guaranteed --> double spartan
+            m_previous_defense_type = m_buff_actor.m_defensive_types[0];
             m_buff_actor.m_defensive_types[0] = E_Defense_Type.SuperSpartan;
+        }
+
+        private E_Defense_Type m_previous_defense_type;
+
+        protected override void remove_IMPL()
+        {
+            m_buff_actor.m_defensive_types[0] = m_previous_defense_type;
         }
     }
 }

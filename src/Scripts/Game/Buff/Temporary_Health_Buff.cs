@@ -64,7 +64,7 @@ namespace N_combat_path
 
             // first revert the actor to what it was pre shield modifying operation
             int previous_health = m_previous_health;
-            int new_max_health = store_previous_health + get_bonus_health();
+            int new_max_health = store_previous_max_health + get_bonus_health();
 
             m_buff_actor.set_health(previous_health);
             m_buff_actor.set_max_hitpoints(new_max_health);
