@@ -162,6 +162,7 @@ public class Damage_Rules_Tests : System.IDisposable {
 
 	public void Dispose() {
 		Player_Loop.reset();
+		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	private static uint damage(E_Damage_Type type, params E_Defense_Type[] defenses) {
