@@ -32,7 +32,8 @@ public static partial class Scenes
 		Light light = node("light", level, typeof(Light)).GetComponent<Light>();
 		GameObject mesh = node("level_mesh", level, typeof(Block_Mesh_Renderer));
 		fill(mesh.GetComponent<Block_Mesh_Renderer>(), "m_default_material", new Material(), "m_occluding_material", new Material());
-		fill(level.GetComponent<Base_Level>(), "m_scene_light", light, "m_mesh_renderer", mesh.GetComponent<Block_Mesh_Renderer>());
+		fill(level.GetComponent<Base_Level>(), "m_scene_light", light, "m_mesh_renderer", mesh.GetComponent<Block_Mesh_Renderer>(),
+		  "m_doodad_controller", node("doodads", level, typeof(Doodad_Controller)).GetComponent<Doodad_Controller>());
 		fill(level.GetComponent<Buff_Controller>(), "m_buff_root", node("buffs", level).transform);
 		fill(level.GetComponent<Gadget_Controller>(), "m_planning_gadget_prefab", prefab(node("planning_gadget", null)), "m_anchor", node("gadgets", level).transform);
 		Tile_Cap[] caps = new Tile_Cap[(int)Block_Mesh_Level.E_Block_Surface_Type.EBST_COUNT];

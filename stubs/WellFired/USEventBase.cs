@@ -18,10 +18,13 @@ namespace WellFired {
 		// that must happen on a skip set it to true in their constructor).
 		public bool FireOnSkip { get; set; }
 
-		// The object the event acts on: as set, else the parent of the event's GameObject, else that GameObject at the root.
+		// The object the event acts on: as set, else that of the USTimelineContainer above it, else the parent of the event's
+		// GameObject, else that GameObject at the root.
 		public GameObject AffectedObject {
 			get {
 				if (m_affected_object != null) return m_affected_object;
+				USTimelineContainer container = GetComponentInParent<USTimelineContainer>();
+				if (container != null && container.AffectedObject != null) return container.AffectedObject.gameObject;
 				Transform parent = transform.parent;
 				return parent != null ? parent.gameObject : gameObject;
 			}

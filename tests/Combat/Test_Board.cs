@@ -67,6 +67,7 @@ public static class Test_Board {
 		set(renderer, "m_default_material", new Material());
 		set(renderer, "m_occluding_material", new Material());
 		set(level, "m_mesh_renderer", renderer);
+		set(level, "m_doodad_controller", renderer.gameObject.AddComponent<Doodad_Controller>());
 		Tile_Cap_Controller caps = scene.AddComponent<Tile_Cap_Controller>();
 		set(caps, "m_tile_cap_prefabs", new[] { new GameObject("tile_cap").AddComponent<Tile_Cap>() });
 		set(caps, "m_collider_anchor", scene.transform);
@@ -80,6 +81,7 @@ public static class Test_Board {
 		scene.SetActive(true);
 
 		combat_path.set_data("test_level", data);
+		set(combat_path, "m_volume_triggers", new List<Combat_Path_Data.Volume_Trigger_Data>());
 		level.set_light_data(data.light_data);
 		level.initialize(data);
 		platforms.initialize(data.platform_slots);

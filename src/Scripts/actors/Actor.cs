@@ -117,6 +117,9 @@ public class Actor : MonoBehaviour
 				new Event_Listener.event_actor_position_modified((Actor)this, m_position, is_final_position);
 			Event_System.GS().notify_actor_position_modified(ref position_change_event);	
 		}
+
+		// and the level's volume triggers
+		Combat_Path.GS().test_volume_triggers(this);
 	}
 	
 	public Game_Position get_position()

@@ -23,6 +23,7 @@ namespace N_combat_path {
 
 		[SerializeField] private Light m_scene_light;
 		[SerializeField] private Block_Mesh_Renderer m_mesh_renderer;
+		[SerializeField] private Doodad_Controller m_doodad_controller;
 
 		private static Base_Level m_self_reference;
 
@@ -64,6 +65,11 @@ namespace N_combat_path {
 				m_static_columns[column].Add(position);
 			}
 			m_mesh_renderer.initialize(mesh);
+			m_doodad_controller.reset();
+			m_doodad_controller.set_doodad_sprites(mesh.get_environment_info().get_doodad_sprites());
+			foreach (Doodad_Instance_Data doodad in mesh.get_doodad_data()) {
+				m_doodad_controller.create_doodad(doodad);
+			}
 		}
 
 		public void initialize(Combat_Path_Data data) {

@@ -46,7 +46,7 @@ namespace N_combat_path
                 if ( m_selected_actor != null )
                 {
                     Combat_Resource_Package resource_package = m_selected_actor.get_combat_resource_package();
-                    foreach( Ability_Info ai in m_selected_actor.get_abilities() )
+                    foreach( Ability_Info ai in new System.Collections.Generic.List<Ability_Info>( m_selected_actor.get_abilities() ) { m_selected_actor.get_local_ability() } )
                     {
                         if ( ai != null && ai.get_is_visible_in_ability_picker() )
                         {
