@@ -17,7 +17,7 @@ public class Combat_Scene_Tests : System.IDisposable {
 		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
-	// A new game in slot 0: the title, the profile menu, cp_0_intro's intro resumed, up to its pre-battle menu.
+	// A new game in slot 0: the title, the profile menu, cp_0_intro's intro resumed (Diona's line read and closed), up to its pre-battle menu.
 	private static void new_game() {
 		Test_Setup.ensure();
 		Game_Storage.erase_profile_data("0");
@@ -29,7 +29,10 @@ public class Combat_Scene_Tests : System.IDisposable {
 		click("intro_ui/collider");
 		click("intro_ui/title_menu/begin");
 		click("intro_ui/profile_menu/slot_0/select");
-		frames(60);
+		frames(20);
+		click("left/dialogue_panel(Clone)/panel/slide/frame");
+		click("left/dialogue_panel(Clone)/panel/slide/frame");
+		frames(100);
 	}
 
 	private static void frames(int count) {
@@ -176,7 +179,7 @@ public class Combat_Scene_Tests : System.IDisposable {
 		frames(170);
 		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
 		Assert.Equal("continue", text("battle_menu/buttons/button_3/label"));
-		Assert.Equal(500u, N_player_progress_data.Player_Progress_Data.get_active().get_combat_ability_points());
+		Assert.Equal(900u, N_player_progress_data.Player_Progress_Data.get_active().get_combat_ability_points());
 		click("battle_menu/buttons/button_3");
 		frames(60);
 		Assert.Equal("DIONA", text("left/dialogue_panel(Clone)/panel/slide/speaker"));

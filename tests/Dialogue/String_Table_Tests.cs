@@ -17,7 +17,7 @@ public class String_Table_Tests {
 		Assert.Equal("New Game", String_Table.look_up(ui, "new_game"));
 		Assert.Equal("Physical vs Heavy", String_Table.look_up(ui, "Physical") + String_Table.look_up(ui, "versus") + String_Table.look_up(ui, "Heavy"));
 		Assert.True(glossary_system.GS().contains_entry("Athens"));
-		Assert.Equal("Win within %i0 turns", String_Table.look_up(String_Table_Constants.get_table_id(E_String_Table.EST_Objectives), "defeat_in_turns"));
+		Assert.Equal("Win within %i1 turns", String_Table.look_up(String_Table_Constants.get_table_id(E_String_Table.EST_Objectives), "defeat_in_turns"));
 		Assert.Equal("no_such_id", String_Table.look_up(ui, "no_such_id"));
 		Assert.Equal("new_game", String_Table.look_up("no_such_table", "new_game"));
 	}

@@ -22,19 +22,21 @@ public class Set_Background_Event : USEventBase
             if(v_cinematic_camera != null)
             {
                 Background_Controller[] v_bg_controllers = v_cinematic_camera.gameObject.GetComponentsInChildren<Background_Controller>();
+                bool v_found = false;
 
                 foreach(Background_Controller v_bg_controller in v_bg_controllers)
                 {
                     if(v_bg_controller.name.Contains(m_background_prefab.name))
                     {
                         v_bg_controller.gameObject.SetActive(true);
-                        return;
+                        v_found = true;
                     }
                     else
                     {
                         v_bg_controller.gameObject.SetActive(false);
                     }
                 }
+                if(v_found) return;
 
                 GameObject v_instance = GameObject.Instantiate<GameObject>(m_background_prefab);
                 v_instance.transform.SetParent(v_cinematic_camera.transform, false);
