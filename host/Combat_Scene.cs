@@ -13,6 +13,10 @@ using Object = UnityEngine.Object;
 
 public static partial class Scenes
 {
+	// The objectives of the combat achievements, in the order of Game_Achievements.E_Combat_Event (ECE_Backstab first).
+	static readonly string[] C_ACHIEVEMENT_OBJECTIVES = { "backstab", "destroy_barrels", "steam_damage", "kill_ally", "brasidas_challenge",
+	  "diona_challenge", "nephele_challenge", "scylax_challenge", "bounce_chain" };
+
 	// The combat objects, beside the scene's cameras (Isometric_Camera on cameras/main_camera).
 	static void build_combat(GameObject cameras)
 	{
@@ -46,10 +50,13 @@ public static partial class Scenes
 		foreach (E_Particle_Type type in Enum.GetValues(typeof(E_Particle_Type)))
 			particles.Add(new Particle_Controller.Particle_Entry { type = type, prefab = particle });
 		fill(level.GetComponent<Particle_Controller>(), "m_particle_anchor", node("particles", level).transform, "m_particle_entries", particles);
-		fill(level.GetComponent<Combat_Path>(), "m_combat_fate_prefab", fate_prefab(), "m_waypoint_prefab", prefab(node("waypoint", null)),
+		Game_Achievements.E_Combat_Event[] achievement_events = new Game_Achievements.E_Combat_Event[C_ACHIEVEMENT_OBJECTIVES.Length];
+		for (int index = 0; index < achievement_events.Length; index++) achievement_events[index] = (Game_Achievements.E_Combat_Event)index;
+		fill(level.GetComponent<Combat_Path>(), "m_combat_fate_prefab", fate_prefab(), "m_waypoint_prefab", waypoint_prefab(),
 		  "m_exit_prefab", prefab(node("exit", null)), "m_buff_controller", level.GetComponent<Buff_Controller>(), "m_gadget_controller", level.GetComponent<Gadget_Controller>(),
 		  "m_platform_controller", level.GetComponent<Platform_Controller>(), "m_objective_controller", level.GetComponent<Objective_Controller>(),
-		  "m_soundFX_move", new AudioClip(), "m_achievement_events", new Game_Achievements.E_Combat_Event[0], "m_achievement_objectives", new Objective_Data[0]);
+		  "m_soundFX_move", new AudioClip(), "m_achievement_events", achievement_events,
+		  "m_achievement_objectives", Array.ConvertAll(C_ACHIEVEMENT_OBJECTIVES, name => Resources.Load<Objective_Data>("Objectives/" + name)));
 		roots.Add(level);
 		roots.Add(combat_ui(cameras.transform.Find("main_camera/camera").GetComponent<Camera>()));
 		roots.Add(node("debug_menu", null, typeof(Debug_Menu)));
@@ -439,6 +446,16 @@ public static partial class Scenes
 		MeshRenderer renderer = node(name, tile_cap, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
 		renderer.enabled = false;
 		return renderer;
+	}
+
+	// The waypoint: two rings whose alpha its animator cycles, the second one starting half a cycle late.
+	static GameObject waypoint_prefab()
+	{
+		GameObject go = node("waypoint", null, typeof(Waypoint_Animator));
+		GameObject[] rings = { node("ring_0", go, typeof(MeshRenderer)), node("ring_1", go, typeof(MeshRenderer)) };
+		rings[1].SetActive(false);
+		fill(go.GetComponent<Waypoint_Animator>(), "m_animation_interval_ms", 1000, "m_delay", 0.5f, "m_highlights", rings);
+		return prefab(go);
 	}
 
 	// The combat fate (planning) with its view and the reposition path visualizer it shows moves with.

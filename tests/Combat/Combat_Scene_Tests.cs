@@ -201,10 +201,9 @@ public class Combat_Scene_Tests : System.IDisposable {
 		click("left/dialogue_panel(Clone)/panel/slide/frame");
 		frames(40);
 		start_battle();
+		Combat_Path.GS().track_checkpoint("defeat");
 		confirm_plan();
-		frames(200);
-		confirm_plan();
-		frames(220);
+		frames(150);
 		Assert.Equal(E_team.enemy_npc, Combat_Path.GS().get_winning_team());
 		Assert.Equal("retry", text("battle_menu/buttons/button_2/label"));
 		click("battle_menu/buttons/button_2");

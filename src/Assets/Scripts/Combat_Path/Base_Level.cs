@@ -17,7 +17,7 @@ namespace N_combat_path {
 		public static readonly float k_angle_90_in_radians = 0.5f * Mathf.PI;
 		public static Vector3 m_block_size = Vector3.one;
 
-		// surface of a position without a block of the mesh under it (platforms, air): a full block's top
+		// surface of a full block: the tiles of the level are its heights, rounded up from half a block below
 		private const float C_FLAT_SURFACE_HEIGHT = 0.5f;
 		private static readonly Vector2 C_TILE_CENTER = new Vector2(0.5f, 0.5f);
 
@@ -269,7 +269,8 @@ namespace N_combat_path {
 
 		// 'sub_tile_position' runs from (0, 0) to (1, 1) across the tile, x along x and y along z; the height follows the block's surface there
 		public Vector3 get_world_position(Game_Position position, Vector2 sub_tile_position) {
-			float height = C_FLAT_SURFACE_HEIGHT;
+			// a position without a block of the mesh under it (platforms, air): the middle of its block, where a platform stands, its tile cap half a block up
+			float height = 0.0f;
 			if (m_static_position_set.Contains(position)) {
 				height = m_mesh.get_sub_tile_height((Vector3)position, sub_tile_position);
 			}
