@@ -18,25 +18,36 @@ public class Combat_Scene_Tests : System.IDisposable {
 	}
 
 	// A new game in slot 0: the title, the profile menu, cp_0_intro's intro resumed, up to its pre-battle menu.
-	private static void new_game() {
+	internal static void new_game() {
 		Test_Setup.ensure();
 		Game_Storage.erase_profile_data("0");
-		Player_Loop.reset();
-		typeof(Game_State_Machine).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		SceneManager.set_scene_builder(Scenes.build);
-		SceneManager.LoadScene("intro");
-		frames(240);
+		continue_game();
+	}
+
+	// Slot 0 chosen on the title's profile menu of a program started again.
+	internal static void continue_game() {
+		boot();
 		click("intro_ui/collider");
 		click("intro_ui/title_menu/begin");
 		click("intro_ui/profile_menu/slot_0/select");
 		frames(60);
 	}
 
-	private static void frames(int count) {
+	// The program started again: its game state, events, achievements and profile anew, the title up.
+	internal static void boot() {
+		Player_Loop.reset();
+		foreach (System.Type type in new[] { typeof(Game_State_Machine), typeof(Event_System), typeof(Achievement_Tracker), typeof(Profile) })
+			type.GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		SceneManager.set_scene_builder(Scenes.build);
+		SceneManager.LoadScene("intro");
+		frames(240);
+	}
+
+	internal static void frames(int count) {
 		for (int frame = 0; frame < count; frame++) Player_Loop.run_frame(1f / 30f);
 	}
 
-	private static void click(string name) {
+	internal static void click(string name) {
 		Assert.True(EventSystem.click(Scenes.find(name)), name);
 		frames(10);
 	}
@@ -45,13 +56,13 @@ public class Combat_Scene_Tests : System.IDisposable {
 		return GameObject.Find(path).GetComponent<Text>().text;
 	}
 
-	private static void start_battle() {
+	internal static void start_battle() {
 		click("battle_menu/buttons/button_1");
 		frames(30);
 	}
 
 	// Diona moves next to the soldier and strikes it; the plan is confirmed.
-	private static void plan_the_strike() {
+	internal static void plan_the_strike() {
 		click("actor 1 1");
 		click("tile 3 2");
 		click("action_detail(Clone)/main/abilities/ability_0");
@@ -60,7 +71,7 @@ public class Combat_Scene_Tests : System.IDisposable {
 	}
 
 	// The confirm button shows when the pointer enters the planning status.
-	private static void confirm_plan() {
+	internal static void confirm_plan() {
 		EventSystem.hover(GameObject.Find("planning_status"), false);
 		EventSystem.hover(GameObject.Find("planning_status"), true);
 		frames(10);

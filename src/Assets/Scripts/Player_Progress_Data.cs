@@ -1122,6 +1122,11 @@ namespace N_player_progress_data
 			return this.m_last_victory_objective_buffers;
 		}
 
+		public void set_last_victory_objective_buffers( List< Objective_Instance_Buffer > buffers )
+		{
+			this.m_last_victory_objective_buffers = buffers;
+		}
+
 		public void restore_temporary_objective_buffers()
 		{
 			// After loading the intermediate result objectives level, we need to reset things

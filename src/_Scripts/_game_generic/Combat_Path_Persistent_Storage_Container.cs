@@ -440,7 +440,7 @@ namespace N_game
                 {
                     Resource_Persistent_Data resource_data = new Resource_Persistent_Data();
                     resource_data.name = iterator.get_next_value_string();
-                    resource_data.amount = iterator.get_next_value_int();
+                    resource_data.amount = float.Parse(iterator.get_next_value_string());
                     actor_data.resource_data_list.Add(resource_data);
                 }
                 this.m_data.actor_data_list.Add(actor_data);

@@ -628,6 +628,7 @@ namespace N_game
             
             // Restore the current path buffer.
             Player_Progress_Data.get_active().set_current_path(m_data.current_path);
+            Player_Progress_Data.get_active().set_last_victory_objective_buffers(m_data.last_victory_objective_buffers);
             
             // Restore the unlocked social hub paths.
             Player_Progress_Data.get_active().set_unlocked_social_hubs(m_data.unlocked_social_hubs);

@@ -46,7 +46,7 @@ public class Win_Without_Objective_Data : Objective_Data{
         }
 
         //need a source constraint.
-        if(event_data.restricted_sources != null && event_data.restricted_sources.Count > 0 && !event_data.restricted_sources.Contains(e.source.get_character_definition())){
+        if(event_data.restricted_sources != null && event_data.restricted_sources.Count > 0 && (e.source == null || !event_data.restricted_sources.Contains(e.source.get_character_definition()))){
           continue;
         }
 
@@ -85,7 +85,7 @@ public class Win_Without_Objective_Data : Objective_Data{
         }
 
         //need a source constraint.
-        if(event_data.restricted_sources != null && event_data.restricted_sources.Count > 0 && !event_data.restricted_sources.Contains(e.source.get_character_definition())){
+        if(event_data.restricted_sources != null && event_data.restricted_sources.Count > 0 && (e.source == null || !event_data.restricted_sources.Contains(e.source.get_character_definition()))){
           continue;
         }
 
