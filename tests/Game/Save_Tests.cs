@@ -4,6 +4,8 @@ using File = System.IO.File;
 using System.Reflection;
 using N_application;
 using N_combat_path;
+using N_dialogue_internal;
+using N_dialogue_resolution;
 using N_game;
 using N_player_progress_data;
 using UnityEngine;
@@ -165,5 +167,23 @@ public class Save_Tests : System.IDisposable {
 		Assert.Equal("strike", progress.get_optional_ability("Diona", 2));
 		Assert.True(progress.get_has_seen_epilogues());
 		Assert.Equal(1, progress.get_last_victory_objective_buffers()[0].ints[0]);
+	}
+
+	[Fact]
+	public void the_dialogue_details_and_the_line_left_playing_are_read_back() {
+		Test_Setup.ensure();
+		dialogue_resolution_system dialogue = dialogue_resolution_system.GS();
+		dialogue.get_detail_manager().set_detail("saved_test_detail", "yes", "false");
+		dialogue_chunk line = dialogue_chunk.generate_dialogue_chunk("Artemis", "first\r\nsecond");
+		line.m_details_to_set.set_detail("line_test_detail", "set", "true");
+		Assert.True(Game_Storage.save_dialogue_details("0", line));
+
+		dialogue.set_detail_manager(new N_detail_manager.detail_manager());
+		Dialogue_Details_Persistent_Storage_Container loaded = Game_Storage.load_dialogue_details("0");
+		loaded.push_data();
+		Assert.True(dialogue_resolution_system.GS().get_detail_manager().is_detail_set("saved_test_detail", "yes"));
+		Assert.Equal("first\r\nsecond", loaded.m_active_chunk.m_dialogue);
+		Assert.True(loaded.m_active_chunk.m_details_to_set.is_detail_set("line_test_detail", "set"));
+		dialogue.reset();
 	}
 }
