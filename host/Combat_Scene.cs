@@ -1,4 +1,4 @@
-// The Unity player's part: the combat scene of the combat paths ("cp_..." scenes, and the title scene "intro", which holds cp_0_intro's).
+// The Unity player's part: the combat scene of the combat paths ("cp_..." scenes; the title loads cp_0_intro's beside it).
 // The objects the combat code finds or has serialized into it, with blank art; the level itself comes from its Combat_Path_Data.
 using System;
 using System.Collections.Generic;

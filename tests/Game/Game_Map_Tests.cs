@@ -11,7 +11,7 @@ public class Game_Map_Tests {
 		Player_Loop.reset();
 		Game_State_Machine.GS();
 		Game_Map map = Game_Map.GS();
-		Assert.Equal("intro", map.get_combat_path_asset_name("cp_0_intro"));
+		Assert.Equal("cp_intro", map.get_combat_path_asset_name("cp_0_intro"));
 		Assert.Equal("cp_0_start_1_athens_agora", map.get_combat_path_destination_id("cp_0_intro"));
 		Assert.Equal("cp_6_7_artemis_dialogue", map.get_first_playable_combat_path_for_id("cp_6_7_artemis_dialogue"));
 		string[][] exits = { new[] { "sh2_sparta", "sh3_isle_of_circe" }, new[] { "sh5_athens_agora", "sh6_thebes" }, new[] { "sh8_rhodes", "sh9_airship" } };

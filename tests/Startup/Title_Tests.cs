@@ -64,6 +64,6 @@ public class Title_Tests {
 		click("intro_ui/profile_menu/slot_0/select");
 		Assert.Equal("0", Profile.GS().get_active_profile_name());
 		Assert.Null(GameObject.Find("intro_cinematic_helper"));
-		Assert.Equal(new[] { "intro", Game_Map.GS().get_social_hub_asset_name("sh1_athens_agora") }, built);
+		Assert.Equal(new[] { "intro", "cp_intro", Game_Map.GS().get_social_hub_asset_name("sh1_athens_agora") }, built);
 	}
 }

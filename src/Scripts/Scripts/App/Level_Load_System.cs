@@ -10,7 +10,7 @@ namespace N_game
 {
   // Loads the scene that Game_Map names for a level, hands the level its data once the scene is up, then tells the game state machine.
   // A combat path's data is the Combat_Path_Data asset of the same name under Directories.combat_path_data_path.
-  // A level is played in the open scene of its name if no level has used that scene yet (the title scene "intro" holds cp_0_intro).
+  // The first level asked for in a scene that holds none (the title's cp_0_intro) is loaded beside it; any other replaces the open scenes.
   public class Level_Load_System : MonoBehaviour
   {
     private static Level_Load_System m_self_reference;
@@ -60,11 +60,8 @@ namespace N_game
     // The scene is built at the end of a frame (this one, or the next if no frame is running): its objects are awake two frames on.
     private IEnumerator load_level(string scene_name, Action on_scene_loaded)
     {
-      Scene open_scene = SceneManager.GetActiveScene();
-      if (open_scene.name != scene_name || open_scene.handle == m_level_scene_handle)
-      {
-        SceneManager.LoadScene(scene_name);
-      }
+      bool open_scene_holds_no_level = SceneManager.GetActiveScene().handle != m_level_scene_handle;
+      SceneManager.LoadScene(scene_name, open_scene_holds_no_level ? LoadSceneMode.Additive : LoadSceneMode.Single);
       yield return null;
       yield return null;
 
