@@ -127,7 +127,7 @@ namespace N_combat_path {
 					if( rot_init > rot_target ) {
 						rot_target += 360.0f;
 					}
-					rot = Mathf.Lerp( rot_init, rot_target, ((t_end - start_prop) / (end_prop - start_prop)) );
+					rot = Mathf.Lerp( rot_init, rot_target, t_end );
 				}
 				else {
 					if( rot_target > rot_init ) {

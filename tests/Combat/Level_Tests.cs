@@ -1,0 +1,173 @@
+using System.Reflection;
+using N_application;
+using N_combat_path;
+using N_game;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Play = Combat_Scene_Tests;
+
+/// <summary> The levels' content played in the host's scenes: cp_0_intro's cinematic and objectives, the ford (cp_ford) with its triggers,
+/// gadgets, bow, raft, mesh and scene helpers, and the unfinished level it leads to. </summary>
+public class Level_Tests : System.IDisposable {
+
+	public void Dispose() {
+		Player_Loop.reset();
+		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+	}
+
+	private static Actor actor(string name) {
+		return Combat_Path.GS().find_actor_by_name(name);
+	}
+
+	private static string text(string path) {
+		return GameObject.Find(path).GetComponent<Text>().text;
+	}
+
+	// cp_1_2_sparta from the title's level chooser: the ford, up to its pre-battle menu.
+	private static void ford() {
+		Test_Setup.ensure();
+		Play.boot();
+		GUI.press("cp_1_2_sparta");
+		Play.frames(90);
+	}
+
+	private static Vector3 world(int x, int y, int z) {
+		return Base_Level.GS().get_world_position(new Game_Position(x, y, z));
+	}
+
+	[Fact]
+	public void cp_0_intros_cinematic_goes_on_from_the_new_game_signal_with_its_own_events() {
+		Test_Setup.ensure();
+		Game_Storage.erase_profile_data("0");
+		Play.continue_game();
+		Transform cinematic_camera = Camera_Controller.GS().get_cinematic_camera().transform;
+		Assert.False(cinematic_camera.Find("blocker").gameObject.activeSelf);
+		Assert.True(cinematic_camera.Find("sky(Clone)").gameObject.activeSelf);
+		Assert.Equal(0.8f, Base_Level.GS().get_scene_light().intensity);
+		Assert.Equal("dawn_road", GameObject.Find("sound_manager").GetComponent<AudioSource>().clip.name);
+		Assert.Equal("DIONA", text("left/dialogue_panel(Clone)/panel/slide/speaker"));
+		Assert.Null(actor("Soldier"));
+
+		Play.click("left/dialogue_panel(Clone)/panel/slide/frame");
+		Play.frames(100);
+		Assert.Equal(new Game_Position(3, 0, 3), actor("Soldier").get_position());
+		Vector3 diona_draws = actor("Diona").get_model().transform.Find("rig").forward;
+		Assert.Equal(new Vector3(1f, 0f, 1f).normalized.x, diona_draws.x, 3);
+		Assert.Equal("start", text("battle_menu/buttons/button_1/label"));
+	}
+
+	[Fact]
+	public void cp_0_intros_bonus_and_hard_objectives_fail_when_the_soldier_strikes_first_and_only_the_main_reward_is_won() {
+		Play.new_game();
+		Assert.Equal("Take no damage", text("battle_menu/banner/bonus_objective/text"));
+		Assert.True(Objective_Controller.GS().is_hard_objective_locked());
+		Play.start_battle();
+		Play.confirm_plan();
+		Play.frames(200);
+		Play.click("actor 1 1");
+		Play.click("action_detail(Clone)/main/abilities/ability_0");
+		Play.click("actor 1 2");
+		Play.click("action_detail(Clone)/confirm/confirm");
+		Play.confirm_plan();
+		Play.frames(170);
+		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
+		Assert.False(Objective_Controller.GS().is_bonus_objective_satisfied());
+		Assert.False(Objective_Controller.GS().is_hard_objective_satisfied());
+		Assert.Equal("Win within 1 turns", text("battle_menu/banner/hard_objective/text"));
+		Assert.Equal(500u, N_player_progress_data.Player_Progress_Data.get_active().get_combat_ability_points());
+	}
+
+	[Fact]
+	public void the_fords_triggers_and_volumes_mark_the_way_reach_the_road_and_send_the_party_to_the_unfinished_airship() {
+		ford();
+		Assert.Equal(world(3, 0, 3) + new Vector3(0f, 0.001f, 0f), Combat_Path.GS().get_active_waypoint_position());
+		Actor diona = actor("Diona");
+		diona.set_position(new Game_Position(6, 0, 4));
+		diona.commit_position_change(true);
+		Assert.True(Combat_Path.GS().get_trigger_listener().is_trigger_set_enabled("alarm"));
+		Assert.Equal(new[] { "road" }, Combat_Path.GS().get_active_checkpoints());
+		Assert.True(Objective_Controller.GS().is_main_objective_satisfied());
+
+		Play.start_battle();
+		Play.confirm_plan();
+		Play.frames(150);
+		Assert.Equal(world(6, 0, 4) + new Vector3(0f, 0.001f, 0f), Combat_Path.GS().get_active_waypoint_position());
+		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
+		Play.click("battle_menu/buttons/button_3");
+		Play.frames(90);
+		Assert.Equal("Captain", actor("Captain").get_name());
+		Play.click("left/dialogue_panel(Clone)/panel/slide/frame");
+		Play.frames(150);
+		Assert.Equal("cp_unfinished", SceneManager.GetActiveScene().name);
+		Assert.Equal("(Unimplemented cinematic/combat segment)", text("left/dialogue_panel(Clone)/panel/slide/text"));
+	}
+
+	[Fact]
+	public void the_raft_carries_diona_across_the_steam_vent_waits_its_turn_and_scalds_the_guard_and_the_bow_finishes_him() {
+		ford();
+		Play.start_battle();
+		Play.click("actor 1 0");
+		Play.click("tile 3 0");
+		Play.confirm_plan();
+		Play.frames(420);
+		Actor diona = actor("Diona"), guard = actor("Guard");
+		Assert.Equal(new Game_Position(3, 0, 3), diona.get_position());
+		Assert.Equal(E_Direction.Down, diona.get_facing());
+		Assert.NotNull(Platform_Controller.GS().get_platform_slot("north").get_platform());
+		Assert.Equal(5, guard.get_health());
+		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["DAMAGE_STEAM_PIPES"]);
+
+		Play.click("left/dialogue_panel(Clone)/panel/slide/frame");
+		Play.frames(100);
+		Play.click("actor 3 3");
+		Play.click("tile 4 3");
+		Assert.Equal("shot", GameObject.Find("action_detail(Clone)/main/abilities/ability_1").GetComponent<UI_Ability_Button>().get_ability_info().get_id());
+		Play.click("action_detail(Clone)/main/abilities/ability_1");
+		Play.click("actor 6 3");
+		Play.click("action_detail(Clone)/confirm/confirm");
+		Play.confirm_plan();
+		Play.frames(200);
+		Assert.False(guard.is_alive());
+	}
+
+	[Fact]
+	public void the_fords_mesh_leaves_the_river_to_the_raft_and_sets_its_doodads_one_facing_the_camera() {
+		ford();
+		Assert.DoesNotContain(new Game_Position(3, 0, 1), Base_Level.GS().get_static_game_positions());
+		Assert.True(Base_Level.GS().is_valid_position(new Game_Position(3, 0, 0)));
+		Assert.False(Base_Level.GS().is_valid_position(new Game_Position(3, 0, 1)));
+		Assert.True(GameObject.Find("combat_path/level_mesh/visgroup0").GetComponent<MeshFilter>().mesh.vertices.Length > 0);
+		GameObject column = GameObject.Find("combat_path/doodads/column");
+		Assert.Equal(new Vector3(5f, 0.5f, 1f), column.transform.localPosition);
+		Assert.NotNull(column.GetComponent<Face_Camera_Component>());
+		Assert.Null(GameObject.Find("combat_path/doodads/reeds").GetComponent<Face_Camera_Component>());
+	}
+
+	[Fact]
+	public void the_scene_helpers_run_on_the_background_the_vent_the_raft_and_the_waypoint() {
+		ford();
+		Play.frames(120);
+		GameObject statue = GameObject.Find("ruins(Clone)/statue");
+		Assert.Contains(statue.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash,
+			new[] { Animator.StringToHash("statue_activate"), Animator.StringToHash("statue_deactivate") });
+		Assert.Equal(-2, statue.GetComponent<SpriteRenderer>().sortingOrder);
+		Assert.Equal(-1, GameObject.Find("raft(Clone)/deck").GetComponent<SpriteRenderer>().sortingOrder);
+		Assert.Equal(Animator.StringToHash("banner_wave"), GameObject.Find("ruins(Clone)/banner").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
+		GameObject reflection = GameObject.Find("ruins(Clone)/reflection");
+		Assert.Equal(statue.transform.position + new Vector3(-5f, -2f, -2f), reflection.transform.position);
+		statue.GetComponent<SpriteRenderer>().sprite = new Sprite();
+		Play.frames(1);
+		Assert.Same(statue.GetComponent<SpriteRenderer>().sprite, reflection.GetComponent<SpriteRenderer>().sprite);
+
+		GameObject vent = GameObject.Find("combat_path/gadgets/vent(Clone)/vent_model(Clone)");
+		Assert.True(vent.GetComponent<Animator>().is_trigger_set("hiss"));
+		Assert.NotEqual(Quaternion.identity, vent.transform.Find("valve").localRotation);
+		Assert.NotEqual(Vector3.zero, vent.transform.Find("lid").localPosition);
+		typeof(Camera_Shake_Animation_Helper).GetField("m_is_shaking", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vent.GetComponent<Camera_Shake_Animation_Helper>(), true);
+		Play.frames(1);
+		Assert.Equal(0.1f, Camera_Controller.GS().get_active_camera_shaker().m_magnitude);
+		Assert.True(GameObject.Find("waypoint(Clone)/ring_1").activeSelf);
+	}
+}
