@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using N_dialogue_resolution;
 using N_game;
 using N_social_hub;
 using UnityEngine;
@@ -25,5 +26,10 @@ public class Level_Load_System_Tests {
 
 		Player_Loop.run_frame(0.1f);
 		Assert.Equal("sh1_athens_agora", Social_Hub.GS().get_id());
+		// its own conversations and the universal ones are loaded
+		foreach (string situation in new[] { "start_trigger", "leaving_social_hub" }) {
+			dialogue_resolution_system.GS().get_detail_manager().set_detail("situation", situation, "true");
+			Assert.NotNull(dialogue_resolution_system.GS().resolve_dialogue());
+		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using N_combat_path;
+using N_dialogue_resolution;
 using N_social_hub;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,7 +10,8 @@ using UnityEngine.SceneManagement;
 namespace N_game
 {
   // Loads the scene that Game_Map names for a level, hands the level its data once the scene is up, then tells the game state machine.
-  // A combat path's data is the Combat_Path_Data asset of the same name under Directories.combat_path_data_path.
+  // A combat path's data is the Combat_Path_Data asset of the same name under Directories.combat_path_data_path; a social hub's
+  // conversations are the dialogue files under Directories.social_hubs_path named by its id and the universal social hub files.
   // A level is played in the open scene of its name if no level has used that scene yet (the title scene "intro" holds cp_0_intro).
   public class Level_Load_System : MonoBehaviour
   {
@@ -41,6 +43,13 @@ namespace N_game
           path.combat_path_id = combat_path_id;
           path.destination_social_hub_id = Game_Map.GS().get_combat_path_destination_social_hub_id(combat_path_id);
           info.story_paths.Add(path);
+        }
+        List<string> dialogue_file_names = new List<string>();
+        dialogue_file_names.Add(social_hub_id);
+        Social_Hub.append_universal_social_hub_dialogue_file_names(ref dialogue_file_names);
+        foreach (string file_name in dialogue_file_names)
+        {
+          dialogue_resolution_system.GS().load_dialogue_chunks_and_set_initial_details(Directories.social_hubs_path + file_name);
         }
         Social_Hub.GS().preload(info);
       }));
