@@ -12,7 +12,7 @@ static class Program
 {
 	const float C_FRAME_SECONDS = 1f / 30f;
 	const int C_FRAMES_PER_COMMAND = 10;
-	const string C_USAGE = "commands: click <object name or path, or GUI button text> | key <letter> [up] | frames <n> | console <command line> | quit";
+	const string C_USAGE = "commands: click <object name or path, tile x z, actor x z, or GUI button text> | hover <object, tile x z or actor x z> | key <letter> [up] | frames <n> | console <command line> | quit";
 
 	static readonly Dictionary<string, string> s_in_view = new Dictionary<string, string>();
 
@@ -34,6 +34,7 @@ static class Program
 			int count;
 			if (words[0] == "quit") break;
 			else if (words[0] == "click") click(arg);
+			else if (words[0] == "hover") hover(arg);
 			else if (words[0] == "key") key(arg);
 			else if (words[0] == "console") console(arg);
 			else if (words[0] == "frames" && int.TryParse(arg, out count)) { run_frames(count); continue; }
@@ -45,9 +46,20 @@ static class Program
 
 	static void click(string name)
 	{
-		GameObject target = GameObject.Find(name);
+		GameObject target = Scenes.find(name);
 		if (target == null || slid_in(target.transform)) { if (!GUI.press(name)) Console.WriteLine("no " + name + " in view"); }
 		else if (!EventSystem.click(target)) Console.WriteLine("nothing takes a click on " + name);
+	}
+
+	// The pointer moves onto the object (leaving the one it was on).
+	static GameObject s_hovered;
+	static void hover(string name)
+	{
+		GameObject target = Scenes.find(name);
+		if (target == null || slid_in(target.transform)) { Console.WriteLine("no " + name + " in view"); return; }
+		if (s_hovered != null) EventSystem.hover(s_hovered, false);
+		s_hovered = target;
+		if (!EventSystem.hover(target, true)) Console.WriteLine("nothing takes the pointer on " + name);
 	}
 
 	static void key(string arg)
@@ -75,17 +87,26 @@ static class Program
 	}
 
 	// The text-mode screen: what came into view or left it this frame (graphics not fully transparent, texts, buttons) outside slid-in panels,
-	// what OnGUI drew, the clip each audio source plays and the audio mixer's volumes.
+	// what OnGUI drew, the clip each audio source plays, the audio mixer's volumes, the renderers of the world with the tile (x,z)
+	// they are over, and where the enabled cameras look.
 	static void print_view_changes()
 	{
 		Dictionary<string, string> now = new Dictionary<string, string>();
 		foreach (Graphic graphic in Object.FindObjectsOfType(typeof(Graphic)))
 		{
 			Text text = graphic as Text;
-			if (graphic.color.a > 0f && (text == null || text.text != "") && !slid_in(graphic.transform)) now[path(graphic.transform)] = text == null ? "" : " \"" + text.text + "\"";
+			if (graphic.enabled && graphic.color.a > 0f && (text == null || text.text != "") && !slid_in(graphic.transform)) now[path(graphic.transform)] = text == null ? "" : " \"" + text.text + "\"";
+		}
+		foreach (Renderer renderer in Object.FindObjectsOfType(typeof(Renderer)))
+			if (renderer.enabled) now[path(renderer.transform) + string.Format(" at {0:0},{1:0}", renderer.transform.position.x, renderer.transform.position.z)] = "";
+		foreach (Camera camera in Object.FindObjectsOfType(typeof(Camera)))
+		{
+			Vector3 at = camera.transform.position, forward = camera.transform.forward;
+			if (forward.y < -0.01f) at -= forward * (at.y / forward.y);
+			if (camera.enabled) now[path(camera.transform)] = string.Format(" looks at {0:0},{1:0} turned {2:0} zoom {3:0}", at.x, at.z, camera.transform.eulerAngles.y, camera.orthographicSize);
 		}
 		foreach (Button button in Object.FindObjectsOfType(typeof(Button)))
-			if (!slid_in(button.transform)) now[path(button.transform)] = " [button]";
+			if (!slid_in(button.transform) && (button.GetComponent<Graphic>() == null || button.GetComponent<Graphic>().enabled)) now[path(button.transform)] = " [button]";
 		foreach (GUI.Drawn drawn in GUI.drawn)
 			if (drawn.owner != null) now[path(drawn.owner.transform) + "/" + drawn.text] = drawn.button ? " [GUI button]" : " [GUI label]";
 		foreach (AudioSource source in Object.FindObjectsOfType(typeof(AudioSource)))
