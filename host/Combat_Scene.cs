@@ -174,15 +174,6 @@ public static partial class Scenes
 		return records(typeof(UI_Battle_Menu), "Menu_Button_Definition", definitions);
 	}
 
-	static UI_Experience_Panel experience_panel(GameObject parent)
-	{
-		GameObject go = node("experience", parent, typeof(UI_Experience_Panel));
-		fill(go.GetComponent<UI_Experience_Panel>(), "m_fill_image", image("fill", go, 1f), "m_highlight_image", image("highlight", go, 1f),
-		  "m_xp_progress_label", text("progress", go), "m_xp_label", label("xp", go, "xp"), "m_unlock_label", text("unlocks", go), "m_current_level_label", text("level", go),
-		  "m_soundFX_XP_filling", new AudioClip(), "m_soundFX_level_up", new AudioClip());
-		return go.GetComponent<UI_Experience_Panel>();
-	}
-
 	// A turn banner: its slide-out clip ends by forwarding its event to the game state machine; the panel then slides back in.
 	static UI_Slide_Panel banner(string name, GameObject parent, E_Game_State_Event_Type completes)
 	{
@@ -314,111 +305,6 @@ public static partial class Scenes
 		return prefab(go).GetComponent<UI_Action_Detail>();
 	}
 
-	// The conversation panels: portraits, a dialogue panel on each side, the background tint and the skip button.
-	static Conversation_UI_Controller conversation_ui()
-	{
-		GameObject portrait = node("portrait", null, typeof(UI_Character_Portrait));
-		fill(portrait.GetComponent<UI_Character_Portrait>(), "m_image", image("image", portrait, 1f));
-		GameObject dialogue = node("dialogue_panel", null, typeof(UI_Dialogue_Panel), typeof(Sound_Manager_Anim_Event_Helper));
-		GameObject root = node("panel", dialogue);
-		UI_Slide_Panel slide = panel("slide", root);
-		GameObject glossary = node("glossary", root, typeof(UI_Glossary_Panel));
-		fill(glossary.GetComponent<UI_Glossary_Panel>(), "m_slide_panel", add_panel(glossary), "m_definition_label", text("definition", glossary));
-		button("frame", slide.gameObject, dialogue.GetComponent<UI_Dialogue_Panel>(), "on_frame_click");
-		UnityEvent hidden = new UnityEvent();
-		hidden.add_persistent_listener(dialogue.GetComponent<UI_Dialogue_Panel>(), "animation_complete_hide_root");
-		fill(slide, "m_on_slide_in_complete", new List<UnityEvent> { hidden });
-		fill(dialogue.GetComponent<UI_Dialogue_Panel>(), "m_root_object", root, "m_slide_panel", slide, "m_speaker_text_ui", text("speaker", slide.gameObject),
-		  "m_dialogue_text_ui", text("text", slide.gameObject), "m_glossary_panel", glossary.GetComponent<UI_Glossary_Panel>(), "m_soundFX_text_change", new AudioClip(),
-		  "m_audio_event_helper", dialogue.GetComponent<Sound_Manager_Anim_Event_Helper>());
-		GameObject go = node("conversation_ui", null, typeof(Conversation_UI_Controller));
-		GameObject skip = node("skip", go, typeof(UI_Skip_Button));
-		fill(skip.GetComponent<UI_Skip_Button>(), "m_parent_panel", go.GetComponent<Conversation_UI_Controller>(), "m_highlight_image", image("highlight", skip, 1f));
-		fill(go.GetComponent<Conversation_UI_Controller>(), "m_portrait_prefab", prefab(portrait).GetComponent<UI_Character_Portrait>(), "m_portrait_anchor", node("portraits", go).transform,
-		  "m_dialogue_panel_prefab", prefab(dialogue).GetComponent<UI_Dialogue_Panel>(), "m_epilogue_panel_prefab", dialogue.GetComponent<UI_Dialogue_Panel>(),
-		  "m_left_side_dialogue_anchor", node("left", go).transform, "m_right_side_dialogue_anchor", node("right", go).transform,
-		  "m_background_tint", image("tint", go, 0.5f).gameObject, "m_skip_button", skip.GetComponent<UI_Skip_Button>());
-		return prefab(go).GetComponent<Conversation_UI_Controller>();
-	}
-
-	static UI_Tutorial_Slide tutorial_slide()
-	{
-		GameObject go = node("tutorial_slide", null, typeof(UI_Tutorial_Slide));
-		UI_Slide_Panel slide = panel("slide", go);
-		UnityEvent closed = new UnityEvent();
-		closed.add_persistent_listener(go.GetComponent<UI_Tutorial_Slide>(), "on_finished_closing");
-		fill(slide, "m_on_slide_in_complete", new List<UnityEvent> { closed });
-		button("close", slide.gameObject, go.GetComponent<UI_Tutorial_Slide>(), "on_close");
-		GameObject collider = button("background", go, go.GetComponent<UI_Tutorial_Slide>(), "on_close");
-		collider.SetActive(false);
-		fill(go.GetComponent<UI_Tutorial_Slide>(), "m_slide_panel", slide, "m_title", text("title", slide.gameObject), "m_label", text("text", slide.gameObject),
-		  "m_bg_collider", collider, "m_soundFX_panel_appear", new AudioClip());
-		return prefab(go).GetComponent<UI_Tutorial_Slide>();
-	}
-
-	// The customisation menu before a battle: the party, the skill slots of the selected member and the coins of a slot.
-	static UI_Skill_Menu skill_menu(GameObject parent)
-	{
-		GameObject go = node("skill_menu", parent, typeof(UI_Skill_Menu));
-		UI_Skill_Menu menu = go.GetComponent<UI_Skill_Menu>();
-		UI_Slide_Panel party = panel("party", go);
-		button("close", party.gameObject, menu, "close_skill_menu");
-		string[] members = { "diona", "nephele", "brasidas", "scylax" };
-		UI_Slide_Panel[] member_panels = new UI_Slide_Panel[4];
-		UI_Slide_Panel[] selected_panels = new UI_Slide_Panel[4];
-		List<N_combat_path.Character_Definition> characters = new List<N_combat_path.Character_Definition>();
-		for (int index = 0; index < 4; index++)
-		{
-			member_panels[index] = panel(members[index], party.gameObject);
-			button("select", member_panels[index].gameObject, menu, "select_" + members[index]);
-			selected_panels[index] = panel("selected", member_panels[index].gameObject);
-			label("name", selected_panels[index].gameObject, members[index]);
-			characters.Add(Resources.Load<N_combat_path.Character_Definition>("Party/" + members[index]));
-		}
-		UI_Slide_Panel[] portrait_panels = { panel("portrait_0", go), panel("portrait_1", go) };
-		GameObject slots = node("slots", go, typeof(UI_Skill_Slot_Menu));
-		UI_Slide_Panel slots_panel = add_panel(slots);
-		UI_Skill_Slot[] slot_list = new UI_Skill_Slot[4];
-		for (int index = 0; index < 4; index++)
-		{
-			GameObject slot = button("slot_" + index, slots);
-			slot.GetComponent<Button>().onClick.add_persistent_listener(menu, "select_slot", index);
-			slot.AddComponent<UI_Skill_Slot>();
-			fill(slot.GetComponent<UI_Skill_Slot>(), "m_coin", image("coin", slot, 1f), "m_label", text("label", slot), "m_empty_coin_sprite", new Sprite(), "m_slot_index", index);
-			slot_list[index] = slot.GetComponent<UI_Skill_Slot>();
-		}
-		fill(slots.GetComponent<UI_Skill_Slot_Menu>(), "m_slide_panel", slots_panel, "m_skill_slots", slot_list);
-		GameObject coins = node("coins", go, typeof(UI_Skill_Coin_Menu));
-		UI_Slide_Panel coins_panel = add_panel(coins);
-		UI_Skill_Coin[] coin_list = new UI_Skill_Coin[6];
-		for (int index = 0; index < coin_list.Length; index++)
-		{
-			GameObject coin = button("coin_" + index, coins);
-			coin.GetComponent<Button>().onClick.add_persistent_listener(coins.GetComponent<UI_Skill_Coin_Menu>(), "select_coin", index);
-			coin.AddComponent<UI_Skill_Coin>();
-			fill(coin.GetComponent<UI_Skill_Coin>(), "m_coin", image("image", coin, 1f), "m_highlight", image("highlight", coin, 1f), "m_lock", image("lock", coin, 1f));
-			coin_list[index] = coin.GetComponent<UI_Skill_Coin>();
-		}
-		UI_Slide_Panel exit = panel("exit", coins);
-		button("exit", exit.gameObject, menu, "exit_coin_menu");
-		UI_Slide_Panel equip = panel("equip", coins);
-		button("equip", equip.gameObject, coins.GetComponent<UI_Skill_Coin_Menu>(), "equip");
-		UI_Slide_Panel unlock = panel("unlock", coins);
-		button("unlock", unlock.gameObject, coins.GetComponent<UI_Skill_Coin_Menu>(), "unlock");
-		fill(coins.GetComponent<UI_Skill_Coin_Menu>(), "m_skill_menu", menu, "m_coins", coin_list, "m_slide_panel", coins_panel, "m_exit_slide_panel", exit,
-		  "m_equip_slide_panel", equip, "m_unlock_slide_panel", unlock, "m_ability_name", text("name", coins), "m_ability_description", text("description", coins),
-		  "m_ability_damage_healing", text("amount", coins), "m_ability_damage_healing_label", text("amount_label", coins),
-		  "m_status_modifier_sprites", images(coins, "status", 2), "m_status_modifier_labels", texts(coins, "status_label", 2),
-		  "m_status_sprites", new Sprite[(int)Buff.E_Buff_Category.EBC_COUNT], "m_soundFX_unlock", new AudioClip(), "m_soundFX_locked", new AudioClip());
-		fill(menu, "m_customizable_characters", characters, "m_experience_panel", experience_panel(party.gameObject), "m_available_skill_points_label", text("points", party.gameObject),
-		  "m_party_slide_panel", party, "m_party_member_slide_panels", member_panels, "m_diona_slide_panel", selected_panels[0], "m_nephele_slide_panel", selected_panels[1],
-		  "m_brasidas_slide_panel", selected_panels[2], "m_scylax_slide_panel", selected_panels[3], "m_slots_menu", slots.GetComponent<UI_Skill_Slot_Menu>(),
-		  "m_slots_menu_slide_panel", slots_panel, "m_coins_menu", coins.GetComponent<UI_Skill_Coin_Menu>(), "m_coins_menu_slide_panel", coins_panel,
-		  "m_portraits", new[] { image("portrait", portrait_panels[0].gameObject, 1f), image("portrait", portrait_panels[1].gameObject, 1f) },
-		  "m_portrait_slide_panels", portrait_panels, "m_character_sprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() });
-		return menu;
-	}
-
 	// A tile cap prefab: its highlight renderers and the collider a click on the tile reaches (Tile_Hover_Helper through an EventTrigger).
 	static Tile_Cap tile_cap(Block_Mesh_Level.E_Block_Surface_Type surface)
 	{
@@ -461,59 +347,6 @@ public static partial class Scenes
 		node("collider", go, typeof(Collider));
 		fill(go.GetComponent<Particle>(), "m_animation", go.GetComponent<Animation>(), "m_renderers", new List<Renderer>(), "m_texture_swappers", new List<Particle_Facing_Texture_Swapper>());
 		return prefab(go).GetComponent<Particle>();
-	}
-
-	// A registered prefab (out of the scene); instances are active.
-	static GameObject prefab(GameObject root)
-	{
-		Resources.add("combat_scene/" + root.name, root);
-		root.SetActive(true);
-		return root;
-	}
-
-	// A panel that slides with its animator, slid in at first; its clips' end events come from Clip_Events.
-	static UI_Slide_Panel panel(string name, GameObject parent, params Type[] components)
-	{
-		return add_panel(node(name, parent, components));
-	}
-
-	static UI_Slide_Panel add_panel(GameObject go)
-	{
-		UI_Slide_Panel panel = go.AddComponent<UI_Slide_Panel>();
-		fill(panel, "m_animator", go.AddComponent<Animator>(), "m_slide_out_dependencies", new List<UI_Slide_Panel>(), "m_slide_in_dependencies", new List<UI_Slide_Panel>(),
-		  "m_on_slide_out_complete", new List<UnityEvent>(), "m_on_slide_in_complete", new List<UnityEvent>());
-		go.AddComponent<Clip_Events>();
-		return panel;
-	}
-
-	static Text label(string name, GameObject parent, string value)
-	{
-		Text label = text(name, parent);
-		label.text = value;
-		return label;
-	}
-
-	static Image[] images(GameObject parent, string name, int count)
-	{
-		Image[] list = new Image[count];
-		for (int index = 0; index < count; index++) list[index] = image(name + "_" + index, parent, 1f);
-		return list;
-	}
-
-	static Text[] texts(GameObject parent, string name, int count)
-	{
-		Text[] list = new Text[count];
-		for (int index = 0; index < count; index++) list[index] = text(name + "_" + index, parent);
-		return list;
-	}
-
-	// An EventTrigger entry of the object calling target's method.
-	static void trigger(GameObject go, EventTriggerType type, Object target, string method)
-	{
-		EventTrigger events = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
-		EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
-		entry.callback.add_persistent_listener(target, method);
-		events.triggers.Add(entry);
 	}
 
 	// An array of a nested [Serializable] type (private ones too), one field list (as fill takes) per element.

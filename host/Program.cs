@@ -12,7 +12,9 @@ static class Program
 {
 	const float C_FRAME_SECONDS = 1f / 30f;
 	const int C_FRAMES_PER_COMMAND = 10;
-	const string C_USAGE = "commands: click <object name or path, tile x z, actor x z, or GUI button text> | hover <object, tile x z or actor x z> | key <letter> [up] | frames <n> | console <command line> | quit";
+	const string C_USAGE = "commands: click <object name or path, tile x z, actor x z, or GUI button text> [\"word\"] | hover <object, tile x z or actor x z> | press <object> | release"
+	  + " | set <slider or dropdown> <value> | key <letter> [up] | frames <n> | console <command line> | quit";
+	const string C_SCREEN_FILE = "screen.txt";
 
 	static readonly Dictionary<string, string> s_in_view = new Dictionary<string, string>();
 
@@ -20,6 +22,13 @@ static class Program
 	static int Main(string[] args)
 	{
 		if (args.Length > 0) Application.set_persistent_data_path(args[0]);
+		// As Unity's player does, the screen mode last set is kept for the next start.
+		string screen_file = System.IO.Path.Combine(Application.persistentDataPath, C_SCREEN_FILE);
+		if (System.IO.File.Exists(screen_file))
+		{
+			string[] screen = System.IO.File.ReadAllText(screen_file).Split(' ');
+			Screen.SetResolution(int.Parse(screen[0]), int.Parse(screen[1]), bool.Parse(screen[2]));
+		}
 		SceneManager.set_scene_builder(Scenes.build);
 		SceneManager.LoadScene("intro");
 		run_frames(C_FRAMES_PER_COMMAND);
@@ -35,20 +44,50 @@ static class Program
 			if (words[0] == "quit") break;
 			else if (words[0] == "click") click(arg);
 			else if (words[0] == "hover") hover(arg);
+			else if (words[0] == "press") { if (!EventSystem.press(Scenes.find(arg))) Console.WriteLine("nothing takes the pointer on " + arg); }
+			else if (words[0] == "release") EventSystem.release();
+			else if (words[0] == "set") set(arg);
 			else if (words[0] == "key") key(arg);
 			else if (words[0] == "console") console(arg);
 			else if (words[0] == "frames" && int.TryParse(arg, out count)) { run_frames(count); continue; }
 			else Console.WriteLine(C_USAGE);
 			run_frames(C_FRAMES_PER_COMMAND);
 		}
+		System.IO.Directory.CreateDirectory(Application.persistentDataPath);
+		System.IO.File.WriteAllText(screen_file, Screen.width + " " + Screen.height + " " + Screen.fullScreen);
 		return 0;
 	}
 
+	// A quoted word after the object puts the pointer on that word of its text first.
 	static void click(string name)
 	{
+		int quote = name.IndexOf(" \"");
+		string word = quote > 0 ? name.Substring(quote + 2).TrimEnd('"') : null;
+		if (word != null) name = name.Substring(0, quote);
 		GameObject target = Scenes.find(name);
-		if (target == null || slid_in(target.transform)) { if (!GUI.press(name)) Console.WriteLine("no " + name + " in view"); }
+		Text text = target == null || word == null ? null : target.GetComponent<Text>();
+		if (text != null && text.text.Contains(word))
+		{
+			UICharInfo letter = text.cachedTextGenerator.GetCharactersArray()[text.text.IndexOf(word)];
+			Input.set_mouse_position(text.rectTransform.TransformPoint(letter.cursorPos + new Vector2(letter.charWidth / 2f, -text.fontSize / 2f)));
+		}
+		if (target == null || slid_in(target.transform) || (target.GetComponent<Graphic>() != null && !target.GetComponent<Graphic>().enabled))
+		{
+			if (!GUI.press(name)) Console.WriteLine("no " + name + " in view");
+		}
 		else if (!EventSystem.click(target)) Console.WriteLine("nothing takes a click on " + name);
+	}
+
+	// Drags a slider's handle to the value, or picks a dropdown's option of that index.
+	static void set(string arg)
+	{
+		int space = arg.LastIndexOf(' ');
+		GameObject target = space > 0 ? Scenes.find(arg.Substring(0, space)) : null;
+		float value;
+		if (target == null || !float.TryParse(arg.Substring(space + 1), out value)) Console.WriteLine("no " + arg + " in view");
+		else if (target.GetComponent<Slider>() != null) target.GetComponent<Slider>().value = value;
+		else if (target.GetComponent<Dropdown>() != null) target.GetComponent<Dropdown>().value = (int)value;
+		else Console.WriteLine(arg.Substring(0, space) + " is no slider or dropdown");
 	}
 
 	// The pointer moves onto the object (leaving the one it was on).
@@ -111,6 +150,7 @@ static class Program
 			if (drawn.owner != null) now[path(drawn.owner.transform) + "/" + drawn.text] = drawn.button ? " [GUI button]" : " [GUI label]";
 		foreach (AudioSource source in Object.FindObjectsOfType(typeof(AudioSource)))
 			if (source.isPlaying && source.clip != null) now[path(source.transform) + "/AudioSource[" + Array.IndexOf(source.GetComponents<AudioSource>(), source) + "]"] = " plays " + source.clip.name;
+		now["screen"] = string.Format(" {0} x {1} {2}", Screen.width, Screen.height, Screen.fullScreen ? "fullscreen" : "windowed");
 		foreach (KeyValuePair<string, float> volume in Scenes.s_master_mixer.parameters) now["master_mixer/" + volume.Key] = string.Format(" {0:0.0} dB", volume.Value);
 		foreach (KeyValuePair<string, string> shown in new List<KeyValuePair<string, string>>(s_in_view))
 			if (!now.ContainsKey(shown.Key)) { Console.WriteLine(string.Format("[{0:0.00}s] - {1}", Time.time, shown.Key)); s_in_view.Remove(shown.Key); }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventSystem: the host's pointer gestures (click, hover, drag) delivered to handlers as Unity's event system does.
+// Stand-in for Unity's UnityEngine.EventSystems.EventSystem: the host's pointer gestures (click, hover, drag, press and release) delivered to handlers as Unity's event system does.
 using System;
 using System.Collections.Generic;
 
@@ -23,6 +23,24 @@ namespace UnityEngine.EventSystems {
 			}
 			return handled;
 		}
+
+		// Host API: press the pointer on target and hold it (pointer down to the first object up the hierarchy that handles it)...
+		public static bool press(GameObject target) {
+			if (!can_hit(target)) return false;
+			PointerEventData data = pointer();
+			s_held = execute_hierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+			return s_held != null;
+		}
+
+		// ...and release it there: pointer up to the pressed object.
+		public static bool release() {
+			GameObject held = s_held;
+			s_held = null;
+			PointerEventData data = pointer();
+			return held != null && execute<IPointerUpHandler>(held, h => h.OnPointerUp(data));
+		}
+
+		static GameObject s_held;
 
 		// Host API: press on target at Input.mousePosition, move by delta, release. A move past the drag threshold
 		// sends begin drag, drag (with this delta) and end drag to the drag handler; otherwise it is a click.
