@@ -140,7 +140,7 @@ public class Conversation_UI_Controller : MonoBehaviour
 
     public static void set_conversation_line(string speaker_name, string line)
     {
-        if (!m_self_reference.gameObject.activeSelf)
+        if (!m_self_reference.m_background_tint.gameObject.activeSelf)
         {
             m_self_reference.m_background_tint.gameObject.SetActive(true);
         }

@@ -112,7 +112,7 @@ public class Tutorial_System : MonoBehaviour
             }
         }
 
-        if(m_slide_queue.Count > 0)
+        if(m_slide_queue.Count > 0 && !is_slide_open())
         {
             show_next_slide();
         }
@@ -135,6 +135,7 @@ public class Tutorial_System : MonoBehaviour
     public void on_tutorial_slide_closed(bool never_show_again)
     {
         m_never_show_tutorials = never_show_again;
+        m_slide_open = false;
 
         if(!m_never_show_tutorials && m_slide_queue.Count > 0)
         {
