@@ -24,7 +24,7 @@ public class Dialogue_File_Tests {
 		Assert.Equal("Where it all began: the Agora of Athens.", drs.get_narrative_map_description("sh1_athens_agora").m_dialogue);
 		Assert.Equal("We passed through here.", drs.get_narrative_map_description("sh2_sparta").m_dialogue);
 		dialogue_chunk depart = drs.get_depart_description("INTRO", "sh1_athens_agora", "cp_0_start_1_athens_agora");
-		Assert.Equal("Diona(diona)", depart.m_speaker);
+		Assert.Equal("Diona", depart.m_speaker);
 		Assert.Equal("Home to Athens. The Agora will be crowded today.", depart.m_dialogue);
 	}
 
