@@ -25,7 +25,6 @@ public static partial class Scenes
 		  "m_default_zoom_factor", 7f, "m_max_zoom_factor", 12f, "m_camera_mode_definitions", records(typeof(Combat_Camera), "Camera_Mode_Definition", modes));
 		roots.Add(camera);
 		roots.Add(node("sequence_controller", null, typeof(Sequence_Controller)));
-		roots.Add(node("tutorial_system", null, typeof(Tutorial_System)));
 
 		GameObject level = node("combat_path", null, typeof(Combat_Path), typeof(Combat_Path_Event_Listener), typeof(Buff_Controller), typeof(Gadget_Controller),
 		  typeof(Platform_Controller), typeof(Objective_Controller), typeof(Base_Level), typeof(Tile_Cap_Controller), typeof(Effects_Controller), typeof(Particle_Controller));

@@ -28,7 +28,7 @@ public static partial class Scenes
 
 	static void build_hub()
 	{
-		List<GameObject> roots = new List<GameObject> { node("camera", null, typeof(Camera)), load_screen(), save_popup(), node("tutorial_system", null, typeof(Tutorial_System)) };
+		List<GameObject> roots = new List<GameObject> { node("camera", null, typeof(Camera)), load_screen(), save_popup() };
 		GameObject hub = node("social_hub", null, typeof(RectTransform), typeof(Canvas), typeof(Social_Hub), typeof(Social_Hub_UI));
 		((RectTransform)hub.transform).sizeDelta = new Vector2(1920f, 1080f);
 		Social_Hub_UI hub_ui = hub.GetComponent<Social_Hub_UI>();
