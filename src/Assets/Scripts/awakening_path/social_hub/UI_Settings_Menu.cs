@@ -82,6 +82,7 @@ namespace N_game
 				
 				m_resolutions_dropdown.AddOptions(resolution_options);
 				m_resolutions_dropdown.value = (selection != -1) ? selection : 0;
+				on_resolution_changed(m_resolutions_dropdown.value);
 				m_resolutions_dropdown.RefreshShownValue();
 				
 				
