@@ -376,20 +376,4 @@ public static partial class Scenes
 			}
 		}
 	}
-
-	// What a click or the pointer is on: "tile X Z" (the collider of the tile cap there, while it takes clicks), "actor X Z" (the collider
-	// of the actor model standing there), else the object of that name or path.
-	public static GameObject find(string name)
-	{
-		string[] words = name.Split(' ');
-		int x, z;
-		if (words.Length != 3 || (words[0] != "tile" && words[0] != "actor") || !int.TryParse(words[1], out x) || !int.TryParse(words[2], out z)) return GameObject.Find(name);
-		foreach (Collider collider in Object.FindObjectsOfType(typeof(Collider)))
-		{
-			Vector3 at = collider.transform.position;
-			bool kind = words[0] == "tile" ? collider.GetComponent<Tile_Hover_Helper>() != null : collider.GetComponent<Actor_Hover_Helper>() != null;
-			if (kind && collider.enabled && Mathf.RoundToInt(at.x / Base_Level.m_block_size.x) == x && Mathf.RoundToInt(at.z / Base_Level.m_block_size.z) == z) return collider.gameObject;
-		}
-		return null;
-	}
 }

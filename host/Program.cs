@@ -58,19 +58,9 @@ static class Program
 		return 0;
 	}
 
-	// A quoted word after the object puts the pointer on that word of its text first.
 	static void click(string name)
 	{
-		int quote = name.IndexOf(" \"");
-		string word = quote > 0 ? name.Substring(quote + 2).TrimEnd('"') : null;
-		if (word != null) name = name.Substring(0, quote);
 		GameObject target = Scenes.find(name);
-		Text text = target == null || word == null ? null : target.GetComponent<Text>();
-		if (text != null && text.text.Contains(word))
-		{
-			UICharInfo letter = text.cachedTextGenerator.GetCharactersArray()[text.text.IndexOf(word)];
-			Input.set_mouse_position(text.rectTransform.TransformPoint(letter.cursorPos + new Vector2(letter.charWidth / 2f, -text.fontSize / 2f)));
-		}
 		if (target == null || slid_in(target.transform) || (target.GetComponent<Graphic>() != null && !target.GetComponent<Graphic>().enabled))
 		{
 			if (!GUI.press(name)) Console.WriteLine("no " + name + " in view");
