@@ -97,11 +97,13 @@ public class Animated_Portrait
                 // this off-screen animation completes.
 
                 m_anim = E_Portrait_Anim.EPA_APPEAR;
+                m_portrait.transform.localPosition = m_position;
+                m_portrait.transform.localScale = m_scale;
             }
             else
             {
-                m_position = time_animating * ((m_target_kf.position - m_prev_kf.position) / C_ANIMATION_DURATION);
-                m_scale = time_animating * ((m_target_kf.scale - m_prev_kf.scale) / C_ANIMATION_DURATION);
+                m_position = m_prev_kf.position + time_animating * ((m_target_kf.position - m_prev_kf.position) / C_ANIMATION_DURATION);
+                m_scale = m_prev_kf.scale + time_animating * ((m_target_kf.scale - m_prev_kf.scale) / C_ANIMATION_DURATION);
             }
 
             if(m_is_animating)

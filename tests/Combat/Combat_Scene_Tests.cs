@@ -7,6 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Scene_Play;
 
 /// <summary> cp_0_intro played from a new game in the host's scenes, as a player clicks it. </summary>
 public class Combat_Scene_Tests : System.IDisposable {
@@ -30,19 +31,6 @@ public class Combat_Scene_Tests : System.IDisposable {
 		click("intro_ui/title_menu/begin");
 		click("intro_ui/profile_menu/slot_0/select");
 		frames(60);
-	}
-
-	private static void frames(int count) {
-		for (int frame = 0; frame < count; frame++) Player_Loop.run_frame(1f / 30f);
-	}
-
-	private static void click(string name) {
-		Assert.True(EventSystem.click(Scenes.find(name)), name);
-		frames(10);
-	}
-
-	private static string text(string path) {
-		return GameObject.Find(path).GetComponent<Text>().text;
 	}
 
 	private static void start_battle() {
