@@ -1,6 +1,6 @@
 // The Unity player's part: the social hub scene that every hub of the game map names ("sh_hub"), with blank art.
 // The objects the hub code finds or has serialized into it: Social_Hub and Social_Hub_UI with the hotspots, the menu buttons,
-// the conversation UI, the tutorial slide, the story map, the geographic map, the skill menu and the settings menu.
+// the conversation UI, the tutorial slide, the story map, the geographic map, the skill menu and the settings menu; and a camera.
 using System.Collections.Generic;
 using N_game;
 using N_social_hub;
@@ -28,7 +28,7 @@ public static partial class Scenes
 
 	static void build_hub()
 	{
-		List<GameObject> roots = new List<GameObject> { node("camera", null, typeof(Camera)), load_screen(), save_popup() };
+		List<GameObject> roots = new List<GameObject> { node("camera", null, typeof(Camera)) };
 		GameObject hub = node("social_hub", null, typeof(RectTransform), typeof(Canvas), typeof(Social_Hub), typeof(Social_Hub_UI));
 		((RectTransform)hub.transform).sizeDelta = new Vector2(1920f, 1080f);
 		Social_Hub_UI hub_ui = hub.GetComponent<Social_Hub_UI>();

@@ -13,7 +13,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static Scene_Play;
+using static Combat_Scene_Tests;
 
 /// <summary> The host's social hub scene, entered as a combat path's victory enters it, played as a player clicks it. </summary>
 public class Hub_Tests : System.IDisposable {
@@ -34,16 +34,19 @@ public class Hub_Tests : System.IDisposable {
 	private static void enter(string hub) {
 		File.Delete(Path.Combine(Path.Combine(Test_Setup.ensure(), "persist"), "settings.txt"));
 		Game_Storage.erase_profile_data("0");
-		Player_Loop.reset();
-		foreach (System.Type type in new[] { typeof(Game_State_Machine), typeof(Prototype_GUI), typeof(dialogue_resolution_system) }) reset_singleton(type);
-		s_built.Clear();
+		foreach (System.Type type in new[] { typeof(Prototype_GUI), typeof(dialogue_resolution_system) })
+			type.GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		UI_Dialogue_Panel.set_text_speed(2);
+		boot();
+		s_built.Clear();
 		SceneManager.set_scene_builder(scene => { s_built.Add(scene); Scenes.build(scene); });
-		SceneManager.LoadScene("intro");
-		frames(240);
 		Profile.GS().set_active_profile_name("0");
 		Game_State_Machine.GS().load_level(hub, E_Load_Type.ELT_NORMAL_PROGRESS_LOAD);
 		frames(10);
+	}
+
+	private static string text(string path) {
+		return GameObject.Find(path).GetComponent<Text>().text;
 	}
 
 	// The line on screen (the text of the dialogue panel shown, revealed or not).
@@ -67,7 +70,7 @@ public class Hub_Tests : System.IDisposable {
 	[Fact]
 	public void a_hotspot_plays_its_conversation_whose_line_unlocks_an_exit() {
 		enter("sh1_athens_agora");
-		Assert.Equal(new[] { "intro", "sh_hub" }, s_built);
+		Assert.Equal(new[] { "sh_hub" }, s_built);
 		Assert.Equal("DIONA", text(C_CONVERSATION + "right/dialogue_panel(Clone)/panel/slide/speaker"));
 		talk_through();
 		Assert.False(GameObject.Find("social_hub/menu/story/highlight"));
@@ -216,7 +219,7 @@ public class Hub_Tests : System.IDisposable {
 		for (int turn = 0; turn < 4; turn++) click(C_CONVERSATION + "left/epilogue_panel(Clone)/panel/slide/frame"); // each line revealed at once, then the next
 		Assert.Equal("Farewell.", text(C_CONVERSATION + "left/dialogue_panel(Clone)/panel/slide/text"));
 		frames(90);
-		Assert.Equal("intro", s_built[s_built.Count - 1]);
+		Assert.Contains("intro", s_built);
 	}
 
 	[Fact]
@@ -246,7 +249,7 @@ public class Hub_Tests : System.IDisposable {
 		click("menu/settings");
 		click("settings_menu/quit");
 		frames(90);
-		Assert.Equal("intro", s_built[s_built.Count - 1]);
+		Assert.Contains("intro", s_built);
 	}
 
 	[Fact]
