@@ -6,7 +6,6 @@ using N_game;
 using N_social_hub;
 using N_social_hub_ui;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 

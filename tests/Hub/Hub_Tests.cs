@@ -26,10 +26,6 @@ public class Hub_Tests : System.IDisposable {
 		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
-	private static void reset_singleton(System.Type type) {
-		type.GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-	}
-
 	// The title with no saved settings, then the hub loaded as the victory of the path before it loads it.
 	private static void enter(string hub) {
 		File.Delete(Path.Combine(Path.Combine(Test_Setup.ensure(), "persist"), "settings.txt"));
