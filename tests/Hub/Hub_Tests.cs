@@ -96,7 +96,7 @@ public class Hub_Tests : System.IDisposable {
 		Assert.Equal("Go well, Diona. I will watch the road.", line().Replace("<color=#00000000>", "").Replace("</color>", ""));
 		talk_through();
 		frames(10);
-		Assert.Equal("cp_level", s_built[s_built.Count - 1]);
+		Assert.Equal(Game_Map.GS().get_combat_path_asset_name("cp_1_2_sparta"), s_built[s_built.Count - 1]);
 		Assert.Contains("cp_1_2_sparta", Player_Progress_Data.get_active().get_current_path());
 	}
 
@@ -197,7 +197,7 @@ public class Hub_Tests : System.IDisposable {
 		click("hotspots/elder");
 		talk_through();
 		frames(10);
-		Assert.Equal("cp_level", s_built[s_built.Count - 1]);
+		Assert.Equal(Game_Map.GS().get_combat_path_asset_name("cp_2_3_isle_of_circe"), s_built[s_built.Count - 1]);
 		Assert.Contains("cp_2_3_isle_of_circe", Player_Progress_Data.get_active().get_current_path());
 
 		Game_State_Machine.GS().load_level("sh8_rhodes", E_Load_Type.ELT_NORMAL_PROGRESS_LOAD);
