@@ -97,7 +97,7 @@ public class Level_Tests : System.IDisposable {
 		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
 		Play.click("battle_menu/buttons/button_3");
 		Play.frames(90);
-		Assert.Equal("Captain", actor("Captain").get_name());
+		Assert.True(actor("Captain").is_alive());
 		Play.click("left/dialogue_panel(Clone)/panel/slide/frame");
 		Play.frames(150);
 		Assert.Equal("cp_unfinished", SceneManager.GetActiveScene().name);
