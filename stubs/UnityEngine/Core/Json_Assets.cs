@@ -56,7 +56,10 @@ namespace UnityEngine {
 		// The tree is built first (the root registered, so out of the scene and never awake), then the components are filled.
 		void prefab(JObject json) {
 			m_root = node(json, null);
-			foreach (KeyValuePair<Component, JToken> c in m_components) fill(c.Key, c.Value, 0);
+			foreach (KeyValuePair<Component, JToken> c in m_components) {
+				fill(c.Key, c.Value, 0);
+				if (c.Value["m_Enabled"] != null && c.Key is Behaviour) ((Behaviour)c.Key).enabled = (bool)c.Value["m_Enabled"];
+			}
 		}
 		GameObject node(JObject json, Transform parent) {
 			foreach (JProperty p in json.Properties())
@@ -117,7 +120,7 @@ namespace UnityEngine {
 				for (int i = 0; i < array.Count && i < fs.Length; i++) set(target, fs[i], array[i], depth);
 				if (array.Count > fs.Length) warn("[" + fs.Length + "]", target.GetType());
 			} else foreach (JProperty p in ((JObject)json).Properties()) {
-				if (p.Name == "$class") continue;
+				if (p.Name == "$class" || p.Name == "m_Enabled" && target is Behaviour) continue;
 				FieldInfo f = fs.FirstOrDefault(x => x.Name == p.Name);
 				if (f == null) warn(p.Name, target.GetType()); else set(target, f, p.Value, depth);
 			}
