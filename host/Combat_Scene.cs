@@ -58,6 +58,7 @@ public static partial class Scenes
 		roots.Add(level);
 		roots.Add(combat_ui(cameras.transform.Find("main_camera/camera").GetComponent<Camera>()));
 		roots.Add(node("debug_menu", null, typeof(Debug_Menu)));
+		roots.Add(node("orb_clips", null, typeof(Orb_Clips)));
 		foreach (GameObject root in roots) root.SetActive(true);
 	}
 
@@ -366,7 +367,49 @@ public static partial class Scenes
 		fill(system.GetComponent<Particle_Facing_Texture_Swapper>(), "m_left_facing_texture", new Texture2D(), "m_right_facing_texture", new Texture2D());
 		fill(go.GetComponent<Particle>(), "m_animation", go.GetComponent<Animation>(), "m_sprite_renderer", go.GetComponent<SpriteRenderer>(), "m_renderers", new List<Renderer>(),
 		  "m_texture_swappers", new List<Particle_Facing_Texture_Swapper> { system.GetComponent<Particle_Facing_Texture_Swapper>() });
+		if (type == "EPT_Hit_Magic") magic_flash(go, system.GetComponent<ParticleSystem>());
 		return prefab(go).GetComponent<Particle>();
+	}
+
+	// The magic hit's clip also dims the scene light and turns its targets blue and back (Effects_Controller_Animation_Helper's fields,
+	// keyed off before it ends), and emits its system from 0.1 to 0.4 s (Particle_Emission_Anim_Event).
+	static void magic_flash(GameObject go, ParticleSystem system)
+	{
+		Effects_Controller_Animation_Helper helper = go.AddComponent<Effects_Controller_Animation_Helper>();
+		fill(helper, "m_target_scene_light_intensity", 0.4f, "m_target_actors_replace_color", new Color(0.3f, 0.5f, 1f, 1f));
+		fill(go.AddComponent<Particle_Emission_Anim_Event>(), "m_particle_systems",
+		  records(typeof(Particle_Emission_Anim_Event), "Particle_System_List", new object[] { "particle_systems", new[] { system } }));
+		AnimationClip clip = go.GetComponent<Animation>().clip;
+		AnimationCurve on = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.45f, 1f), new Keyframe(0.5f, 0f));
+		AnimationCurve pulse = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 1f), new Keyframe(0.4f, 0f), new Keyframe(0.5f, 0f));
+		foreach (string field in new[] { "scene_light_intensity", "target_actors_color" }) clip.SetCurve("", typeof(Effects_Controller_Animation_Helper), "m_is_animating_" + field, on);
+		foreach (string field in new[] { "m_normalized_scene_light_intensity", "m_target_actors_replace_factor" }) clip.SetCurve("", typeof(Effects_Controller_Animation_Helper), field, pulse);
+		clip.AddEvent(new AnimationEvent { functionName = "emit", time = 0.1f });
+		clip.AddEvent(new AnimationEvent { functionName = "stop_emit", time = 0.4f });
+	}
+
+	// The animator controller of Scylax's orbs: its OUTRO clip ends with the event OUTRO_COMPLETE (their Anim_Event_Forwarder passes it on);
+	// the other triggers play clips without events.
+	class Orb_Clips : MonoBehaviour
+	{
+		const float C_CLIP_SECONDS = 0.25f;
+		readonly Dictionary<Anim_Event_Forwarder, float> m_outro_ends = new Dictionary<Anim_Event_Forwarder, float>();
+
+		void LateUpdate()
+		{
+			foreach (Anim_Event_Forwarder forwarder in FindObjectsOfType(typeof(Anim_Event_Forwarder)))
+			{
+				Animator animator = forwarder.GetComponent<Animator>();
+				if (animator.is_trigger_set("OUTRO")) m_outro_ends[forwarder] = Time.time + C_CLIP_SECONDS;
+				foreach (string trigger in new[] { "INTRO", "BLUE_INTRO", "BLUE", "OUTRO" }) animator.ResetTrigger(trigger);
+			}
+			foreach (KeyValuePair<Anim_Event_Forwarder, float> outro in new List<KeyValuePair<Anim_Event_Forwarder, float>>(m_outro_ends))
+				if (outro.Key == null || Time.time >= outro.Value)
+				{
+					m_outro_ends.Remove(outro.Key);
+					if (outro.Key != null) outro.Key.SendMessage("anim_string_event", "OUTRO_COMPLETE");
+				}
+		}
 	}
 
 	// An array of a nested [Serializable] type (private ones too), one field list (as fill takes) per element.

@@ -125,7 +125,7 @@ public class Effects_Tests : System.IDisposable {
 		Play.frames(220);
 		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hop(Clone)"));
 		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
-		Assert.True(GameObject.Find("team_player/Scylax/orbs").transform.GetChild(0).gameObject.activeSelf);
+		Assert.True(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
 	}
 }
 
