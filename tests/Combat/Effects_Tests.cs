@@ -26,9 +26,10 @@ public class Effects_Tests : System.IDisposable {
 		Play.start_battle();
 	}
 
-	// The actor standing at x,z uses its ability of that button on the actor (or tile) at the target (none: on itself).
-	private static void plan(string source, int ability, string target = null) {
+	// The actor standing at x,z (moving first to the tile given) uses its ability of that button on the actor (or tile) at the target (none: on itself).
+	private static void plan(string source, int ability, string target = null, string move = null) {
 		Play.click(source);
+		if (move != null) Play.click(move);
 		Play.click("action_detail(Clone)/main/abilities/ability_" + ability);
 		if (target != null) Play.click(target);
 		Play.click("action_detail(Clone)/confirm/confirm");
@@ -55,8 +56,46 @@ public class Effects_Tests : System.IDisposable {
 		Assert.Equal(new Game_Position(0, 0, 2), actor("Brasidas").get_position());
 		Assert.Equal(2, actor("Sentry").get_health());
 		Assert.Equal(9, actor("Crusader").get_health());
-		Assert.Equal(1f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
+		Assert.Equal(2f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
 		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
+	}
+
+	private static bool has_buff(Actor target, string buff) {
+		return Combat_Path.GS().get_buff_controller().get_active_buff_entries().Exists(entry => entry.buff_actor == target && entry.instance.is_instance_of(Resources.Load<Buff>("Buffs/" + buff)));
+	}
+
+	// Two turns: Brasidas fells a barrel and Diona's dash hits its corpse (overkill), Nephele stands by Diona (together) and shoots the Sentry,
+	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form. Then Scylax gathers
+	// past his orbs (outro) and converts intensity, Brasidas strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask,
+	// and the enraged king charges Diona and tosses her behind him.
+	[Fact]
+	public void two_turns_of_passives_relocation_cleansing_and_the_charge() {
+		training();
+		plan("actor 2 1", 0, "actor 3 1", "tile 3 2");
+		plan("actor 1 5", 0, "actor 0 1", "tile 1 3");
+		plan("actor 1 1", 2, "actor 4 1");
+		plan("actor 0 3", 1);
+		Play.confirm_plan();
+		Play.frames(60);
+		Assert.True(has_buff(actor("Nephele"), "empowered"));
+		Play.frames(210);
+		Assert.True(has_buff(actor("Diona"), "empowered"));
+		Assert.False(has_buff(actor("Nephele"), "empowered"));
+		Play.frames(400);
+		Assert.Equal(new Game_Position(4, 0, 0), actor("Artaxerxes").get_position());
+		Assert.True(has_buff(actor("Artaxerxes"), "second_form"));
+		Assert.Empty(Combat_Path.GS().get_gadget_controller().get_gadgets_for_gadget_info(Resources.Load<Gadget_Info>("Gadgets/artubak")));
+		plan("actor 0 3", 1);
+		plan("actor 3 2", 0, "actor 3 3");
+		plan("actor 1 3", 5, "actor 3 2");
+		plan("actor 3 1", 0, "actor 4 1");
+		Play.confirm_plan();
+		Play.frames(120);
+		Assert.False(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
+		Play.frames(580);
+		Assert.False(has_buff(actor("Brasidas"), "weakened"));
+		Assert.Equal(1f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
+		Assert.Equal(new Game_Position(2, 0, 1), actor("Diona").get_position());
 	}
 
 	[Fact]

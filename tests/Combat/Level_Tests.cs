@@ -123,8 +123,8 @@ public class Level_Tests : System.IDisposable {
 		Play.frames(100);
 		Play.click("actor 3 3");
 		Play.click("tile 4 3");
-		Assert.Equal("shot", GameObject.Find("action_detail(Clone)/main/abilities/ability_6").GetComponent<UI_Ability_Button>().get_ability_info().get_id());
-		Play.click("action_detail(Clone)/main/abilities/ability_6");
+		Assert.Equal("shot", GameObject.Find("action_detail(Clone)/main/abilities/ability_5").GetComponent<UI_Ability_Button>().get_ability_info().get_id());
+		Play.click("action_detail(Clone)/main/abilities/ability_5");
 		Play.click("actor 6 3");
 		Play.click("action_detail(Clone)/confirm/confirm");
 		Play.confirm_plan();
