@@ -64,7 +64,7 @@ public class Effects_Tests : System.IDisposable {
 		return Combat_Path.GS().get_buff_controller().get_active_buff_entries().Exists(entry => entry.buff_actor == target && entry.instance.is_instance_of(Resources.Load<Buff>("Buffs/" + buff)));
 	}
 
-	// Two turns: Brasidas fells a barrel and Diona's dash hits its corpse (overkill), Nephele stands by Diona (together) and shoots the Sentry,
+	// Two turns: Brasidas fells a barrel and Diona's dash hits its corpse (overkill), Nephele stands by Diona (together) and takes the altar,
 	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form. Then Scylax gathers
 	// past his orbs (outro) and converts intensity, Brasidas strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask,
 	// and the enraged king charges Diona and tosses her behind him.
@@ -72,7 +72,7 @@ public class Effects_Tests : System.IDisposable {
 	public void two_turns_of_passives_relocation_cleansing_and_the_charge() {
 		training();
 		plan("actor 2 1", 0, "actor 3 1", "tile 3 2");
-		plan("actor 1 5", 0, "actor 0 1", "tile 1 3");
+		plan("actor 1 5", 6, null, "tile 1 3");
 		plan("actor 1 1", 2, "actor 4 1");
 		plan("actor 0 3", 1);
 		Play.confirm_plan();
@@ -81,6 +81,8 @@ public class Effects_Tests : System.IDisposable {
 		Play.frames(210);
 		Assert.True(has_buff(actor("Diona"), "empowered"));
 		Assert.False(has_buff(actor("Nephele"), "empowered"));
+		Assert.Equal(new[] { "altar" }, Combat_Path.GS().get_active_checkpoints());
+		Assert.Null(actor("Nephele").get_local_ability());
 		Play.frames(400);
 		Assert.Equal(new Game_Position(4, 0, 0), actor("Artaxerxes").get_position());
 		Assert.True(has_buff(actor("Artaxerxes"), "second_form"));
