@@ -65,9 +65,9 @@ public class Effects_Tests : System.IDisposable {
 	}
 
 	// Two turns: Brasidas fells a barrel and Diona's dash hits its corpse (overkill), Nephele stands by Diona (together) and takes the altar,
-	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form. Then Scylax gathers
-	// past his orbs (outro) and converts intensity, Brasidas strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask,
-	// and the enraged king charges Diona and tosses her behind him.
+	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form, and the Crusader's
+	// blue fire flashes Brasidas blue (the magic hit's clip). Then Scylax gathers past his orbs (outro) and converts intensity, Brasidas
+	// strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask, and the enraged king charges Diona and tosses her behind him.
 	[Fact]
 	public void two_turns_of_passives_relocation_cleansing_and_the_charge() {
 		training();
@@ -87,6 +87,9 @@ public class Effects_Tests : System.IDisposable {
 		Assert.Equal(new Game_Position(4, 0, 0), actor("Artaxerxes").get_position());
 		Assert.True(has_buff(actor("Artaxerxes"), "second_form"));
 		Assert.Empty(Combat_Path.GS().get_gadget_controller().get_gadgets_for_gadget_info(Resources.Load<Gadget_Info>("Gadgets/artubak")));
+		MaterialPropertyBlock flashed = new MaterialPropertyBlock();
+		actor("Brasidas").get_model().get_sprite_renderer().GetPropertyBlock(flashed);
+		Assert.Equal(new Color(0.3f, 0.5f, 1f, 1f), flashed.GetColor("_ReplaceColor"));
 		plan("actor 0 3", 1);
 		plan("actor 3 2", 0, "actor 3 3");
 		plan("actor 1 3", 5, "actor 3 2");
