@@ -67,7 +67,8 @@ public class Effects_Tests : System.IDisposable {
 	// Two turns: Brasidas fells a barrel and Diona's dash hits its corpse (overkill), Nephele stands by Diona (together) and takes the altar,
 	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form, and the Crusader's
 	// blue fire flashes Brasidas blue (the magic hit's clip). Then Scylax gathers past his orbs (outro) and converts intensity, Brasidas
-	// strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask, and the enraged king charges Diona and tosses her behind him.
+	// strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask (both barrels: the achievement), and the enraged king
+	// charges Diona and tosses her behind him.
 	[Fact]
 	public void two_turns_of_passives_relocation_cleansing_and_the_charge() {
 		training();
@@ -101,6 +102,7 @@ public class Effects_Tests : System.IDisposable {
 		Assert.False(has_buff(actor("Brasidas"), "weakened"));
 		Assert.Equal(1f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
 		Assert.Equal(new Game_Position(2, 0, 1), actor("Diona").get_position());
+		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["CHALLENGE_DESTROY_BARRELS"]);
 	}
 
 	[Fact]
