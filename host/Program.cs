@@ -121,26 +121,28 @@ static class Program
 	static void print_view_changes()
 	{
 		Dictionary<string, string> now = new Dictionary<string, string>();
-		foreach (Graphic graphic in Object.FindObjectsOfType(typeof(Graphic)))
+		// One search of the world a frame (a search goes through every component, the prefabs' too): the graphics, renderers, cameras, buttons and audio sources are behaviours.
+		Behaviour[] live = (Behaviour[])Object.FindObjectsOfType(typeof(Behaviour));
+		foreach (Graphic graphic in Array.FindAll(live, b => b is Graphic))
 		{
 			Text text = graphic as Text;
 			Image image = graphic as Image;
 			if (graphic.enabled && graphic.color.a > 0f && (text == null || text.text != "") && !slid_in(graphic.transform))
 				now[path(graphic.transform)] = text != null ? " \"" + text.text + "\"" : image != null && image.sprite != null && image.sprite.name != "" ? " " + image.sprite.name : "";
 		}
-		foreach (Renderer renderer in Object.FindObjectsOfType(typeof(Renderer)))
+		foreach (Renderer renderer in Array.FindAll(live, b => b is Renderer))
 			if (renderer.enabled) now[path(renderer.transform) + string.Format(" at {0:0},{1:0}", renderer.transform.position.x, renderer.transform.position.z)] = look(renderer);
-		foreach (Camera camera in Object.FindObjectsOfType(typeof(Camera)))
+		foreach (Camera camera in Array.FindAll(live, b => b is Camera))
 		{
 			Vector3 at = camera.transform.position, forward = camera.transform.forward;
 			if (forward.y < -0.01f) at -= forward * (at.y / forward.y);
 			if (camera.enabled) now[path(camera.transform)] = string.Format(" looks at {0:0},{1:0} turned {2:0} zoom {3:0}", at.x, at.z, camera.transform.eulerAngles.y, camera.orthographicSize);
 		}
-		foreach (Button button in Object.FindObjectsOfType(typeof(Button)))
+		foreach (Button button in Array.FindAll(live, b => b is Button))
 			if (!slid_in(button.transform) && (button.GetComponent<Graphic>() == null || button.GetComponent<Graphic>().enabled)) now[path(button.transform)] = " [button]";
 		foreach (GUI.Drawn drawn in GUI.drawn)
 			if (drawn.owner != null) now[path(drawn.owner.transform) + "/" + drawn.text] = drawn.button ? " [GUI button]" : " [GUI label]";
-		foreach (AudioSource source in Object.FindObjectsOfType(typeof(AudioSource)))
+		foreach (AudioSource source in Array.FindAll(live, b => b is AudioSource))
 			if (source.isPlaying && source.clip != null) now[path(source.transform) + "/AudioSource[" + Array.IndexOf(source.GetComponents<AudioSource>(), source) + "]"] = " plays " + source.clip.name;
 		now["screen"] = string.Format(" {0} x {1} {2}", Screen.width, Screen.height, Screen.fullScreen ? "fullscreen" : "windowed");
 		foreach (KeyValuePair<string, float> volume in Scenes.s_master_mixer.parameters) now["master_mixer/" + volume.Key] = string.Format(" {0:0.0} dB", volume.Value);
