@@ -1,4 +1,3 @@
-using System.Reflection;
 using N_application;
 using N_combat_path;
 using N_game;
@@ -14,7 +13,7 @@ public class Combat_Scene_Tests : System.IDisposable {
 	// The combat's listeners stay registered with the Event_System singleton: the next test gets a new one.
 	public void Dispose() {
 		Player_Loop.reset();
-		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Test_Setup.forget(typeof(Event_System));
 	}
 
 	// A new game in slot 0: the title, the profile menu, cp_0_intro's intro resumed (Diona's line read and closed), up to its pre-battle menu.
@@ -38,8 +37,7 @@ public class Combat_Scene_Tests : System.IDisposable {
 	// The program started again: its game state, events, achievements and profile anew, the title up.
 	internal static void boot() {
 		Player_Loop.reset();
-		foreach (System.Type type in new[] { typeof(Game_State_Machine), typeof(Event_System), typeof(Achievement_Tracker), typeof(Profile) })
-			type.GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Test_Setup.forget(typeof(Game_State_Machine), typeof(Event_System), typeof(Achievement_Tracker), typeof(Profile));
 		SceneManager.set_scene_builder(Scenes.build);
 		SceneManager.LoadScene("intro");
 		frames(240);

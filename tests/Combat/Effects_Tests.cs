@@ -11,7 +11,7 @@ public class Effects_Tests : System.IDisposable {
 
 	public void Dispose() {
 		Player_Loop.reset();
-		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Test_Setup.forget(typeof(Event_System));
 	}
 
 	private static Actor actor(string name) {
@@ -180,7 +180,7 @@ public class Damage_Rules_Tests : System.IDisposable {
 
 	public void Dispose() {
 		Player_Loop.reset();
-		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Test_Setup.forget(typeof(Event_System));
 	}
 
 	private static uint damage(E_Damage_Type type, params E_Defense_Type[] defenses) {

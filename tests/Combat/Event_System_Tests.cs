@@ -34,7 +34,7 @@ public class Event_System_Tests {
 
 	private static Recording_Listener[] create_listeners(int count) {
 		Player_Loop.reset();
-		typeof(Event_System).GetField("m_self_reference", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null); // none left by a scene
+		Test_Setup.forget(typeof(Event_System)); // none left by a scene
 		Recording_Listener[] listeners = new Recording_Listener[count];
 		for (int i = 0; i < count; ++i) {
 			listeners[i] = new GameObject("listener " + i).AddComponent<Recording_Listener>();

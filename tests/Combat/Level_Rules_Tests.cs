@@ -46,7 +46,7 @@ public class Level_Rules_Tests {
 
 	[Fact]
 	public void the_steam_vent_fires_at_the_end_of_every_third_turn_from_the_second_and_runs_dry_after_eight() {
-		typeof(Event_System).GetField("m_self_reference", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+		Test_Setup.forget(typeof(Event_System));
 		Combat_Path_Data data = create(new[] { new[] { 0, 0 } });
 		data.gadgets.Add(new Combat_Path_Data.Gadget_Data(Resources.Load<Gadget_Info>("Gadgets/steam_vent"), at(1, 0, 0)));
 		Combat_Path combat_path = load(data);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using N_criteria_interal;
 using N_criteria_shared;
 using N_detail_manager;
@@ -91,12 +90,11 @@ public class Dialogue_File_Tests {
 	public void the_lines_of_auto_load_can_be_played_as_soon_as_the_dialogue_system_exists() {
 		Player_Loop.reset();
 		Resources.add("Game_Data/Dialogue/auto_load", new TextAsset("Version: 1\nhello\nDiona(diona)\n|BeGiN DiAlOgUe|\nHello.\n" + C_CHUNK_END));
-		FieldInfo self = typeof(dialogue_resolution_system).GetField("m_self_reference", BindingFlags.NonPublic | BindingFlags.Static);
-		self.SetValue(null, null);
+		Test_Setup.forget(typeof(dialogue_resolution_system));
 
 		dialogue_resolution_system.GS().get_detail_manager().set_detail("situation", "start_trigger", "true");
 		Assert.Equal("Hello.", dialogue_resolution_system.GS().resolve_dialogue().m_dialogue);
-		self.SetValue(null, null);
+		Test_Setup.forget(typeof(dialogue_resolution_system));
 		Player_Loop.reset();
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using N_application;
 using N_game;
 using UnityEngine;
@@ -9,7 +8,7 @@ public class String_Table_Tests {
 
 	[Fact]
 	public void the_driver_loads_the_shipped_tables_and_an_id_missing_from_them_reads_as_itself() {
-		typeof(String_Table).GetField("m_self_reference", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Test_Setup.forget(typeof(String_Table));
 		Player_Loop.reset();
 		new GameObject("game_systems").AddComponent<Game_Systems>();
 

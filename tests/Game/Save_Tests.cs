@@ -18,7 +18,7 @@ public class Save_Tests : System.IDisposable {
 
 	public void Dispose() {
 		Player_Loop.reset();
-		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Test_Setup.forget(typeof(Event_System));
 	}
 
 	private static Actor actor(string name) {

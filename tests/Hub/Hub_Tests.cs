@@ -23,15 +23,14 @@ public class Hub_Tests : System.IDisposable {
 
 	public void Dispose() {
 		Player_Loop.reset();
-		typeof(Event_System).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Test_Setup.forget(typeof(Event_System));
 	}
 
 	// The title with no saved settings, then the hub loaded as the victory of the path before it loads it.
 	private static void enter(string hub) {
 		File.Delete(Path.Combine(Path.Combine(Test_Setup.ensure(), "persist"), "settings.txt"));
 		Game_Storage.erase_profile_data("0");
-		foreach (System.Type type in new[] { typeof(Prototype_GUI), typeof(dialogue_resolution_system) })
-			type.GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Test_Setup.forget(typeof(Prototype_GUI), typeof(dialogue_resolution_system));
 		UI_Dialogue_Panel.set_text_speed(2);
 		boot();
 		s_built.Clear();

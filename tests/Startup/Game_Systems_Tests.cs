@@ -9,7 +9,7 @@ public class Game_Systems_Tests {
 	public void the_driver_starts_the_game_state_machine_which_brings_back_the_saved_settings() {
 		Test_Setup.ensure();
 		Player_Loop.reset();
-		typeof(Game_State_Machine).GetField("m_self_reference", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null); // a fresh start, whatever ran before
+		Test_Setup.forget(typeof(Game_State_Machine)); // a fresh start, whatever ran before
 		GameObject systems = new GameObject("game_systems");
 		systems.SetActive(false);
 		systems.AddComponent<Game_Systems>();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using N_game;
 using N_player_progress_data;
 using UnityEngine;
@@ -13,7 +12,7 @@ public class Title_Tests {
 	private static List<string> boot() {
 		Test_Setup.ensure();
 		Player_Loop.reset();
-		typeof(Game_State_Machine).GetField("m_self_reference", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null); // a title state of its own
+		Test_Setup.forget(typeof(Game_State_Machine)); // a title state of its own
 		List<string> built = new List<string>();
 		SceneManager.set_scene_builder(scene => { built.Add(scene); Scenes.build(scene); });
 		SceneManager.LoadScene("intro");
