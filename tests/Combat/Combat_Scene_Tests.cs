@@ -7,14 +7,18 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary> cp_0_intro played from a new game in the host's scenes, as a player clicks it. </summary>
-public class Combat_Scene_Tests : System.IDisposable {
+/// <summary> A class of tests that play a combat or a hub: after each test the stand-in world goes, and so does the Event_System singleton,
+/// with which the combat's listeners stay registered (the next test gets a new one). </summary>
+public abstract class Scene_Tests : System.IDisposable {
 
-	// The combat's listeners stay registered with the Event_System singleton: the next test gets a new one.
 	public void Dispose() {
 		Player_Loop.reset();
 		Test_Setup.forget(typeof(Event_System));
 	}
+}
+
+/// <summary> cp_0_intro played from a new game in the host's scenes, as a player clicks it. </summary>
+public class Combat_Scene_Tests : Scene_Tests {
 
 	// A new game in slot 0: the title, the profile menu, cp_0_intro's intro resumed (Diona's line read and closed), up to its pre-battle menu.
 	internal static void new_game() {

@@ -7,12 +7,7 @@ using Xunit;
 using Play = Combat_Scene_Tests;
 
 /// <summary> The training level cp_training (cp_5_6_thebes), chosen from the title's level chooser of a new game: the party's abilities, the enemies' AI, buffs and particles. </summary>
-public class Effects_Tests : System.IDisposable {
-
-	public void Dispose() {
-		Player_Loop.reset();
-		Test_Setup.forget(typeof(Event_System));
-	}
+public class Effects_Tests : Scene_Tests {
 
 	private static Actor actor(string name) {
 		return Combat_Path.GS().find_actor_by_name(name);
@@ -176,12 +171,7 @@ public class Effects_Tests : System.IDisposable {
 }
 
 /// <summary> The rules the effects rest on: damage by defence type and by height, swaps of immovable actors, on a small test board. </summary>
-public class Damage_Rules_Tests : System.IDisposable {
-
-	public void Dispose() {
-		Player_Loop.reset();
-		Test_Setup.forget(typeof(Event_System));
-	}
+public class Damage_Rules_Tests : Scene_Tests {
 
 	private static uint damage(E_Damage_Type type, params E_Defense_Type[] defenses) {
 		Damage_Calculator.Damage_Calculation damage = new Damage_Calculator.Damage_Calculation(10, null, null);

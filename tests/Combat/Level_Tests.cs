@@ -10,12 +10,7 @@ using Play = Combat_Scene_Tests;
 
 /// <summary> The levels' content played in the host's scenes: cp_0_intro's cinematic and objectives, the ford (cp_ford) with its triggers,
 /// gadgets, bow, raft, mesh and scene helpers, and the unfinished level it leads to. </summary>
-public class Level_Tests : System.IDisposable {
-
-	public void Dispose() {
-		Player_Loop.reset();
-		Test_Setup.forget(typeof(Event_System));
-	}
+public class Level_Tests : Scene_Tests {
 
 	private static Actor actor(string name) {
 		return Combat_Path.GS().find_actor_by_name(name);

@@ -14,12 +14,7 @@ using Xunit;
 using Play = Combat_Scene_Tests;
 
 /// <summary> The saves the game writes as it plays in the host's scenes, and what it reads back: after a restart of the program, a retry or a restart. </summary>
-public class Save_Tests : System.IDisposable {
-
-	public void Dispose() {
-		Player_Loop.reset();
-		Test_Setup.forget(typeof(Event_System));
-	}
+public class Save_Tests : Scene_Tests {
 
 	private static Actor actor(string name) {
 		return Combat_Path.GS().find_actor_by_name(name);

@@ -16,15 +16,10 @@ using Xunit;
 using static Combat_Scene_Tests;
 
 /// <summary> The host's social hub scene, entered as a combat path's victory enters it, played as a player clicks it. </summary>
-public class Hub_Tests : System.IDisposable {
+public class Hub_Tests : Scene_Tests {
 
 	private const string C_CONVERSATION = "social_hub/conversation/conversation_ui(Clone)/";
 	private static readonly List<string> s_built = new List<string>();
-
-	public void Dispose() {
-		Player_Loop.reset();
-		Test_Setup.forget(typeof(Event_System));
-	}
 
 	// The title with no saved settings, then the hub loaded as the victory of the path before it loads it.
 	private static void enter(string hub) {
