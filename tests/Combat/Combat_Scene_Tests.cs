@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using N_application;
 using N_combat_path;
 using N_game;
@@ -38,11 +39,16 @@ public class Combat_Scene_Tests : Scene_Tests {
 		frames(60);
 	}
 
+	// The scenes built since the last boot, in order.
+	internal static readonly List<string> s_built = new List<string>();
+
 	// The program started again: its game state, events, achievements and profile anew, the title up.
 	internal static void boot() {
+		Test_Setup.ensure();
 		Player_Loop.reset();
 		Test_Setup.forget(typeof(Game_State_Machine), typeof(Event_System), typeof(Achievement_Tracker), typeof(Profile));
-		SceneManager.set_scene_builder(Scenes.build);
+		s_built.Clear();
+		SceneManager.set_scene_builder(scene => { s_built.Add(scene); Scenes.build(scene); });
 		SceneManager.LoadScene("intro");
 		frames(240);
 	}

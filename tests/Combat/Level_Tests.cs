@@ -22,7 +22,6 @@ public class Level_Tests : Scene_Tests {
 
 	// cp_1_2_sparta from the title's level chooser: the ford, up to its pre-battle menu.
 	private static void ford() {
-		Test_Setup.ensure();
 		Play.boot();
 		GUI.press("cp_1_2_sparta");
 		Play.frames(90);

@@ -74,7 +74,6 @@ public class Save_Tests : Scene_Tests {
 
 	[Fact]
 	public void the_saved_volumes_are_set_again_when_the_program_starts() {
-		Test_Setup.ensure();
 		Play.boot();
 		Sound_Manager.GS().set_volume(E_Volume_Type.EVT_Music, 0.1f);
 		Assert.True(Game_Storage.save_settings());

@@ -1,16 +1,11 @@
 using N_game;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class Sound_Manager_Tests {
 
 	private static AudioSource music() {
-		Test_Setup.ensure();
-		Player_Loop.reset();
-		SceneManager.set_scene_builder(Scenes.build);
-		SceneManager.LoadScene("intro");
-		Player_Loop.run_frame(0.1f);
+		Combat_Scene_Tests.boot();
 		return Sound_Manager.GS().GetComponents<AudioSource>()[0];
 	}
 

@@ -10,7 +10,6 @@ using N_player_progress_data;
 using N_social_hub;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Combat_Scene_Tests;
@@ -19,7 +18,6 @@ using static Combat_Scene_Tests;
 public class Hub_Tests : Scene_Tests {
 
 	private const string C_CONVERSATION = "social_hub/conversation/conversation_ui(Clone)/";
-	private static readonly List<string> s_built = new List<string>();
 
 	// The title with no saved settings, then the hub loaded as the victory of the path before it loads it.
 	private static void enter(string hub) {
@@ -29,7 +27,6 @@ public class Hub_Tests : Scene_Tests {
 		UI_Dialogue_Panel.set_text_speed(2);
 		boot();
 		s_built.Clear();
-		SceneManager.set_scene_builder(scene => { s_built.Add(scene); Scenes.build(scene); });
 		Profile.GS().set_active_profile_name("0");
 		Game_State_Machine.GS().load_level(hub, E_Load_Type.ELT_NORMAL_PROGRESS_LOAD);
 		frames(10);

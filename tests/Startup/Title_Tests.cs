@@ -2,32 +2,11 @@ using System.Collections.Generic;
 using N_game;
 using N_player_progress_data;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Combat_Scene_Tests;
 
 public class Title_Tests {
-
-	private static List<string> boot() {
-		Test_Setup.ensure();
-		Player_Loop.reset();
-		Test_Setup.forget(typeof(Game_State_Machine)); // a title state of its own
-		List<string> built = new List<string>();
-		SceneManager.set_scene_builder(scene => { built.Add(scene); Scenes.build(scene); });
-		SceneManager.LoadScene("intro");
-		frames(240);
-		return built;
-	}
-
-	private static void frames(int count) {
-		for (int frame = 0; frame < count; frame++) Player_Loop.run_frame(1f / 30f);
-	}
-
-	private static void click(string path) {
-		Assert.True(EventSystem.click(GameObject.Find(path)), path);
-		frames(10);
-	}
 
 	[Fact]
 	public void the_title_shows_its_menu_on_a_click_opens_and_closes_the_credits_and_quits() {
@@ -54,7 +33,7 @@ public class Title_Tests {
 		new GameObject("tutorial_system").AddComponent<Tutorial_System>();
 		Player_Progress_Data.get_active().set_current_path(new List<string> { Player_Progress_Data.C_FIRST_FIGHT_LEVEL_ID, "sh1_athens_agora" });
 		Assert.True(Game_Storage.save_playthrough_details("0"));
-		List<string> built = boot();
+		boot();
 		click("intro_ui/collider");
 		click("intro_ui/title_menu/begin");
 		Assert.Equal("Continue", GameObject.Find("intro_ui/profile_menu/slot_0/select/label").GetComponent<Text>().text);
@@ -63,6 +42,6 @@ public class Title_Tests {
 		click("intro_ui/profile_menu/slot_0/select");
 		Assert.Equal("0", Profile.GS().get_active_profile_name());
 		Assert.Null(GameObject.Find("intro_cinematic_helper"));
-		Assert.Equal(new[] { "intro", "cp_intro", Game_Map.GS().get_social_hub_asset_name("sh1_athens_agora") }, built);
+		Assert.Equal(new[] { "intro", "cp_intro", Game_Map.GS().get_social_hub_asset_name("sh1_athens_agora") }, s_built);
 	}
 }
