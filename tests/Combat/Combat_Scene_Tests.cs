@@ -62,8 +62,12 @@ public class Combat_Scene_Tests : Scene_Tests {
 		frames(10);
 	}
 
-	private static string text(string path) {
+	internal static string text(string path) {
 		return GameObject.Find(path).GetComponent<Text>().text;
+	}
+
+	internal static Actor actor(string name) {
+		return Combat_Path.GS().find_actor_by_name(name);
 	}
 
 	internal static void start_battle() {
@@ -93,7 +97,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 		new_game();
 		Combat_Path combat_path = Combat_Path.GS();
 		Assert.Equal("cp_0_intro", combat_path.get_id());
-		Actor diona = combat_path.find_actor_by_name("Diona"), soldier = combat_path.find_actor_by_name("Soldier");
+		Actor diona = actor("Diona"), soldier = actor("Soldier");
 		Assert.Equal(new Game_Position(1, 0, 1), diona.get_position());
 		Assert.Equal(20, diona.get_health());
 		Assert.Equal("team_enemy", soldier.transform.parent.name);
@@ -144,7 +148,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 		new_game();
 		start_battle();
 		plan_the_strike();
-		Actor diona = Combat_Path.GS().find_actor_by_name("Diona");
+		Actor diona = actor("Diona");
 		Combat_Fate.fate_step step = Combat_Path.GS().get_fate().get_step_for_actor(diona);
 		Assert.True(Combat_Path.GS().get_fate().is_finalized_for_actor(diona));
 		Assert.Equal(new Game_Position(3, 0, 2), step.get_move_target_position());
@@ -164,11 +168,11 @@ public class Combat_Scene_Tests : Scene_Tests {
 		start_battle();
 		confirm_plan();
 		frames(40);
-		Combat_Fate.fate_step step = Combat_Path.GS().find_actor_by_name("Soldier").get_ai().get_fate_step();
+		Combat_Fate.fate_step step = actor("Soldier").get_ai().get_fate_step();
 		Assert.Equal(new Game_Position(1, 0, 2), step.target_move_position);
 		Assert.Equal(new Game_Position(1, 0, 1), step.get_ability_target_position());
 		frames(120);
-		Assert.Equal(8, Combat_Path.GS().find_actor_by_name("Diona").get_health());
+		Assert.Equal(8, actor("Diona").get_health());
 	}
 
 	[Fact]
@@ -177,7 +181,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 		start_battle();
 		plan_the_strike();
 		confirm_plan();
-		Actor diona = Combat_Path.GS().find_actor_by_name("Diona"), soldier = Combat_Path.GS().find_actor_by_name("Soldier");
+		Actor diona = actor("Diona"), soldier = actor("Soldier");
 		frames(40);
 		Assert.Equal(Combat_Path.E_Combat_State.Execution, Combat_Path.GS().get_combat_state());
 		Assert.True(soldier.is_alive());
@@ -227,7 +231,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 		Assert.Equal("retry", text("battle_menu/buttons/button_2/label"));
 		click("battle_menu/buttons/button_2");
 		frames(30);
-		Assert.Equal(20, Combat_Path.GS().find_actor_by_name("Diona").get_health());
+		Assert.Equal(20, actor("Diona").get_health());
 		Assert.Equal("start", text("battle_menu/buttons/button_1/label"));
 	}
 

@@ -5,13 +5,10 @@ using N_game;
 using UnityEngine;
 using Xunit;
 using Play = Combat_Scene_Tests;
+using static Combat_Scene_Tests;
 
 /// <summary> The training level cp_training (cp_5_6_thebes), chosen from the title's level chooser of a new game: the party's abilities, the enemies' AI, buffs and particles. </summary>
 public class Effects_Tests : Scene_Tests {
-
-	private static Actor actor(string name) {
-		return Combat_Path.GS().find_actor_by_name(name);
-	}
 
 	// A new game in slot 0, then the training level from the level chooser, started.
 	private static void training() {

@@ -1,24 +1,15 @@
-using System.Reflection;
 using N_application;
 using N_combat_path;
 using N_game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 using Play = Combat_Scene_Tests;
+using static Combat_Scene_Tests;
 
 /// <summary> The levels' content played in the host's scenes: cp_0_intro's cinematic and objectives, the ford (cp_ford) with its triggers,
 /// gadgets, bow, raft, mesh and scene helpers, and the unfinished level it leads to. </summary>
 public class Level_Tests : Scene_Tests {
-
-	private static Actor actor(string name) {
-		return Combat_Path.GS().find_actor_by_name(name);
-	}
-
-	private static string text(string path) {
-		return GameObject.Find(path).GetComponent<Text>().text;
-	}
 
 	// cp_1_2_sparta from the title's level chooser: the ford, up to its pre-battle menu.
 	private static void ford() {
@@ -159,7 +150,7 @@ public class Level_Tests : Scene_Tests {
 		Assert.True(vent.GetComponent<Animator>().is_trigger_set("hiss"));
 		Assert.NotEqual(Quaternion.identity, vent.transform.Find("valve").localRotation);
 		Assert.NotEqual(Vector3.zero, vent.transform.Find("lid").localPosition);
-		typeof(Camera_Shake_Animation_Helper).GetField("m_is_shaking", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vent.GetComponent<Camera_Shake_Animation_Helper>(), true);
+		Test_Board.set(vent.GetComponent<Camera_Shake_Animation_Helper>(), "m_is_shaking", true);
 		Play.frames(1);
 		Assert.Equal(0.1f, Camera_Controller.GS().get_active_camera_shaker().m_magnitude);
 		Assert.True(GameObject.Find("waypoint(Clone)/ring_1").activeSelf);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Path = System.IO.Path;
 using File = System.IO.File;
-using System.Reflection;
 using N_application;
 using N_combat_path;
 using N_dialogue_internal;
@@ -12,13 +11,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Play = Combat_Scene_Tests;
+using static Combat_Scene_Tests;
 
 /// <summary> The saves the game writes as it plays in the host's scenes, and what it reads back: after a restart of the program, a retry or a restart. </summary>
 public class Save_Tests : Scene_Tests {
-
-	private static Actor actor(string name) {
-		return Combat_Path.GS().find_actor_by_name(name);
-	}
 
 	// A new game in slot 0, then cp_0_start_1_athens_agora (cp_0_intro's ground) from the level chooser, up to its pre-battle menu.
 	private static void first_fight() {
@@ -91,8 +87,8 @@ public class Save_Tests : Scene_Tests {
 		Win_Without_Objective_Data no_kills_by_diona = ScriptableObject.CreateInstance<Win_Without_Objective_Data>();
 		Win_Without_Objective_Data.Restricted_Event kill = new Win_Without_Objective_Data.Restricted_Event { type = Win_Without_Objective_Data.Restricted_Event.E_Type.ET_Actor_Died };
 		kill.restricted_sources = new List<Character_Definition> { Resources.Load<Character_Definition>("Party/Diona") };
-		typeof(Win_Without_Objective_Data).GetField("m_restricted_events", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(no_kills_by_diona, new[] { kill });
-		typeof(Objective_Data).GetField("m_description_string_id", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(no_kills_by_diona, "");
+		Test_Board.set(no_kills_by_diona, "m_restricted_events", new[] { kill });
+		Test_Board.set(no_kills_by_diona, "m_description_string_id", "");
 		Resources.Load<Combat_Path_Data>("Combat_Path/Levels/cp_level").hard_objective = no_kills_by_diona;
 		GUI.press("cp_0_start_1_athens_agora");
 		Play.frames(90);

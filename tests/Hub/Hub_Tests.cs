@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using N_application;
 using N_criteria_shared;
 using N_dialogue_loader;
@@ -30,10 +29,6 @@ public class Hub_Tests : Scene_Tests {
 		Profile.GS().set_active_profile_name("0");
 		Game_State_Machine.GS().load_level(hub, E_Load_Type.ELT_NORMAL_PROGRESS_LOAD);
 		frames(10);
-	}
-
-	private static string text(string path) {
-		return GameObject.Find(path).GetComponent<Text>().text;
 	}
 
 	// The line on screen (the text of the dialogue panel shown, revealed or not).
@@ -287,7 +282,7 @@ public class Animated_Portrait_Tests {
 	public void a_portrait_animates_from_its_start_and_ends_on_its_target() {
 		Player_Loop.reset();
 		UI_Character_Portrait view = new GameObject("portrait").AddComponent<UI_Character_Portrait>();
-		typeof(UI_Character_Portrait).GetField("m_image", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, view.gameObject.AddComponent<Image>());
+		Test_Board.set(view, "m_image", view.gameObject.AddComponent<Image>());
 		Animated_Portrait portrait = new Animated_Portrait(view);
 		Animated_Portrait.Portrait_Keyframe target = Animated_Portrait_Helper.get_target_scale_and_position("diona", E_Portrait_Slots.EPS_LEFT_PRIMARY);
 		portrait.setup_animation(target);
