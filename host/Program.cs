@@ -61,7 +61,7 @@ static class Program
 	static void click(string name)
 	{
 		GameObject target = Scenes.find(name);
-		if (target == null || slid_in(target.transform) || (target.GetComponent<Graphic>() != null && !target.GetComponent<Graphic>().enabled))
+		if (target == null || !shown(target.transform))
 		{
 			if (!GUI.press(name)) Console.WriteLine("no " + name + " in view");
 		}
@@ -139,7 +139,7 @@ static class Program
 			if (camera.enabled) now[path(camera.transform)] = string.Format(" looks at {0:0},{1:0} turned {2:0} zoom {3:0}", at.x, at.z, camera.transform.eulerAngles.y, camera.orthographicSize);
 		}
 		foreach (Button button in Array.FindAll(live, b => b is Button))
-			if (!slid_in(button.transform) && (button.GetComponent<Graphic>() == null || button.GetComponent<Graphic>().enabled)) now[path(button.transform)] = " [button]";
+			if (shown(button.transform)) now[path(button.transform)] = " [button]";
 		foreach (GUI.Drawn drawn in GUI.drawn)
 			if (drawn.owner != null) now[path(drawn.owner.transform) + "/" + drawn.text] = drawn.button ? " [GUI button]" : " [GUI label]";
 		foreach (AudioSource source in Array.FindAll(live, b => b is AudioSource))
@@ -172,6 +172,13 @@ static class Program
 	static string rgb(Color color)
 	{
 		return string.Format("{0:0.##},{1:0.##},{2:0.##}", color.r, color.g, color.b);
+	}
+
+	// Outside slid-in panels, and its graphic (if it has one) turned on.
+	static bool shown(Transform transform)
+	{
+		Graphic graphic = transform.GetComponent<Graphic>();
+		return !slid_in(transform) && (graphic == null || graphic.enabled);
 	}
 
 	static bool slid_in(Transform transform)
