@@ -30,6 +30,13 @@ public class Combat_Scene_Tests : Scene_Tests {
 		frames(100);
 	}
 
+	// A new game in slot 0, then cp_0_start_1_athens_agora (cp_0_intro's ground) from the level chooser, up to its pre-battle menu.
+	internal static void first_fight() {
+		new_game();
+		GUI.press("cp_0_start_1_athens_agora");
+		frames(90);
+	}
+
 	// Slot 0 chosen on the title's profile menu of a program started again.
 	internal static void continue_game() {
 		boot();
@@ -213,15 +220,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 
 	[Fact]
 	public void defeat_shows_its_menu_and_retry_plays_the_combat_path_again() {
-		new_game();
-		start_battle();
-		plan_the_strike();
-		confirm_plan();
-		frames(170);
-		click("battle_menu/buttons/button_3");
-		frames(60);
-		click("left/dialogue_panel(Clone)/panel/slide/frame");
-		frames(40);
+		first_fight();
 		start_battle();
 		confirm_plan();
 		frames(200);

@@ -16,13 +16,6 @@ using static Combat_Scene_Tests;
 /// <summary> The saves the game writes as it plays in the host's scenes, and what it reads back: after a restart of the program, a retry or a restart. </summary>
 public class Save_Tests : Scene_Tests {
 
-	// A new game in slot 0, then cp_0_start_1_athens_agora (cp_0_intro's ground) from the level chooser, up to its pre-battle menu.
-	private static void first_fight() {
-		Play.new_game();
-		GUI.press("cp_0_start_1_athens_agora");
-		Play.frames(90);
-	}
-
 	[Fact]
 	public void a_combat_left_on_the_player_turn_goes_on_after_a_restart_from_that_turn_with_its_hit_points_and_places() {
 		first_fight();
