@@ -4,7 +4,6 @@ using N_combat_path;
 using N_game;
 using UnityEngine;
 using Xunit;
-using Play = Combat_Scene_Tests;
 using static Combat_Scene_Tests;
 
 /// <summary> The training level cp_training (cp_5_6_thebes), chosen from the title's level chooser of a new game: the party's abilities, the enemies' AI, buffs and particles. </summary>
@@ -12,19 +11,19 @@ public class Effects_Tests : Scene_Tests {
 
 	// A new game in slot 0, then the training level from the level chooser, started.
 	private static void training() {
-		Play.new_game();
+		new_game();
 		GUI.press("cp_5_6_thebes");
-		Play.frames(150);
-		Play.start_battle();
+		frames(150);
+		start_battle();
 	}
 
 	// The actor standing at x,z (moving first to the tile given) uses its ability of that button on the actor (or tile) at the target (none: on itself).
 	private static void plan(string source, int ability, string target = null, string move = null) {
-		Play.click(source);
-		if (move != null) Play.click(move);
-		Play.click("action_detail(Clone)/main/abilities/ability_" + ability);
-		if (target != null) Play.click(target);
-		Play.click("action_detail(Clone)/confirm/confirm");
+		click(source);
+		if (move != null) click(move);
+		click("action_detail(Clone)/main/abilities/ability_" + ability);
+		if (target != null) click(target);
+		click("action_detail(Clone)/confirm/confirm");
 	}
 
 	// Turn one: Brasidas rages, Diona tosses him onto the Sentry (he bounces off it), Nephele's volley hits the Crusader, Scylax gathers intensity.
@@ -38,13 +37,13 @@ public class Effects_Tests : Scene_Tests {
 		plan("actor 1 1", 1, "actor 2 1");
 		plan("actor 1 5", 0, "actor 2 3");
 		plan("actor 0 3", 1);
-		Play.confirm_plan();
+		confirm_plan();
 	}
 
 	[Fact]
 	public void the_party_s_first_turn_tosses_bounces_shoots_and_gathers() {
 		first_turn();
-		Play.frames(220);
+		frames(220);
 		Assert.Equal(new Game_Position(0, 0, 2), actor("Brasidas").get_position());
 		Assert.Equal(2, actor("Sentry").get_health());
 		Assert.Equal(9, actor("Crusader").get_health());
@@ -68,15 +67,15 @@ public class Effects_Tests : Scene_Tests {
 		plan("actor 1 5", 6, null, "tile 1 3");
 		plan("actor 1 1", 2, "actor 4 1");
 		plan("actor 0 3", 1);
-		Play.confirm_plan();
-		Play.frames(60);
+		confirm_plan();
+		frames(60);
 		Assert.True(has_buff(actor("Nephele"), "empowered"));
-		Play.frames(210);
+		frames(210);
 		Assert.True(has_buff(actor("Diona"), "empowered"));
 		Assert.False(has_buff(actor("Nephele"), "empowered"));
 		Assert.Equal(new[] { "altar" }, Combat_Path.GS().get_active_checkpoints());
 		Assert.Null(actor("Nephele").get_local_ability());
-		Play.frames(400);
+		frames(400);
 		Assert.Equal(new Game_Position(4, 0, 0), actor("Artaxerxes").get_position());
 		Assert.True(has_buff(actor("Artaxerxes"), "second_form"));
 		Assert.Empty(Combat_Path.GS().get_gadget_controller().get_gadgets_for_gadget_info(Resources.Load<Gadget_Info>("Gadgets/artubak")));
@@ -87,10 +86,10 @@ public class Effects_Tests : Scene_Tests {
 		plan("actor 3 2", 0, "actor 3 3");
 		plan("actor 1 3", 5, "actor 3 2");
 		plan("actor 3 1", 0, "actor 4 1");
-		Play.confirm_plan();
-		Play.frames(120);
+		confirm_plan();
+		frames(120);
 		Assert.False(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
-		Play.frames(580);
+		frames(580);
 		Assert.False(has_buff(actor("Brasidas"), "weakened"));
 		Assert.Equal(1f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
 		Assert.Equal(new Game_Position(2, 0, 1), actor("Diona").get_position());
@@ -100,7 +99,7 @@ public class Effects_Tests : Scene_Tests {
 	[Fact]
 	public void the_enemy_turn_activates_the_sentry_and_the_king_spends_his_command() {
 		first_turn();
-		Play.frames(700);
+		frames(700);
 		Assert.IsType<Greedy_Behavior>(actor("Sentry").get_ai().get_behavior());
 		Assert.Equal(0f, actor("Artaxerxes").get_combat_resource_package().get_resource("command").m_amount);
 		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
@@ -156,11 +155,11 @@ public class Effects_Tests : Scene_Tests {
 	[Fact]
 	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {
 		training();
-		Play.click("actor 1 1");
+		click("actor 1 1");
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
-		Play.click("actor 1 1");
+		click("actor 1 1");
 		first_turn_plan();
-		Play.frames(220);
+		frames(220);
 		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hop(Clone)"));
 		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
 		Assert.True(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);

@@ -4,7 +4,6 @@ using N_game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Play = Combat_Scene_Tests;
 using static Combat_Scene_Tests;
 
 /// <summary> The levels' content played in the host's scenes: cp_0_intro's cinematic and objectives, the ford (cp_ford) with its triggers,
@@ -13,9 +12,9 @@ public class Level_Tests : Scene_Tests {
 
 	// cp_1_2_sparta from the title's level chooser: the ford, up to its pre-battle menu.
 	private static void ford() {
-		Play.boot();
+		boot();
 		GUI.press("cp_1_2_sparta");
-		Play.frames(90);
+		frames(90);
 	}
 
 	private static Vector3 world(int x, int y, int z) {
@@ -26,7 +25,7 @@ public class Level_Tests : Scene_Tests {
 	public void cp_0_intros_cinematic_goes_on_from_the_new_game_signal_with_its_own_events() {
 		Test_Setup.ensure();
 		Game_Storage.erase_profile_data("0");
-		Play.continue_game();
+		continue_game();
 		Transform cinematic_camera = Camera_Controller.GS().get_cinematic_camera().transform;
 		Assert.False(cinematic_camera.Find("blocker").gameObject.activeSelf);
 		Assert.True(cinematic_camera.Find("sky(Clone)").gameObject.activeSelf);
@@ -35,8 +34,8 @@ public class Level_Tests : Scene_Tests {
 		Assert.Equal("DIONA", text("left/dialogue_panel(Clone)/panel/slide/speaker"));
 		Assert.Null(actor("Soldier"));
 
-		Play.click("left/dialogue_panel(Clone)/panel/slide/frame");
-		Play.frames(100);
+		click("left/dialogue_panel(Clone)/panel/slide/frame");
+		frames(100);
 		Assert.Equal(new Game_Position(3, 0, 3), actor("Soldier").get_position());
 		Vector3 diona_draws = actor("Diona").get_model().transform.Find("rig").forward;
 		Assert.Equal(new Vector3(1f, 0f, 1f).normalized.x, diona_draws.x, 3);
@@ -45,18 +44,18 @@ public class Level_Tests : Scene_Tests {
 
 	[Fact]
 	public void cp_0_intros_bonus_and_hard_objectives_fail_when_the_soldier_strikes_first_and_only_the_main_reward_is_won() {
-		Play.new_game();
+		new_game();
 		Assert.Equal("Take no damage", text("battle_menu/banner/bonus_objective/text"));
 		Assert.True(Objective_Controller.GS().is_hard_objective_locked());
-		Play.start_battle();
-		Play.confirm_plan();
-		Play.frames(200);
-		Play.click("actor 1 1");
-		Play.click("action_detail(Clone)/main/abilities/ability_0");
-		Play.click("actor 1 2");
-		Play.click("action_detail(Clone)/confirm/confirm");
-		Play.confirm_plan();
-		Play.frames(170);
+		start_battle();
+		confirm_plan();
+		frames(200);
+		click("actor 1 1");
+		click("action_detail(Clone)/main/abilities/ability_0");
+		click("actor 1 2");
+		click("action_detail(Clone)/confirm/confirm");
+		confirm_plan();
+		frames(170);
 		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
 		Assert.False(Objective_Controller.GS().is_bonus_objective_satisfied());
 		Assert.False(Objective_Controller.GS().is_hard_objective_satisfied());
@@ -75,16 +74,16 @@ public class Level_Tests : Scene_Tests {
 		Assert.Equal(new[] { "road" }, Combat_Path.GS().get_active_checkpoints());
 		Assert.True(Objective_Controller.GS().is_main_objective_satisfied());
 
-		Play.start_battle();
-		Play.confirm_plan();
-		Play.frames(150);
+		start_battle();
+		confirm_plan();
+		frames(150);
 		Assert.Equal(world(6, 0, 4) + new Vector3(0f, 0.001f, 0f), Combat_Path.GS().get_active_waypoint_position());
 		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
-		Play.click("battle_menu/buttons/button_3");
-		Play.frames(90);
+		click("battle_menu/buttons/button_3");
+		frames(90);
 		Assert.True(actor("Captain").is_alive());
-		Play.click("left/dialogue_panel(Clone)/panel/slide/frame");
-		Play.frames(150);
+		click("left/dialogue_panel(Clone)/panel/slide/frame");
+		frames(150);
 		Assert.Equal("cp_unfinished", SceneManager.GetActiveScene().name);
 		Assert.Equal("(Unimplemented cinematic/combat segment)", text("left/dialogue_panel(Clone)/panel/slide/text"));
 	}
@@ -92,11 +91,11 @@ public class Level_Tests : Scene_Tests {
 	[Fact]
 	public void the_raft_carries_diona_across_the_steam_vent_waits_its_turn_and_scalds_the_guard_and_the_bow_finishes_him() {
 		ford();
-		Play.start_battle();
-		Play.click("actor 1 0");
-		Play.click("tile 3 0");
-		Play.confirm_plan();
-		Play.frames(420);
+		start_battle();
+		click("actor 1 0");
+		click("tile 3 0");
+		confirm_plan();
+		frames(420);
 		Actor diona = actor("Diona"), guard = actor("Guard");
 		Assert.Equal(new Game_Position(3, 0, 3), diona.get_position());
 		Assert.Equal(E_Direction.Down, diona.get_facing());
@@ -104,16 +103,16 @@ public class Level_Tests : Scene_Tests {
 		Assert.Equal(5, guard.get_health());
 		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["DAMAGE_STEAM_PIPES"]);
 
-		Play.click("left/dialogue_panel(Clone)/panel/slide/frame");
-		Play.frames(100);
-		Play.click("actor 3 3");
-		Play.click("tile 4 3");
+		click("left/dialogue_panel(Clone)/panel/slide/frame");
+		frames(100);
+		click("actor 3 3");
+		click("tile 4 3");
 		Assert.Equal("shot", GameObject.Find("action_detail(Clone)/main/abilities/ability_5").GetComponent<UI_Ability_Button>().get_ability_info().get_id());
-		Play.click("action_detail(Clone)/main/abilities/ability_5");
-		Play.click("actor 6 3");
-		Play.click("action_detail(Clone)/confirm/confirm");
-		Play.confirm_plan();
-		Play.frames(200);
+		click("action_detail(Clone)/main/abilities/ability_5");
+		click("actor 6 3");
+		click("action_detail(Clone)/confirm/confirm");
+		confirm_plan();
+		frames(200);
 		Assert.False(guard.is_alive());
 	}
 
@@ -133,7 +132,7 @@ public class Level_Tests : Scene_Tests {
 	[Fact]
 	public void the_scene_helpers_run_on_the_background_the_vent_the_raft_and_the_waypoint() {
 		ford();
-		Play.frames(120);
+		frames(120);
 		GameObject statue = GameObject.Find("ruins(Clone)/statue");
 		Assert.Contains(statue.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash,
 			new[] { Animator.StringToHash("statue_activate"), Animator.StringToHash("statue_deactivate") });
@@ -143,7 +142,7 @@ public class Level_Tests : Scene_Tests {
 		GameObject reflection = GameObject.Find("ruins(Clone)/reflection");
 		Assert.Equal(statue.transform.position + new Vector3(-5f, -2f, -2f), reflection.transform.position);
 		statue.GetComponent<SpriteRenderer>().sprite = new Sprite();
-		Play.frames(1);
+		frames(1);
 		Assert.Same(statue.GetComponent<SpriteRenderer>().sprite, reflection.GetComponent<SpriteRenderer>().sprite);
 
 		GameObject vent = GameObject.Find("combat_path/gadgets/vent(Clone)/vent_model(Clone)");
@@ -151,7 +150,7 @@ public class Level_Tests : Scene_Tests {
 		Assert.NotEqual(Quaternion.identity, vent.transform.Find("valve").localRotation);
 		Assert.NotEqual(Vector3.zero, vent.transform.Find("lid").localPosition);
 		Test_Board.set(vent.GetComponent<Camera_Shake_Animation_Helper>(), "m_is_shaking", true);
-		Play.frames(1);
+		frames(1);
 		Assert.Equal(0.1f, Camera_Controller.GS().get_active_camera_shaker().m_magnitude);
 		Assert.True(GameObject.Find("waypoint(Clone)/ring_1").activeSelf);
 	}

@@ -10,7 +10,6 @@ using N_player_progress_data;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Play = Combat_Scene_Tests;
 using static Combat_Scene_Tests;
 
 /// <summary> The saves the game writes as it plays in the host's scenes, and what it reads back: after a restart of the program, a retry or a restart. </summary>
@@ -19,10 +18,10 @@ public class Save_Tests : Scene_Tests {
 	[Fact]
 	public void a_combat_left_on_the_player_turn_goes_on_after_a_restart_from_that_turn_with_its_hit_points_and_places() {
 		first_fight();
-		Play.start_battle();
-		Play.confirm_plan();
-		Play.frames(250);
-		Play.continue_game();
+		start_battle();
+		confirm_plan();
+		frames(250);
+		continue_game();
 		Assert.Equal("cp_0_start_1_athens_agora", Combat_Path.GS().get_id());
 		Assert.Equal(3, Combat_Path.GS().get_turn_count());
 		Assert.Equal(8, actor("Diona").get_health());
@@ -36,11 +35,11 @@ public class Save_Tests : Scene_Tests {
 		first_fight();
 		N_application.Console.get_command_processor().process_command("add_ability_points 700");
 		N_application.Console.get_command_processor().process_command("add_ally 1");
-		Play.start_battle();
-		Play.plan_the_strike();
-		Play.confirm_plan();
-		Play.frames(170);
-		Play.continue_game();
+		start_battle();
+		plan_the_strike();
+		confirm_plan();
+		frames(170);
+		continue_game();
 		Player_Progress_Data progress = Player_Progress_Data.get_active();
 		Assert.Equal(1200u, progress.get_combat_ability_points());
 		Assert.True(progress.is_jackal_acquired());
@@ -53,9 +52,9 @@ public class Save_Tests : Scene_Tests {
 	public void a_path_chosen_on_the_title_plays_and_saves_under_the_uninitialised_profile() {
 		string saves = Path.Combine(Test_Setup.ensure(), "persist");
 		Game_Storage.erase_profile_data("UNINITIALIZED");
-		Play.boot();
+		boot();
 		GUI.press("cp_0_start_1_athens_agora");
-		Play.frames(90);
+		frames(90);
 		Assert.Equal("cp_level", SceneManager.GetActiveScene().name);
 		Assert.True(File.Exists(Path.Combine(saves, "profileUNINITIALIZED_playthrough.txt")));
 		Assert.True(File.Exists(Path.Combine(saves, "profileUNINITIALIZED_retry_combat_state.txt")));
@@ -63,11 +62,11 @@ public class Save_Tests : Scene_Tests {
 
 	[Fact]
 	public void the_saved_volumes_are_set_again_when_the_program_starts() {
-		Play.boot();
+		boot();
 		Sound_Manager.GS().set_volume(E_Volume_Type.EVT_Music, 0.1f);
 		Assert.True(Game_Storage.save_settings());
 		Sound_Manager.GS().set_volume(E_Volume_Type.EVT_Music, 1f);
-		Play.boot();
+		boot();
 		Persistent_Storage.erase("settings.txt");
 		float music_db;
 		Scenes.s_master_mixer.GetFloat("MUSIC_VOLUME", out music_db);
@@ -76,7 +75,7 @@ public class Save_Tests : Scene_Tests {
 
 	[Fact]
 	public void a_saved_combat_pushed_back_restores_places_hit_points_and_fractional_resources_and_the_fallen_stay_down() {
-		Play.new_game();
+		new_game();
 		Win_Without_Objective_Data no_kills_by_diona = ScriptableObject.CreateInstance<Win_Without_Objective_Data>();
 		Win_Without_Objective_Data.Restricted_Event kill = new Win_Without_Objective_Data.Restricted_Event { type = Win_Without_Objective_Data.Restricted_Event.E_Type.ET_Actor_Died };
 		kill.restricted_sources = new List<Character_Definition> { Resources.Load<Character_Definition>("Party/Diona") };
@@ -84,7 +83,7 @@ public class Save_Tests : Scene_Tests {
 		Test_Board.set(no_kills_by_diona, "m_description_string_id", "");
 		Resources.Load<Combat_Path_Data>("Combat_Path/Levels/cp_level").hard_objective = no_kills_by_diona;
 		GUI.press("cp_0_start_1_athens_agora");
-		Play.frames(90);
+		frames(90);
 		Actor diona = actor("Diona"), soldier = actor("Soldier");
 		Combat_Resource action = diona.get_combat_resource_package().get_resource("action");
 		action.m_persist_across_CP_boundary = true;
@@ -112,18 +111,18 @@ public class Save_Tests : Scene_Tests {
 		diona.set_position(new Game_Position(3, 0, 1));
 		Game_Storage.save_combat_state("0");
 		Game_State_Machine.GS().load_level("cp_0_start_1_athens_agora", E_Load_Type.ELT_LOAD_FROM_PROFILE);
-		Play.frames(90);
+		frames(90);
 		Assert.Equal(new Game_Position(3, 0, 1), actor("Diona").get_position());
 
-		Play.click("top_left/pause");
-		Play.frames(20);
-		Play.click("battle_menu/buttons/button_2");
-		Play.frames(90);
+		click("top_left/pause");
+		frames(20);
+		click("battle_menu/buttons/button_2");
+		frames(90);
 		Assert.Equal(new Game_Position(2, 0, 1), actor("Diona").get_position());
 
 		Game_Storage.clear_retry_current_combat_state("0");
 		Game_State_Machine.GS().load_level("cp_0_start_1_athens_agora", E_Load_Type.ELT_LOAD_FROM_PROFILE);
-		Play.frames(90);
+		frames(90);
 		Assert.Equal(new Game_Position(1, 0, 1), actor("Diona").get_position());
 	}
 
