@@ -151,13 +151,16 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Contains("Knock_Up_Actor_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/uppercut").get_ability(actor("Brasidas")).get_effect_timeline(actor("Brasidas"), new Game_Position(1, 0, 1), ref sequence, ref dependencies)));
 	}
 
-	// Planning tints the other actors dark; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
+	// Planning tints the other actors dark and shows a clicked barrel's reach; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
 	[Fact]
 	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {
 		training();
 		click("actor 1 1");
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
 		click("actor 1 1");
+		click("actor 3 1");
+		Assert.Contains(Object.FindObjectsOfType(typeof(MeshRenderer)), cap => cap.name == "enemy_movement" && ((MeshRenderer)cap).enabled);
+		click("actor 3 1");
 		first_turn_plan();
 		frames(220);
 		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hop(Clone)"));
