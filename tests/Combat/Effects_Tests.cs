@@ -57,7 +57,7 @@ public class Effects_Tests : Scene_Tests {
 
 	// Two turns: Brasidas fells a barrel and Diona's dash hits its corpse (overkill), Nephele stands by Diona (together) and takes the altar,
 	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form, and the Crusader's
-	// blue fire flashes Brasidas blue (the magic hit's clip). Then Scylax gathers past his orbs (outro) and converts intensity, Brasidas
+	// blue fire flashes Brasidas blue (the magic hit's clip). Then Scylax's gather counts his 2 intensity, he gathers past his orbs (outro) and converts intensity, Brasidas
 	// strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask (both barrels: the achievement), and the enraged king
 	// charges Diona and tosses her behind him.
 	[Fact]
@@ -82,6 +82,8 @@ public class Effects_Tests : Scene_Tests {
 		MaterialPropertyBlock flashed = new MaterialPropertyBlock();
 		actor("Brasidas").get_model().get_sprite_renderer().GetPropertyBlock(flashed);
 		Assert.Equal(new Color(0.3f, 0.5f, 1f, 1f), flashed.GetColor("_ReplaceColor"));
+		click("actor 0 3");
+		Assert.Equal("2", text("action_detail(Clone)/main/abilities/ability_1/counter/text"));
 		plan("actor 0 3", 1);
 		plan("actor 3 2", 0, "actor 3 3");
 		plan("actor 1 3", 5, "actor 3 2");
