@@ -62,8 +62,8 @@ public static partial class Scenes
 		fill(hub_ui, "m_conversation_ui_prefab", conversation_ui().gameObject, "m_conversation_ui_anchor", node("conversation", hub).transform,
 		  "m_tutorial_slide_prefab", tutorial_slide(), "m_tutorial_slide_anchor", node("tutorial", hub).transform,
 		  "m_general_tutorials", new List<Tutorial_Info> { Resources.Load<Tutorial_Info>("Tutorials/social_hub") }, "m_specific_tutorials", new List<Tutorial_Info>(),
-		  "m_buttons", buttons, "m_story_map", story_map(hub), "m_story_map_button_highlight", highlight, "m_customization_ui", skill_menu(hub),
-		  "m_settings_menu", settings_menu(hub), "m_blocker", blocker, "m_fade_animator", fade.GetComponent<Animator>());
+		  "m_buttons", buttons, "m_story_map", story_map(hub), "m_story_map_button_highlight", highlight,
+		  "m_customization_ui", skill_menu(hub, hub_ui, "on_party_button_pressed"), "m_settings_menu", settings_menu(hub), "m_blocker", blocker, "m_fade_animator", fade.GetComponent<Animator>());
 		geographic_map(hub);
 		roots.Add(hub);
 		foreach (GameObject root in roots) root.SetActive(true);

@@ -252,6 +252,10 @@ public class Hub_Tests : Scene_Tests {
 		Assert.Equal(0u, progress.get_combat_ability_unlocks_available());
 		Assert.Equal("shot", progress.get_optional_ability("Diona", 0));
 		Assert.Contains(Resources.Load<N_combat_path.Character_Definition>("Party/Diona").get_primary_ability_set(), ability => ability != null && ability.get_id() == "shot");
+		click("party/close");
+		frames(20);
+		Assert.False(GameObject.Find("social_hub/blocker"));
+		Assert.False(GameObject.Find("skill_menu/party").GetComponent<UI_Slide_Panel>().is_revealed());
 	}
 
 	[Fact]
