@@ -107,7 +107,8 @@ public static partial class Scenes
 		  "m_planning_status_panel", status.GetComponent<UI_Planning_Status_Panel>(),
 		  "m_conversation_ui_prefab", conversation_ui(), "m_conversation_ui_anchor", node("conversation", cinematic).transform,
 		  "m_tutorial_slide_prefab", tutorial_slide(), "m_tutorial_slide_anchor", node("tutorial", ui).transform,
-		  "m_battle_menu", battle_menu(ui), "m_exit_view_map_button", exit_view_map, "m_customization_ui", skill_menu(ui),
+		  "m_battle_menu", battle_menu(ui), "m_settings_menu", settings_menu(ui, combat_ui, "settings_ui_closed"), "m_exit_view_map_button", exit_view_map,
+		  "m_customization_ui", skill_menu(ui),
 		  "m_planning_banner", banner("player_turn_banner", interactive, E_Game_State_Event_Type.PRE_PLANNING_COMPLETE),
 		  "m_execution_banner", banner("execution_banner", interactive, E_Game_State_Event_Type.PRE_EXECUTION_COMPLETE),
 		  "m_enemy_turn_banner", banner("enemy_turn_banner", interactive, E_Game_State_Event_Type.PRE_ENEMY_TURN_COMPLETE),
@@ -162,13 +163,15 @@ public static partial class Scenes
 		  "m_button_labels", labels, "m_buttons", button_list, "m_icons", icons, "m_panels", messages, "m_skills_button_animator", go.GetComponent<Animator>(),
 		  "m_pre_battle_banner_sprite", new Sprite(), "m_pause_banner_sprite", new Sprite(), "m_victory_banner_sprite", new Sprite(), "m_defeat_banner_sprite", new Sprite(),
 		  "m_pre_battle_menu_button_definitions", menu_buttons(menu, "start", "on_start_battle", "customize", "on_customize", "view map", "on_view_map"),
-		  "m_pause_menu_button_definitions", menu_buttons(menu, "restart", "on_restart_level", "quit to title", "on_quit_to_main_menu"),
-		  "m_victory_menu_button_definitions", menu_buttons(menu, "continue", "on_continue"),
-		  "m_defeat_menu_button_definitions", menu_buttons(menu, "retry", "on_restart_level", "quit to title", "on_quit_to_main_menu"));
+		  "m_pause_menu_button_definitions", menu_buttons(menu, "options", "on_open_options", "travel back", "on_travel_back", "restart", "on_restart_level",
+		    "quit to title", "on_quit_to_main_menu"),
+		  "m_victory_menu_button_definitions", menu_buttons(menu, "play again", "on_play_again", "continue", "on_continue"),
+		  "m_defeat_menu_button_definitions", menu_buttons(menu, "retry", "on_restart_level", "travel back", "on_travel_back"));
 		return menu;
 	}
 
-	// Menu_Button_Definition[]: label, UI_Battle_Menu method, label, method...
+	// Menu_Button_Definition[]: label, UI_Battle_Menu method, label, method... Travel back is left out where no hub precedes: the first fight
+	// (no points won yet) and the first combat path.
 	static Array menu_buttons(UI_Battle_Menu menu, params string[] labels_and_methods)
 	{
 		object[][] definitions = new object[labels_and_methods.Length / 2][];
@@ -176,7 +179,9 @@ public static partial class Scenes
 		{
 			UnityEvent action = new UnityEvent();
 			action.add_persistent_listener(menu, labels_and_methods[2 * index + 1]);
-			definitions[index] = new object[] { "label", labels_and_methods[2 * index], "action", action };
+			bool travel = labels_and_methods[2 * index + 1] == "on_travel_back";
+			definitions[index] = new object[] { "label", labels_and_methods[2 * index], "action", action,
+			  "is_disabled_for_first_fight", travel, "is_disabled_on_first_combat_path", travel };
 		}
 		return records(typeof(UI_Battle_Menu), "Menu_Button_Definition", definitions);
 	}

@@ -168,8 +168,9 @@ public static partial class Scenes
 		fill(go.GetComponent<UI_Geographic_Map>(), "m_visuals_root", visuals, "m_destinations", destinations);
 	}
 
-	// The settings menu, closed: resolution and window mode, the three volumes and the text speed (slider, bar, value label), apply and quit.
-	static UI_Settings_Menu settings_menu(GameObject parent)
+	// The settings menu, closed: resolution and window mode, the three volumes and the text speed (slider, bar, value label), apply and quit;
+	// and its close button, if its scene closes it by one (the hub's blocker closes it there).
+	static UI_Settings_Menu settings_menu(GameObject parent, params object[] close)
 	{
 		GameObject go = node("settings_menu", parent, typeof(UI_Settings_Menu));
 		UI_Settings_Menu menu = go.GetComponent<UI_Settings_Menu>();
@@ -187,6 +188,7 @@ public static partial class Scenes
 		}
 		button("apply", go, menu, "on_apply");
 		button("quit", go, menu, "on_quit");
+		if (close.Length > 0) button("close", go, close);
 		go.SetActive(false);
 		return menu;
 	}

@@ -227,8 +227,9 @@ public class Combat_Scene_Tests : Scene_Tests {
 		confirm_plan();
 		frames(220);
 		Assert.Equal(E_team.enemy_npc, Combat_Path.GS().get_winning_team());
-		Assert.Equal("retry", text("battle_menu/buttons/button_2/label"));
-		click("battle_menu/buttons/button_2");
+		Assert.Equal("retry", text("battle_menu/buttons/button_3/label")); // travel back has no hub to go to on the first combat path
+		Assert.False(GameObject.Find("battle_menu/buttons/button_2"));
+		click("battle_menu/buttons/button_3");
 		frames(30);
 		Assert.Equal(20, actor("Diona").get_health());
 		Assert.Equal("start", text("battle_menu/buttons/button_1/label"));
@@ -272,12 +273,17 @@ public class Combat_Scene_Tests : Scene_Tests {
 	}
 
 	[Fact]
-	public void the_pause_menu_opens_from_planning_and_its_background_resumes() {
+	public void the_pause_menu_opens_from_planning_its_options_close_back_to_it_and_its_background_resumes() {
 		new_game();
 		start_battle();
 		click("top_left/pause");
 		frames(20);
 		Assert.Equal("restart", text("battle_menu/buttons/button_2/label"));
+		Assert.Equal("options", text("battle_menu/buttons/button_1/label")); // no travel back before the first hub
+		click("battle_menu/buttons/button_1");
+		Assert.NotNull(GameObject.Find("combat_ui/settings_menu"));
+		click("settings_menu/close");
+		Assert.Null(GameObject.Find("combat_ui/settings_menu"));
 		Assert.True(GameObject.Find("battle_menu/buttons").GetComponent<UI_Slide_Panel>().is_revealed());
 		click("battle_menu/blocker");
 		frames(20);

@@ -67,8 +67,9 @@ public class Hub_Tests : Scene_Tests {
 	}
 
 	[Fact]
-	public void the_story_map_describes_the_unlocked_path_and_departs_on_it() {
+	public void the_story_map_describes_the_unlocked_path_and_departs_on_it_and_the_pause_menu_travels_back() {
 		enter("sh1_athens_agora");
+		Player_Progress_Data.get_active().add_combat_ability_points(1000); // the first fight's, won before this hub
 		talk_through();
 		click("hotspots/elder");
 		talk_through();
@@ -84,6 +85,15 @@ public class Hub_Tests : Scene_Tests {
 		frames(10);
 		Assert.Equal(Game_Map.GS().get_combat_path_asset_name("cp_1_2_sparta"), s_built[s_built.Count - 1]);
 		Assert.Contains("cp_1_2_sparta", Player_Progress_Data.get_active().get_current_path());
+
+		frames(60);
+		start_battle();
+		click("top_left/pause");
+		frames(20);
+		Assert.Equal("travel back", text("battle_menu/buttons/button_1/label"));
+		click("battle_menu/buttons/button_1");
+		frames(10);
+		Assert.Equal("sh1_athens_agora", Social_Hub.GS().get_id());
 	}
 
 	[Fact]
