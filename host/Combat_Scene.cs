@@ -124,6 +124,7 @@ public static partial class Scenes
 		GameObject mask = node("mask", go, typeof(Mask));
 		GameObject blocker = node("blocker", go, typeof(Mask), typeof(Image), typeof(Button));
 		Image blocker_image = blocker.GetComponent<Image>();
+		blocker_image.rectTransform.sizeDelta = ((RectTransform)parent.transform).sizeDelta; // the whole screen
 		blocker_image.color = new Color(0f, 0f, 0f, 0.5f);
 		blocker_image.enabled = false;
 		blocker.GetComponent<Button>().onClick.add_persistent_listener(menu, "on_blocker_click");
@@ -208,6 +209,7 @@ public static partial class Scenes
 	{
 		GameObject bar = node(name, parent, typeof(UI_Character_Bar));
 		GameObject portrait = node("portrait", null, typeof(UI_Character_Bar_Portrait), typeof(CanvasGroup), typeof(Button));
+		portrait.GetComponent<CanvasGroup>().ignoreParentGroups = true; // the bar nests each portrait under the one before it
 		UI_Character_Bar_Portrait portrait_ui = portrait.GetComponent<UI_Character_Bar_Portrait>();
 		portrait.GetComponent<Button>().onClick.add_persistent_listener(portrait_ui, "on_press");
 		trigger(portrait, EventTriggerType.PointerEnter, portrait_ui, "on_hover_enter");

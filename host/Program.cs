@@ -86,9 +86,15 @@ static class Program
 	{
 		GameObject target = Scenes.find(name);
 		if (target == null || slid_in(target.transform)) { Console.WriteLine("no " + name + " in view"); return; }
-		if (s_hovered != null) EventSystem.hover(s_hovered, false);
+		hover_off();
 		s_hovered = target;
 		if (!EventSystem.hover(target, true)) Console.WriteLine("nothing takes the pointer on " + name);
+	}
+
+	static void hover_off()
+	{
+		if (s_hovered != null) EventSystem.hover(s_hovered, false);
+		s_hovered = null;
 	}
 
 	static void key(string arg)
@@ -111,6 +117,8 @@ static class Program
 		for (int frame = 0; frame < count && !Application.quit_requested; frame++)
 		{
 			Player_Loop.run_frame(C_FRAME_SECONDS);
+			// The pointer leaves an object that slid away or went from under it, as the event system sees the next frame.
+			if (s_hovered != null && (!s_hovered.activeInHierarchy || slid_in(s_hovered.transform))) hover_off();
 			print_view_changes();
 		}
 	}
@@ -187,6 +195,8 @@ static class Program
 		{
 			UI_Slide_Panel panel = t.GetComponent<UI_Slide_Panel>();
 			if (panel != null && !panel.is_revealed() && panel.is_finished_sliding()) return true;
+			// A character bar nests each portrait under the one before it, which it slides one slot further: a portrait slid in hides only itself.
+			if (t.GetComponent<UI_Character_Bar_Portrait>() != null) t = t.GetComponentInParent<N_combat_path.UI_Character_Bar>().transform;
 		}
 		return false;
 	}

@@ -273,7 +273,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 	}
 
 	[Fact]
-	public void the_pause_menu_opens_from_planning_its_options_close_back_to_it_and_its_background_resumes() {
+	public void the_pause_menu_opens_from_planning_its_options_close_back_to_it_and_a_click_on_the_world_behind_resumes() {
 		new_game();
 		start_battle();
 		click("top_left/pause");
@@ -285,8 +285,9 @@ public class Combat_Scene_Tests : Scene_Tests {
 		click("settings_menu/close");
 		Assert.Null(GameObject.Find("combat_ui/settings_menu"));
 		Assert.True(GameObject.Find("battle_menu/buttons").GetComponent<UI_Slide_Panel>().is_revealed());
-		click("battle_menu/blocker");
+		click("actor 1 1"); // the blocker in front of her takes it
 		frames(20);
+		Assert.Null(Combat_Path.GS().get_selected_actor());
 		Assert.False(GameObject.Find("battle_menu/banner").GetComponent<UI_Slide_Panel>().is_revealed());
 		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
 	}

@@ -3,6 +3,7 @@ using N_application;
 using N_combat_path;
 using N_game;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using static Combat_Scene_Tests;
 
@@ -149,6 +150,17 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Contains("Move_Projectile_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/volley").get_ability(actor("Nephele")).get_effect_timeline(actor("Nephele"), new Game_Position(2, 0, 3), ref sequence, ref dependencies)));
 		Assert.Contains("Modify_Resources_Clip", clips(Resources.Load<Ability_Info>("Abilities/gather").get_ability(actor("Scylax")).get_effect_timeline(actor("Scylax"), new Game_Position(0, 0, 3), ref sequence, ref dependencies)));
 		Assert.Contains("Knock_Up_Actor_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/uppercut").get_ability(actor("Brasidas")).get_effect_timeline(actor("Brasidas"), new Game_Position(1, 0, 1), ref sequence, ref dependencies)));
+	}
+
+	// The planned bar nests each portrait under the one before it; the first actor planned takes the innermost, under the unplanned ones.
+	[Fact]
+	public void the_first_planned_portrait_under_the_unplanned_ones_takes_the_pointer_and_cancels_its_plan() {
+		training();
+		plan("actor 2 1", 3);
+		Assert.True(EventSystem.hover(GameObject.Find("planned_bar/portrait0/portrait1/portrait2/portrait3"), true));
+		frames(10);
+		click("planned_bar/portrait0/portrait1/portrait2/portrait3/cancel/cancel");
+		Assert.False(Combat_Path.GS().get_fate().get_step_for_actor(actor("Brasidas")).is_modified());
 	}
 
 	// Planning tints the other actors dark; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.

@@ -14,6 +14,7 @@ namespace UnityEngine.EventSystems {
 
 		// Host API: the pointer entering (or leaving) target from empty space: sent to target and each of its parents.
 		public static bool hover(GameObject target, bool entered) {
+			target = in_front(target);
 			if (!can_hit(target)) return false;
 			PointerEventData data = pointer();
 			bool handled = false;
@@ -26,6 +27,7 @@ namespace UnityEngine.EventSystems {
 
 		// Host API: press the pointer on target and hold it (pointer down to the first object up the hierarchy that handles it)...
 		public static bool press(GameObject target) {
+			target = in_front(target);
 			if (!can_hit(target)) return false;
 			PointerEventData data = pointer();
 			s_held = execute_hierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
@@ -47,6 +49,7 @@ namespace UnityEngine.EventSystems {
 		public static bool drag(GameObject target, Vector2 delta) { return gesture(target, delta); }
 
 		static bool gesture(GameObject target, Vector2 delta) {
+			target = in_front(target);
 			if (!can_hit(target)) return false;
 			PointerEventData data = pointer();
 			bool handled = false;
@@ -82,16 +85,31 @@ namespace UnityEngine.EventSystems {
 			return data;
 		}
 
-		// A raycast reaches only active objects not under a CanvasGroup that lets rays through.
+		// A raycast reaches only active objects not under a CanvasGroup that lets rays through (up to a group that ignores the groups above it).
 		static bool can_hit(GameObject target) {
 			if (target == null) return false;
+			bool groups = true;
 			for (Transform t = target.transform; t != null; t = t.parent) {
 				if (!t.gameObject.activeSelf) return false;
 				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>()) {
-					if (group.isActiveAndEnabled && !group.blocksRaycasts) return false;
+					if (groups && group.isActiveAndEnabled && !group.blocksRaycasts) return false;
+					if (group.isActiveAndEnabled && group.ignoreParentGroups) groups = false;
 				}
 			}
 			return true;
+		}
+
+		// The UI is raycast before the world: the pointer on an object outside every canvas is on the UI raycast target in front
+		// of it instead, if a shown one covers its whole canvas (a blocker).
+		static GameObject in_front(GameObject target) {
+			if (target == null || target.GetComponentInParent<Canvas>() != null) return target;
+			foreach (UI.Graphic graphic in FindObjectsOfType(typeof(UI.Graphic))) {
+				Canvas canvas = graphic.GetComponentInParent<Canvas>();
+				RectTransform area = canvas == null ? null : canvas.transform as RectTransform;
+				if ((object)area != null && graphic.isActiveAndEnabled && graphic.raycastTarget && can_hit(graphic.gameObject)
+				  && graphic.rectTransform.rect.width >= area.rect.width && graphic.rectTransform.rect.height >= area.rect.height) return graphic.gameObject;
+			}
+			return target;
 		}
 
 		static List<T> handlers<T>(GameObject go) where T : class {

@@ -61,10 +61,13 @@ namespace UnityEngine {
 	public sealed class CanvasGroup : Behaviour {
 		[SerializeField] bool m_Interactable = true;
 		[SerializeField] bool m_BlocksRaycasts = true;
+		[SerializeField] bool m_IgnoreParentGroups;
 
 		// Selectables under a group that is not interactable are not interactable.
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		// Pointer events do not reach objects under a group that does not block raycasts.
 		public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
+		// The groups above this one have no effect on what is under it.
+		public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
 	}
 }

@@ -11,12 +11,13 @@ namespace UnityEngine.UI {
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
-		// Interactable itself and not under a CanvasGroup that is set not interactable.
+		// Interactable itself and not under a CanvasGroup that is set not interactable (up to one that ignores the groups above it).
 		public virtual bool IsInteractable() {
 			if (!m_Interactable) return false;
 			for (Transform t = transform; t != null; t = t.parent) {
 				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>()) {
 					if (group.enabled && !group.interactable) return false;
+					if (group.enabled && group.ignoreParentGroups) return true;
 				}
 			}
 			return true;
