@@ -59,6 +59,7 @@ public static partial class Scenes
 		roots.Add(combat_ui(cameras.transform.Find("main_camera/camera").GetComponent<Camera>()));
 		roots.Add(node("debug_menu", null, typeof(Debug_Menu)));
 		roots.Add(node("orb_clips", null, typeof(Orb_Clips)));
+		roots.Add(load_screen(0f));
 		foreach (GameObject root in roots) root.SetActive(true);
 	}
 

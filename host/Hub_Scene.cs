@@ -66,6 +66,7 @@ public static partial class Scenes
 		  "m_settings_menu", settings_menu(hub), "m_blocker", blocker, "m_fade_animator", fade.GetComponent<Animator>());
 		geographic_map(hub);
 		roots.Add(hub);
+		roots.Add(load_screen(1f));
 		foreach (GameObject root in roots) root.SetActive(true);
 	}
 

@@ -200,7 +200,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 	}
 
 	[Fact]
-	public void victory_shows_its_menu_with_the_points_won_then_its_outro_line_and_the_next_level() {
+	public void victory_shows_its_menu_with_the_points_won_then_its_outro_line_and_the_next_level_in_view() {
 		new_game();
 		start_battle();
 		plan_the_strike();
@@ -216,6 +216,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 		frames(20);
 		Assert.Equal("cp_level", SceneManager.GetActiveScene().name);
 		Assert.Equal("cp_0_start_1_athens_agora", Combat_Path.GS().get_id());
+		Assert.Equal(0f, GameObject.Find("load_screen/image").GetComponent<Image>().color.a);
 	}
 
 	[Fact]
