@@ -53,6 +53,7 @@ public static partial class Scenes
 		fill(level.GetComponent<Combat_Path>(), "m_combat_fate_prefab", fate_prefab(), "m_waypoint_prefab", waypoint_prefab(),
 		  "m_exit_prefab", prefab(node("exit", null)), "m_buff_controller", level.GetComponent<Buff_Controller>(), "m_gadget_controller", level.GetComponent<Gadget_Controller>(),
 		  "m_platform_controller", level.GetComponent<Platform_Controller>(), "m_objective_controller", level.GetComponent<Objective_Controller>(),
+		  "m_default_intro_sequence", Resources.Load<WellFired.USSequencer>("Sequences/default_intro"),
 		  "m_soundFX_move", new AudioClip(), "m_achievement_events", achievement_events,
 		  "m_achievement_objectives", Array.ConvertAll(C_ACHIEVEMENT_OBJECTIVES, name => Resources.Load<Objective_Data>("Objectives/" + name)));
 		roots.Add(level);

@@ -16,13 +16,14 @@ using static Combat_Scene_Tests;
 public class Save_Tests : Scene_Tests {
 
 	[Fact]
-	public void a_combat_left_on_the_player_turn_goes_on_after_a_restart_from_that_turn_with_its_hit_points_and_places() {
+	public void a_combat_left_on_the_player_turn_goes_on_after_a_restart_from_that_turn_with_its_hit_points_and_places_after_its_load_sequence() {
 		first_fight();
 		start_battle();
 		confirm_plan();
 		frames(250);
 		continue_game();
 		Assert.Equal("cp_0_start_1_athens_agora", Combat_Path.GS().get_id());
+		Assert.Equal("combat_path", Sound_Manager.GS().GetComponents<AudioSource>()[0].clip.name); // its music, from the load sequence
 		Assert.Equal(3, Combat_Path.GS().get_turn_count());
 		Assert.Equal(8, actor("Diona").get_health());
 		Assert.Equal(new Game_Position(1, 0, 2), actor("Soldier").get_position());
