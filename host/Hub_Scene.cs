@@ -34,6 +34,7 @@ public static partial class Scenes
 		fill(hub.GetComponent<Social_Hub>(), "m_music_clip", new AudioClip { name = "hub_music" }, "m_ambient_clip", new AudioClip { name = "hub_ambience" });
 
 		GameObject hotspots = node("hotspots", hub);
+		Texture2D special_cursor = new Texture2D { name = "special_cursor" };
 		foreach (string name in new[] { "elder", "stranger" })
 		{
 			GameObject hotspot = button(name, hotspots);
@@ -41,6 +42,7 @@ public static partial class Scenes
 			Clickable_Region region = hotspot.AddComponent<Clickable_Region>();
 			region.m_properties = new[] { new Generic_Property { m_attribute = "name", m_string_value = name } };
 			Cursor_Controller cursor = hotspot.AddComponent<Cursor_Controller>();
+			cursor.special_cursor = special_cursor;
 			trigger(hotspot, EventTriggerType.PointerClick, region, "on_click");
 			trigger(hotspot, EventTriggerType.PointerEnter, cursor, "make_cursor_special");
 			trigger(hotspot, EventTriggerType.PointerExit, cursor, "make_cursor_default");

@@ -117,7 +117,7 @@ static class Program
 
 	// The text-mode screen: what came into view or left it this frame (graphics not fully transparent, texts, buttons) outside slid-in panels,
 	// what OnGUI drew, the clip each audio source plays, the audio mixer's volumes, the renderers of the world with the tile (x,z)
-	// they are over, and where the enabled cameras look.
+	// they are over, where the enabled cameras look, and a cursor set in place of the system's.
 	static void print_view_changes()
 	{
 		Dictionary<string, string> now = new Dictionary<string, string>();
@@ -144,6 +144,7 @@ static class Program
 			if (drawn.owner != null) now[path(drawn.owner.transform) + "/" + drawn.text] = drawn.button ? " [GUI button]" : " [GUI label]";
 		foreach (AudioSource source in Array.FindAll(live, b => b is AudioSource))
 			if (source.isPlaying && source.clip != null) now[path(source.transform) + "/AudioSource[" + Array.IndexOf(source.GetComponents<AudioSource>(), source) + "]"] = " plays " + source.clip.name;
+		if (Cursor.texture != null) now["cursor"] = " " + Cursor.texture.name;
 		now["screen"] = string.Format(" {0} x {1} {2}", Screen.width, Screen.height, Screen.fullScreen ? "fullscreen" : "windowed");
 		foreach (KeyValuePair<string, float> volume in Scenes.s_master_mixer.parameters) now["master_mixer/" + volume.Key] = string.Format(" {0:0.0} dB", volume.Value);
 		foreach (KeyValuePair<string, string> shown in new List<KeyValuePair<string, string>>(s_in_view))

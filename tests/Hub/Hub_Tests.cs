@@ -50,13 +50,15 @@ public class Hub_Tests : Scene_Tests {
 	}
 
 	[Fact]
-	public void a_hotspot_plays_its_conversation_whose_line_unlocks_an_exit() {
+	public void a_hotspot_turns_the_cursor_and_plays_its_conversation_whose_line_unlocks_an_exit() {
 		enter("sh1_athens_agora");
 		Assert.Equal(new[] { "sh_hub" }, s_built);
 		Assert.Equal("DIONA", text(C_CONVERSATION + "right/dialogue_panel(Clone)/panel/slide/speaker"));
 		talk_through();
 		Assert.False(GameObject.Find("social_hub/menu/story/highlight"));
 
+		EventSystem.hover(GameObject.Find("hotspots/elder"), true);
+		Assert.NotNull(Cursor.texture);
 		click("hotspots/elder");
 		Assert.Equal("SOCRATES", text(C_CONVERSATION + "left/dialogue_panel(Clone)/panel/slide/speaker"));
 		Assert.True(Player_Progress_Data.get_active().is_social_hub_exit_unlocked("sh1_athens_agora", "cp_1_2_sparta", "sh2_sparta"));

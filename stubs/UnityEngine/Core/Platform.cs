@@ -101,6 +101,8 @@ namespace UnityEngine {
 		internal static Texture2D s_texture;
 		internal static Vector2 s_hotspot;
 		internal static CursorMode s_mode;
+		// Not Unity's: the texture the cursor shows (null: the system's), for a host's screen.
+		public static Texture2D texture { get { return s_texture; } }
 
 		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) {
 			s_texture = texture;
