@@ -358,17 +358,24 @@ public static partial class Scenes
 		return prefab(go).GetComponent<Combat_Fate>();
 	}
 
-	// The particle of a type: a short clip, its sprite and a particle system whose texture faces the followed actor's way; it is also
-	// the model (Actor_Model with a collider) an actor takes when it dies.
+	// The particle of a type: a short clip, its sprite and a particle system; it is also the model (Actor_Model with a collider) an actor
+	// takes when it dies. The hits that land only on a damaged actor follow it, their system's texture facing the actor's way (the other
+	// types are also spawned on a tile, with no actor).
 	static Particle particle_prefab(string type)
 	{
 		GameObject go = node(type, null, typeof(Particle), typeof(Animation), typeof(Actor_Model), typeof(SpriteRenderer));
 		go.GetComponent<Animation>().clip = new AnimationClip { length = 0.5f };
 		node("collider", go, typeof(Collider));
-		GameObject system = node("system", go, typeof(ParticleSystem), typeof(ParticleSystemRenderer), typeof(Particle_Facing_Texture_Swapper));
-		fill(system.GetComponent<Particle_Facing_Texture_Swapper>(), "m_left_facing_texture", new Texture2D(), "m_right_facing_texture", new Texture2D());
+		GameObject system = node("system", go, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+		bool follows = type == "EPT_Hit_Normal" || type == "EPT_Hit_Pierced" || type == "EPT_Hit_Ethereal";
+		List<Particle_Facing_Texture_Swapper> swappers = new List<Particle_Facing_Texture_Swapper>();
+		if (follows)
+		{
+			swappers.Add(system.AddComponent<Particle_Facing_Texture_Swapper>());
+			fill(swappers[0], "m_left_facing_texture", new Texture2D(), "m_right_facing_texture", new Texture2D());
+		}
 		fill(go.GetComponent<Particle>(), "m_animation", go.GetComponent<Animation>(), "m_sprite_renderer", go.GetComponent<SpriteRenderer>(), "m_renderers", new List<Renderer>(),
-		  "m_texture_swappers", new List<Particle_Facing_Texture_Swapper> { system.GetComponent<Particle_Facing_Texture_Swapper>() });
+		  "m_texture_swappers", swappers, "m_should_follow_target", follows);
 		if (type == "EPT_Hit_Magic") magic_flash(go, system.GetComponent<ParticleSystem>());
 		return prefab(go).GetComponent<Particle>();
 	}

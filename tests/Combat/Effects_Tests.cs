@@ -151,6 +151,16 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Contains("Knock_Up_Actor_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/uppercut").get_ability(actor("Brasidas")).get_effect_timeline(actor("Brasidas"), new Game_Position(1, 0, 1), ref sequence, ref dependencies)));
 	}
 
+	// Brasidas's uppercut drops the barrel (a collision): the normal hit follows it, and its texture swapper takes the barrel's facing.
+	[Fact]
+	public void the_hit_of_an_uppercut_s_fall_follows_the_barrel() {
+		training();
+		plan("actor 2 1", 2, "actor 3 1");
+		confirm_plan();
+		frames(100);
+		Assert.Equal("Barrel", GameObject.Find("particles/EPT_Hit_Normal(Clone)").GetComponent<Particle>().get_follow_target().GetComponentInParent<Actor>().name);
+	}
+
 	// Planning tints the other actors dark; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
 	[Fact]
 	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {

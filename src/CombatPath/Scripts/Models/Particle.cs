@@ -173,7 +173,7 @@ namespace N_combat_path
 					renderer.enabled = true;
 				}
 			}
-			if (m_texture_swappers.Count > 0 && m_follow_target != null)
+			if (m_texture_swappers.Count > 0)
 			{
 				foreach (Particle_Facing_Texture_Swapper swapper in m_texture_swappers)
 				{
