@@ -165,6 +165,16 @@ public class Effects_Tests : Scene_Tests {
 		Assert.False(Combat_Path.GS().get_fate().get_step_for_actor(actor("Brasidas")).is_modified());
 	}
 
+	// Brasidas's uppercut drops the barrel (a collision): the normal hit follows it, and its texture swapper takes the barrel's facing.
+	[Fact]
+	public void the_hit_of_an_uppercut_s_fall_follows_the_barrel() {
+		training();
+		plan("actor 2 1", 2, "actor 3 1");
+		confirm_plan();
+		frames(100);
+		Assert.Equal("Barrel", GameObject.Find("particles/EPT_Hit_Normal(Clone)").GetComponent<Particle>().get_follow_target().GetComponentInParent<Actor>().name);
+	}
+
 	// Planning tints the other actors dark and shows a clicked barrel's reach; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
 	[Fact]
 	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {
