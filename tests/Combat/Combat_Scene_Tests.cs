@@ -53,7 +53,7 @@ public class Combat_Scene_Tests : Scene_Tests {
 	internal static void boot() {
 		Test_Setup.ensure();
 		Player_Loop.reset();
-		Test_Setup.forget(typeof(Game_State_Machine), typeof(Event_System), typeof(Achievement_Tracker), typeof(Profile));
+		Test_Setup.forget(typeof(Game_State_Machine), typeof(Event_System), typeof(Achievement_Tracker), typeof(Profile), typeof(Prototype_GUI));
 		s_built.Clear();
 		SceneManager.set_scene_builder(scene => { s_built.Add(scene); Scenes.build(scene); });
 		SceneManager.LoadScene("intro");

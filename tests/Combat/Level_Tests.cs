@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using N_application;
 using N_combat_path;
 using N_game;
@@ -7,7 +8,7 @@ using Xunit;
 using static Combat_Scene_Tests;
 
 /// <summary> The levels' content played in the host's scenes: cp_0_intro's cinematic and objectives, the ford (cp_ford) with its triggers,
-/// gadgets, bow, raft, mesh and scene helpers, and the unfinished level it leads to. </summary>
+/// gadgets, bow, raft, mesh and scene helpers, its victory leading to the next hub, and the unfinished level. </summary>
 public class Level_Tests : Scene_Tests {
 
 	// cp_1_2_sparta from the title's level chooser: the ford, up to its pre-battle menu.
@@ -64,7 +65,7 @@ public class Level_Tests : Scene_Tests {
 	}
 
 	[Fact]
-	public void the_fords_triggers_and_volumes_mark_the_way_reach_the_road_and_send_the_party_to_the_unfinished_airship() {
+	public void the_fords_triggers_and_volumes_mark_the_way_reach_the_road_and_the_victory_leads_to_the_paths_hub() {
 		ford();
 		Assert.Equal(world(3, 0, 3) + new Vector3(0f, 0.001f, 0f), Combat_Path.GS().get_active_waypoint_position());
 		Actor diona = actor("Diona");
@@ -84,8 +85,26 @@ public class Level_Tests : Scene_Tests {
 		Assert.True(actor("Captain").is_alive());
 		click("left/dialogue_panel(Clone)/panel/slide/frame");
 		frames(150);
+		Assert.Equal("sh_hub", SceneManager.GetActiveScene().name);
+		Assert.Equal("sh2_sparta", N_social_hub.Social_Hub.GS().get_id());
+	}
+
+	[Fact]
+	public void the_unfinished_level_shows_its_message_and_plays_its_scripted_line_once() {
+		boot();
+		GUI.press("cp_3_4_delphi_road");
+		frames(90);
 		Assert.Equal("cp_unfinished", SceneManager.GetActiveScene().name);
-		Assert.Equal("(Unimplemented cinematic/combat segment)", text("left/dialogue_panel(Clone)/panel/slide/text"));
+		List<string> shown = new List<string>();
+		for (int turn = 0; turn < 8; turn++) {
+			GameObject line = GameObject.Find("left/dialogue_panel(Clone)/panel/slide/text");
+			if (line == null) { frames(30); continue; }
+			string said = line.GetComponent<UnityEngine.UI.Text>().text;
+			if (!said.Contains("<color") && (shown.Count == 0 || shown[shown.Count - 1] != said)) shown.Add(said);
+			click("left/dialogue_panel(Clone)/panel/slide/frame");
+		}
+		Assert.Equal(new[] { "(Unimplemented cinematic/combat segment)", "The road to Delphi is washed out. We must find another way.",
+		  "(Unimplemented cinematic/combat segment)" }, shown);
 	}
 
 	[Fact]
