@@ -11,7 +11,8 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-	// The story map's node graph: each combat path (cp) or social hub (sh) node and the nodes it leads to.
+	// The story map's node graph: each combat path (cp) or social hub (sh) node and the nodes it leads to. The Stone of Lethe
+	// (cp_6_7_artemis_dialogue) is a hub's node, as UI_Story_Map treats it, between the paths of its layer and the hub they reach.
 	static readonly string[] s_story_map = {
 		"cp_0_start_1_athens_agora sh1_athens_agora", "sh1_athens_agora cp_1_2_sparta cp_1_2_corinth cp_1_2_rhodes",
 		"cp_1_2_sparta sh2_sparta", "cp_1_2_corinth sh2_corinth", "cp_1_2_rhodes sh2_rhodes",
@@ -21,7 +22,8 @@ public static partial class Scenes
 		"cp_3_4_oracle_at_delphi sh4_oracle_at_delphi", "cp_3_4_egypt sh4_egypt", "cp_3_4_delphi_road sh4_oracle_at_delphi",
 		"sh4_oracle_at_delphi cp_4_5_athens_agora", "sh4_egypt cp_4_5_warcamp", "cp_4_5_athens_agora sh5_athens_agora", "cp_4_5_warcamp sh5_warcamp",
 		"sh5_athens_agora cp_5_6_thebes", "sh5_warcamp cp_5_6_atlantis", "cp_5_6_thebes sh6_thebes", "cp_5_6_atlantis sh6_atlantis",
-		"sh6_thebes cp_6_7_hades", "sh6_atlantis cp_6_7_underworld", "cp_6_7_hades sh7_hades", "cp_6_7_underworld sh7_hades",
+		"sh6_thebes cp_6_7_hades", "sh6_atlantis cp_6_7_underworld", "cp_6_7_hades cp_6_7_artemis_dialogue", "cp_6_7_underworld cp_6_7_artemis_dialogue",
+		"cp_6_7_artemis_dialogue sh7_hades",
 		"sh7_hades cp_7_8_rhodes", "cp_7_8_rhodes sh8_rhodes", "sh8_rhodes cp_8_9_airship", "cp_8_9_airship sh9_airship", "sh9_airship"
 	};
 
@@ -88,7 +90,7 @@ public static partial class Scenes
 		{
 			string id = line.Split(' ')[0];
 			GameObject node_go = node(id, content);
-			bool hub = id.StartsWith("sh");
+			bool hub = id.StartsWith("sh") || id == N_player_progress_data.Player_Progress_Data.C_STONE_OF_LETHE_LEVEL_ID;
 			nodes[id] = hub ? (UI_Story_Map_Node)node_go.AddComponent<UI_Story_Map_SH_Node>() : node_go.AddComponent<UI_Story_Map_CP_Node>();
 			fill(nodes[id], "m_level_id", id);
 			string[] images = hub ? new[] { "unknown", "visited", "visited_selected", "active", "active_selected" }

@@ -43,7 +43,9 @@ public class UI_Story_Map_SH_Node : UI_Story_Map_Node
         clickable = m_active_image.gameObject.AddComponent<UI_Story_Map_Clickable_Helper>();
         clickable.initialize(map, this);
 
-        m_is_visited = N_player_progress_data.Player_Progress_Data.get_active().is_social_hub_unlocked(get_level_id());
+        // The Stone of Lethe's node names its combat path: it is visited once the hub that path leads to is.
+        string social_hub_id = N_game.Game_Map.is_social_hub(get_level_id()) ? get_level_id() : N_game.Game_Map.GS().get_combat_path_destination_social_hub_id(get_level_id());
+        m_is_visited = N_player_progress_data.Player_Progress_Data.get_active().is_social_hub_unlocked(social_hub_id);
 
         foreach(UI_Story_Map_Connection connection in m_connections)
         {
