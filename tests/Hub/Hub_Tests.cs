@@ -105,6 +105,44 @@ public class Hub_Tests : Scene_Tests {
 		Assert.True(Player_Progress_Data.get_active().get_has_used_narrative_map_time_travel());
 	}
 
+	// From sh6_thebes the party wins cp_6_7_hades (the ford, Diona set on the road) into sh7_hades; with two allies the story map's Stone of Lethe
+	// node offers Face Gaia, which takes the party back to its level.
+	[Fact]
+	public void the_stone_of_lethes_node_faces_gaia_once_its_hub_is_reached_and_plays_its_level() {
+		enter("sh6_thebes");
+		talk_through();
+		click("hotspots/elder");
+		talk_through();
+		click("menu/story");
+		click("cp_6_7_hades/unvisited");
+		click("dialogue/cp/button");
+		talk_through();
+		frames(60);
+		Actor diona = actor("Diona");
+		diona.set_position(new N_combat_path.Game_Position(6, 0, 4));
+		diona.commit_position_change(true);
+		start_battle();
+		confirm_plan();
+		frames(150);
+		click("battle_menu/buttons/button_3");
+		frames(90);
+		click("left/dialogue_panel(Clone)/panel/slide/frame");
+		frames(150);
+		Assert.Equal("sh7_hades", Social_Hub.GS().get_id());
+
+		talk_through();
+		Player_Progress_Data.get_active().add_ally(Player_Progress_Data.E_Ally.EA_Agesilaus);
+		Player_Progress_Data.get_active().add_ally(Player_Progress_Data.E_Ally.EA_Xenophon);
+		click("menu/story");
+		click("cp_6_7_artemis_dialogue/visited");
+		Assert.Equal("Face Gaia", text("story_map/visuals/dialogue/sh/button/label"));
+		Assert.Equal("Our allies stand with us. We may yet win.", text("story_map/visuals/dialogue/sh/text"));
+		click("dialogue/sh/button");
+		talk_through();
+		frames(60);
+		Assert.Equal("cp_6_7_artemis_dialogue", Combat_Path.GS().get_id());
+	}
+
 	[Fact]
 	public void a_line_is_revealed_letter_by_letter_with_portraits_a_glossary_word_and_a_skip_that_still_sets_the_details() {
 		enter("sh1_athens_agora");
