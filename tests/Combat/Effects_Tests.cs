@@ -56,10 +56,10 @@ public class Effects_Tests : Scene_Tests {
 	}
 
 	// Two turns: Brasidas fells a barrel and Diona's dash hits its corpse (overkill), Nephele stands by Diona (together) and takes the altar,
-	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form, and the Crusader's
-	// blue fire flashes Brasidas blue (the magic hit's clip). Then Scylax gathers past his orbs (outro) and converts intensity, Brasidas
-	// strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask (both barrels: the achievement), and the enraged king
-	// charges Diona and tosses her behind him.
+	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form, and orders his men
+	// onto Brasidas. Then Scylax gathers past his orbs (outro) and converts intensity, Brasidas strikes the Crusader and is weakened, Nephele
+	// cleanses him, Diona fells the cask (both barrels: the achievement); the ordered Crusader's blue fire flashes Brasidas blue (the magic
+	// hit's clip) and the enraged king charges him and tosses him behind him.
 	[Fact]
 	public void two_turns_of_passives_relocation_cleansing_and_the_charge() {
 		training();
@@ -76,23 +76,24 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Equal(new[] { "altar" }, Combat_Path.GS().get_active_checkpoints());
 		Assert.Null(actor("Nephele").get_local_ability());
 		frames(400);
-		Assert.Equal(new Game_Position(4, 0, 0), actor("Artaxerxes").get_position());
+		Assert.Equal(new Game_Position(3, 0, 0), actor("Artaxerxes").get_position());
 		Assert.True(has_buff(actor("Artaxerxes"), "second_form"));
 		Assert.Empty(Combat_Path.GS().get_gadget_controller().get_gadgets_for_gadget_info(Resources.Load<Gadget_Info>("Gadgets/artubak")));
-		MaterialPropertyBlock flashed = new MaterialPropertyBlock();
-		actor("Brasidas").get_model().get_sprite_renderer().GetPropertyBlock(flashed);
-		Assert.Equal(new Color(0.3f, 0.5f, 1f, 1f), flashed.GetColor("_ReplaceColor"));
 		plan("actor 0 3", 1);
-		plan("actor 3 2", 0, "actor 3 3");
-		plan("actor 1 3", 5, "actor 3 2");
+		plan("actor 3 2", 0, "actor 2 3", "tile 2 2");
+		plan("actor 1 3", 5, "actor 2 2");
 		plan("actor 3 1", 0, "actor 4 1");
 		confirm_plan();
 		frames(120);
 		Assert.False(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
-		frames(580);
+		frames(325);
+		MaterialPropertyBlock flashed = new MaterialPropertyBlock();
+		actor("Brasidas").get_model().get_sprite_renderer().GetPropertyBlock(flashed);
+		Assert.Equal(new Color(0.3f, 0.5f, 1f, 1f), flashed.GetColor("_ReplaceColor"));
+		frames(255);
 		Assert.False(has_buff(actor("Brasidas"), "weakened"));
 		Assert.Equal(1f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
-		Assert.Equal(new Game_Position(2, 0, 1), actor("Diona").get_position());
+		Assert.Equal(new Game_Position(2, 0, 1), actor("Brasidas").get_position());
 		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["CHALLENGE_DESTROY_BARRELS"]);
 	}
 
