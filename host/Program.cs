@@ -157,7 +157,7 @@ static class Program
 		}
 	}
 
-	// A sprite's tint, the colour its property block replaces it with, and an outline's colour.
+	// A sprite's tint, the colour its property block replaces it with, an outline's colour, and a render queue other than the opaque one (a see-through mesh).
 	static string look(Renderer renderer)
 	{
 		SpriteRenderer sprite = renderer as SpriteRenderer;
@@ -166,6 +166,7 @@ static class Program
 		string look = sprite != null && sprite.color != Color.white ? " tint " + rgb(sprite.color) : "";
 		if (block.GetFloat("_ReplacePercent") > 0f) look += " replaced by " + rgb(block.GetColor("_ReplaceColor"));
 		if (renderer.name == "outline") look += " outline " + rgb(renderer.material.color);
+		if (renderer.sharedMaterial != null && renderer.sharedMaterial.renderQueue != 2000) look += " render queue " + renderer.sharedMaterial.renderQueue;
 		return look;
 	}
 
