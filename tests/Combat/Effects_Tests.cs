@@ -97,6 +97,23 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["CHALLENGE_DESTROY_BARRELS"]);
 	}
 
+	// Brasidas bashes the barrel into the cask (both crash, the barrel stays), Diona strikes it from behind (a backstab), Scylax's apotheosis
+	// gives him the orbs' might; by the next player turn his apotheosis has ended and the Immortal summoned for the barrel is still there.
+	[Fact]
+	public void a_bash_collides_a_backstab_and_an_apotheosis_end_and_the_summoned_immortal_stays() {
+		training();
+		plan("actor 2 1", 1, "actor 3 1");
+		plan("actor 1 1", 0, "actor 3 1", "tile 3 2");
+		plan("actor 0 3", 5);
+		confirm_plan();
+		frames(700);
+		Assert.Equal(3, actor("Cask").get_health());
+		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["BACKSTAB"]);
+		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["CHALLENGE_SCYLAX"]);
+		Assert.False(has_buff(actor("Scylax"), "super_scylax"));
+		Assert.NotNull(actor("Immortal_1"));
+	}
+
 	[Fact]
 	public void the_enemy_turn_activates_the_sentry_and_the_king_spends_his_command() {
 		first_turn();
@@ -152,12 +169,13 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Contains("Knock_Up_Actor_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/uppercut").get_ability(actor("Brasidas")).get_effect_timeline(actor("Brasidas"), new Game_Position(1, 0, 1), ref sequence, ref dependencies)));
 	}
 
-	// Planning tints the other actors dark; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
+	// Planning tints the other actors dark and draws the column before the king see-through; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
 	[Fact]
 	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {
 		training();
 		click("actor 1 1");
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
+		Assert.Equal(3002, GameObject.Find("combat_path/level_mesh/visgroup1").GetComponent<MeshRenderer>().sharedMaterial.renderQueue);
 		click("actor 1 1");
 		first_turn_plan();
 		frames(220);
