@@ -57,10 +57,10 @@ public class Effects_Tests : Scene_Tests {
 	}
 
 	// Two turns: Brasidas fells a barrel and Diona's dash hits its corpse (overkill), Nephele stands by Diona (together) and takes the altar,
-	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form, and the Crusader's
-	// blue fire flashes Brasidas blue (the magic hit's clip). Then Scylax's gather counts his 2 intensity, he gathers past his orbs (outro) and converts intensity, Brasidas
-	// strikes the Crusader and is weakened, Nephele cleanses him, Diona fells the cask (both barrels: the achievement), and the enraged king
-	// charges Diona and tosses her behind him.
+	// Scylax gathers; the king relocates to his artubaks, spent by their blast, which enrages him into his second form, and orders his men
+	// onto Brasidas. Then Scylax's gather counts his 2 intensity, he gathers past his orbs (outro) and converts intensity, Brasidas strikes
+	// the Crusader and is weakened, Nephele cleanses him, Diona fells the cask (both barrels: the achievement); the ordered Crusader's blue fire flashes Brasidas blue (the magic
+	// hit's clip) and the enraged king charges him and tosses him behind him.
 	[Fact]
 	public void two_turns_of_passives_relocation_cleansing_and_the_charge() {
 		training();
@@ -77,26 +77,44 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Equal(new[] { "altar" }, Combat_Path.GS().get_active_checkpoints());
 		Assert.Null(actor("Nephele").get_local_ability());
 		frames(400);
-		Assert.Equal(new Game_Position(4, 0, 0), actor("Artaxerxes").get_position());
+		Assert.Equal(new Game_Position(3, 0, 0), actor("Artaxerxes").get_position());
 		Assert.True(has_buff(actor("Artaxerxes"), "second_form"));
 		Assert.Empty(Combat_Path.GS().get_gadget_controller().get_gadgets_for_gadget_info(Resources.Load<Gadget_Info>("Gadgets/artubak")));
-		MaterialPropertyBlock flashed = new MaterialPropertyBlock();
-		actor("Brasidas").get_model().get_sprite_renderer().GetPropertyBlock(flashed);
-		Assert.Equal(new Color(0.3f, 0.5f, 1f, 1f), flashed.GetColor("_ReplaceColor"));
 		click("actor 0 3");
 		Assert.Equal("2", text("action_detail(Clone)/main/abilities/ability_1/counter/text"));
 		plan("actor 0 3", 1);
-		plan("actor 3 2", 0, "actor 3 3");
-		plan("actor 1 3", 5, "actor 3 2");
+		plan("actor 3 2", 0, "actor 2 3", "tile 2 2");
+		plan("actor 1 3", 5, "actor 2 2");
 		plan("actor 3 1", 0, "actor 4 1");
 		confirm_plan();
 		frames(120);
 		Assert.False(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
-		frames(580);
+		frames(325);
+		MaterialPropertyBlock flashed = new MaterialPropertyBlock();
+		actor("Brasidas").get_model().get_sprite_renderer().GetPropertyBlock(flashed);
+		Assert.Equal(new Color(0.3f, 0.5f, 1f, 1f), flashed.GetColor("_ReplaceColor"));
+		frames(255);
 		Assert.False(has_buff(actor("Brasidas"), "weakened"));
 		Assert.Equal(1f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
-		Assert.Equal(new Game_Position(2, 0, 1), actor("Diona").get_position());
+		Assert.Equal(new Game_Position(2, 0, 1), actor("Brasidas").get_position());
 		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["CHALLENGE_DESTROY_BARRELS"]);
+	}
+
+	// Brasidas bashes the barrel into the cask (both crash, the barrel stays), Diona strikes it from behind (a backstab), Scylax's apotheosis
+	// gives him the orbs' might; by the next player turn his apotheosis has ended and the Immortal summoned for the barrel is still there.
+	[Fact]
+	public void a_bash_collides_a_backstab_and_an_apotheosis_end_and_the_summoned_immortal_stays() {
+		training();
+		plan("actor 2 1", 1, "actor 3 1");
+		plan("actor 1 1", 0, "actor 3 1", "tile 3 2");
+		plan("actor 0 3", 5);
+		confirm_plan();
+		frames(700);
+		Assert.Equal(3, actor("Cask").get_health());
+		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["BACKSTAB"]);
+		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["CHALLENGE_SCYLAX"]);
+		Assert.False(has_buff(actor("Scylax"), "super_scylax"));
+		Assert.NotNull(actor("Immortal_1"));
 	}
 
 	[Fact]
@@ -175,12 +193,13 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Equal("Barrel", GameObject.Find("particles/EPT_Hit_Normal(Clone)").GetComponent<Particle>().get_follow_target().GetComponentInParent<Actor>().name);
 	}
 
-	// Planning tints the other actors dark and shows a clicked barrel's reach; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
+	// Planning tints the other actors dark, shows a clicked barrel's reach and draws the column before the king see-through; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
 	[Fact]
 	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {
 		training();
 		click("actor 1 1");
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
+		Assert.Equal(3002, GameObject.Find("combat_path/level_mesh/visgroup1").GetComponent<MeshRenderer>().sharedMaterial.renderQueue);
 		click("actor 1 1");
 		click("actor 3 1");
 		Assert.Contains(Object.FindObjectsOfType(typeof(MeshRenderer)), cap => cap.name == "enemy_movement" && ((MeshRenderer)cap).enabled);
