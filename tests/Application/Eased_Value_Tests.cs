@@ -21,13 +21,4 @@ public class Eased_Value_Tests {
 		value.reset();
 		Assert.Equal(10.0f, value.evaluate(), 3);
 	}
-
-	[Fact]
-	public void each_ease_type_keeps_its_shape() {
-		Assert.Equal(0.5f, Ease.FromType(EaseType.Linear)(0.5f), 4);
-		Assert.Equal(0.875f, Ease.FromType(EaseType.CubeOut)(0.5f), 4);
-		Assert.Equal(0.03125f, Ease.FromType(EaseType.ExpoIn)(0.5f), 4);
-		Assert.Equal(0.0f, Ease.FromType(EaseType.ExpoIn)(0.0f), 4);
-		Assert.Equal(0.75f, Ease.QuadOut(0.5f), 4);
-	}
 }

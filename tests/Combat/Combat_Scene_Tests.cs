@@ -145,7 +145,13 @@ public class Combat_Scene_Tests : Scene_Tests {
 		frames(20);
 		Assert.Equal(2, Combat_Path.GS().get_turn_count());
 		Assert.Equal(E_team.enemy_npc, Combat_Path.GS().get_active_team());
-		frames(200);
+		frames(20);
+		Combat_Fate.fate_step step = actor("Soldier").get_ai().get_fate_step();
+		Assert.Equal(new Game_Position(1, 0, 2), step.target_move_position);
+		Assert.Equal(new Game_Position(1, 0, 1), step.get_ability_target_position());
+		frames(120);
+		Assert.Equal(8, actor("Diona").get_health());
+		frames(60);
 		Assert.Equal(3, Combat_Path.GS().get_turn_count());
 		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
 	}
@@ -169,46 +175,41 @@ public class Combat_Scene_Tests : Scene_Tests {
 		Assert.False(Combat_Path.GS().get_fate().get_step_for_actor(diona).is_modified());
 	}
 
+	// The strike planned with the HUD showing hit points, ability, preview and the damage dealt; execution playing the move then the strike;
+	// the console's gifts (points, an ally) and the win carried over a restart.
 	[Fact]
-	public void the_enemy_ai_plans_a_walk_next_to_diona_and_a_strike_on_her() {
+	public void victory_shows_its_menu_with_the_points_won_then_its_outro_line_and_the_next_level() {
 		new_game();
+		N_application.Console.get_command_processor().process_command("add_ability_points 700");
+		N_application.Console.get_command_processor().process_command("add_ally 1");
 		start_battle();
-		confirm_plan();
-		frames(40);
-		Combat_Fate.fate_step step = actor("Soldier").get_ai().get_fate_step();
-		Assert.Equal(new Game_Position(1, 0, 2), step.target_move_position);
-		Assert.Equal(new Game_Position(1, 0, 1), step.get_ability_target_position());
-		frames(120);
-		Assert.Equal(8, actor("Diona").get_health());
-	}
-
-	[Fact]
-	public void execution_plays_the_move_then_the_strike_and_the_director_hands_over_to_resolution() {
-		new_game();
-		start_battle();
-		plan_the_strike();
+		Assert.Equal("10", text("team_enemy/Soldier/actor_model(Clone)/sprite/enemy_stand(Clone)/healthbar/hit_points"));
+		click("actor 1 1");
+		Assert.Equal("20", text("action_detail(Clone)/main/source/hit_points"));
+		click("action_detail(Clone)/main/abilities/ability_0");
+		Assert.Equal("Strike", text("action_detail(Clone)/main/ability/name"));
+		Assert.Equal("12", text("action_detail(Clone)/main/ability/amount"));
+		click("tile 3 2");
+		click("actor 3 3");
+		Assert.Equal("Soldier", text("action_detail(Clone)/target/name"));
+		Assert.Equal("Physical vs Light", text("action_detail(Clone)/main/matchup/text"));
+		click("action_detail(Clone)/confirm/confirm");
 		confirm_plan();
 		Actor diona = actor("Diona"), soldier = actor("Soldier");
 		frames(40);
 		Assert.Equal(Combat_Path.E_Combat_State.Execution, Combat_Path.GS().get_combat_state());
 		Assert.True(soldier.is_alive());
-		frames(100);
+		frames(60);
+		Assert.Equal("-12", text("damage_stand(Clone)/callout(Clone)/value"));
+		frames(40);
 		Assert.Equal(new Game_Position(3, 0, 2), diona.get_position());
 		Assert.Equal(E_Direction.Up, diona.get_facing());
 		Assert.False(soldier.is_alive());
 		Assert.Equal(Combat_Path.E_Combat_State.Resolution, Combat_Path.GS().get_combat_state());
-	}
-
-	[Fact]
-	public void victory_shows_its_menu_with_the_points_won_then_its_outro_line_and_the_next_level() {
-		new_game();
-		start_battle();
-		plan_the_strike();
-		confirm_plan();
-		frames(170);
+		frames(30);
 		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
 		Assert.Equal("continue", text("battle_menu/buttons/button_3/label"));
-		Assert.Equal(900u, N_player_progress_data.Player_Progress_Data.get_active().get_combat_ability_points());
+		Assert.Equal(1600u, N_player_progress_data.Player_Progress_Data.get_active().get_combat_ability_points());
 		click("battle_menu/buttons/button_3");
 		frames(60);
 		Assert.Equal("DIONA", text("left/dialogue_panel(Clone)/panel/slide/speaker"));
@@ -216,6 +217,14 @@ public class Combat_Scene_Tests : Scene_Tests {
 		frames(20);
 		Assert.Equal("cp_level", SceneManager.GetActiveScene().name);
 		Assert.Equal("cp_0_start_1_athens_agora", Combat_Path.GS().get_id());
+
+		continue_game();
+		N_player_progress_data.Player_Progress_Data progress = N_player_progress_data.Player_Progress_Data.get_active();
+		Assert.Equal(1600u, progress.get_combat_ability_points());
+		Assert.True(progress.is_jackal_acquired());
+		Assert.True(progress.is_objective_complete("cp_0_intro", N_player_progress_data.Player_Progress_Data.E_Objective_Type.EOT_Main));
+		Assert.Equal(new[] { "cp_0_intro", "cp_0_start_1_athens_agora" }, progress.get_current_path());
+		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["RECRUIT_JACKAL"]);
 	}
 
 	[Fact]
@@ -249,26 +258,6 @@ public class Combat_Scene_Tests : Scene_Tests {
 		frames(30);
 		Input.set_key(KeyCode.E, false);
 		Assert.Equal(Mathf.Repeat(turn - 90f, 360f), camera.get_current_rotation().y, 1);
-	}
-
-	[Fact]
-	public void the_hud_shows_each_actors_hit_points_the_selected_ability_its_preview_and_the_damage_dealt() {
-		new_game();
-		start_battle();
-		Assert.Equal("10", text("team_enemy/Soldier/actor_model(Clone)/sprite/enemy_stand(Clone)/healthbar/hit_points"));
-		click("actor 1 1");
-		Assert.Equal("20", text("action_detail(Clone)/main/source/hit_points"));
-		click("action_detail(Clone)/main/abilities/ability_0");
-		Assert.Equal("Strike", text("action_detail(Clone)/main/ability/name"));
-		Assert.Equal("12", text("action_detail(Clone)/main/ability/amount"));
-		click("tile 3 2");
-		click("actor 3 3");
-		Assert.Equal("Soldier", text("action_detail(Clone)/target/name"));
-		Assert.Equal("Physical vs Light", text("action_detail(Clone)/main/matchup/text"));
-		click("action_detail(Clone)/confirm/confirm");
-		confirm_plan();
-		frames(100);
-		Assert.Equal("-12", text("damage_stand(Clone)/callout(Clone)/value"));
 	}
 
 	[Fact]

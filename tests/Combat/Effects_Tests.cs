@@ -40,15 +40,22 @@ public class Effects_Tests : Scene_Tests {
 		confirm_plan();
 	}
 
+	// Planning tints the other actors dark; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
 	[Fact]
 	public void the_party_s_first_turn_tosses_bounces_shoots_and_gathers() {
-		first_turn();
+		training();
+		click("actor 1 1");
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
+		click("actor 1 1");
+		first_turn_plan();
 		frames(220);
 		Assert.Equal(new Game_Position(0, 0, 2), actor("Brasidas").get_position());
 		Assert.Equal(2, actor("Sentry").get_health());
 		Assert.Equal(9, actor("Crusader").get_health());
 		Assert.Equal(2f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
+		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hop(Clone)"));
 		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
+		Assert.True(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
 	}
 
 	private static bool has_buff(Actor target, string buff) {
@@ -149,20 +156,6 @@ public class Effects_Tests : Scene_Tests {
 		Assert.Contains("Move_Projectile_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/volley").get_ability(actor("Nephele")).get_effect_timeline(actor("Nephele"), new Game_Position(2, 0, 3), ref sequence, ref dependencies)));
 		Assert.Contains("Modify_Resources_Clip", clips(Resources.Load<Ability_Info>("Abilities/gather").get_ability(actor("Scylax")).get_effect_timeline(actor("Scylax"), new Game_Position(0, 0, 3), ref sequence, ref dependencies)));
 		Assert.Contains("Knock_Up_Actor_Model_Clip", clips(Resources.Load<Ability_Info>("Abilities/uppercut").get_ability(actor("Brasidas")).get_effect_timeline(actor("Brasidas"), new Game_Position(1, 0, 1), ref sequence, ref dependencies)));
-	}
-
-	// Planning tints the other actors dark; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
-	[Fact]
-	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {
-		training();
-		click("actor 1 1");
-		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
-		click("actor 1 1");
-		first_turn_plan();
-		frames(220);
-		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hop(Clone)"));
-		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
-		Assert.True(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
 	}
 }
 

@@ -14,8 +14,7 @@ public class Isometric_Camera_Tests {
 		GameObject holder = new GameObject("combat_camera");
 		holder.SetActive(false);
 		Combat_Camera combat_camera = holder.AddComponent<Combat_Camera>();
-		FieldInfo modes = typeof(Combat_Camera).GetField("m_camera_mode_definitions", BindingFlags.Instance | BindingFlags.NonPublic);
-		modes.SetValue(combat_camera, Array.CreateInstance(modes.FieldType.GetElementType(), 0));
+		Test_Board.set(combat_camera, "m_camera_mode_definitions", Array.CreateInstance(typeof(Combat_Camera).GetNestedType("Camera_Mode_Definition", BindingFlags.NonPublic), 0));
 		Test_Board.set(combat_camera, "m_iso_camera", iso_camera);
 		Test_Board.set(combat_camera, "m_min_zoom_factor", 2f);
 		Test_Board.set(combat_camera, "m_max_zoom_factor", 20f);

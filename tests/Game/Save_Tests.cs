@@ -31,24 +31,6 @@ public class Save_Tests : Scene_Tests {
 	}
 
 	[Fact]
-	public void console_gifts_and_a_won_fight_carry_over_a_restart_points_ally_objective_path_and_achievement_count() {
-		first_fight();
-		N_application.Console.get_command_processor().process_command("add_ability_points 700");
-		N_application.Console.get_command_processor().process_command("add_ally 1");
-		start_battle();
-		plan_the_strike();
-		confirm_plan();
-		frames(170);
-		continue_game();
-		Player_Progress_Data progress = Player_Progress_Data.get_active();
-		Assert.Equal(1200u, progress.get_combat_ability_points());
-		Assert.True(progress.is_jackal_acquired());
-		Assert.True(progress.is_objective_complete("cp_0_start_1_athens_agora", Player_Progress_Data.E_Objective_Type.EOT_Main));
-		Assert.Equal(new[] { "cp_0_intro", "cp_0_start_1_athens_agora" }, progress.get_current_path());
-		Assert.Equal(1, Achievement_Tracker.GS().export_tracking_data()["RECRUIT_JACKAL"]);
-	}
-
-	[Fact]
 	public void a_path_chosen_on_the_title_plays_and_saves_under_the_uninitialised_profile() {
 		string saves = Path.Combine(Test_Setup.ensure(), "persist");
 		Game_Storage.erase_profile_data("UNINITIALIZED");
@@ -64,13 +46,16 @@ public class Save_Tests : Scene_Tests {
 	public void the_saved_volumes_are_set_again_when_the_program_starts() {
 		boot();
 		Sound_Manager.GS().set_volume(E_Volume_Type.EVT_Music, 0.1f);
+		UI_Dialogue_Panel.set_text_speed(2);
 		Assert.True(Game_Storage.save_settings());
 		Sound_Manager.GS().set_volume(E_Volume_Type.EVT_Music, 1f);
+		UI_Dialogue_Panel.set_text_speed(0);
 		boot();
 		Persistent_Storage.erase("settings.txt");
 		float music_db;
 		Scenes.s_master_mixer.GetFloat("MUSIC_VOLUME", out music_db);
 		Assert.Equal(-20f, music_db, 3);
+		Assert.Equal(2, UI_Dialogue_Panel.get_text_speed());
 	}
 
 	[Fact]

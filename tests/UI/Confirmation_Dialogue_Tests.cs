@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using N_game;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,10 +6,6 @@ using UnityEngine.UI;
 using Xunit;
 
 public class Confirmation_Dialogue_Tests {
-
-	private static void set(object target, string field, object value) {
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-	}
 
 	private static GameObject button(GameObject parent, Object target, string method) {
 		GameObject go = new GameObject(method);
@@ -31,12 +26,12 @@ public class Confirmation_Dialogue_Tests {
 		GameObject cancel = button(popup, dialogue, "on_cancel_button_click");
 		popup.SetActive(false);
 		UI_Profile_Slot slot = new GameObject("slot").AddComponent<UI_Profile_Slot>();
-		set(slot, "m_profile_index", 2);
-		set(slot, "m_has_data", true);
-		set(slot, "m_confirmation_dialogue", dialogue);
-		set(slot, "m_wreath_labels", new GameObject("wreath"));
-		set(slot, "m_label", new GameObject("label").AddComponent<Text>());
-		set(slot, "m_select_button_label", new GameObject("select").AddComponent<Text>());
+		Test_Board.set(slot, "m_profile_index", 2);
+		Test_Board.set(slot, "m_has_data", true);
+		Test_Board.set(slot, "m_confirmation_dialogue", dialogue);
+		Test_Board.set(slot, "m_wreath_labels", new GameObject("wreath"));
+		Test_Board.set(slot, "m_label", new GameObject("label").AddComponent<Text>());
+		Test_Board.set(slot, "m_select_button_label", new GameObject("select").AddComponent<Text>());
 
 		slot.on_delete();
 		Assert.True(popup.activeSelf);
