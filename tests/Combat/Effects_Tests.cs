@@ -41,15 +41,27 @@ public class Effects_Tests : Scene_Tests {
 		confirm_plan();
 	}
 
+	// Planning tints the other actors dark, shows a clicked barrel's reach and draws the column before the king see-through; the volley's
+	// projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
 	[Fact]
 	public void the_party_s_first_turn_tosses_bounces_shoots_and_gathers() {
-		first_turn();
+		training();
+		click("actor 1 1");
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
+		Assert.Equal(3002, GameObject.Find("combat_path/level_mesh/visgroup1").GetComponent<MeshRenderer>().sharedMaterial.renderQueue);
+		click("actor 1 1");
+		click("actor 3 1");
+		Assert.Contains(Object.FindObjectsOfType(typeof(MeshRenderer)), cap => cap.name == "enemy_movement" && ((MeshRenderer)cap).enabled);
+		click("actor 3 1");
+		first_turn_plan();
 		frames(220);
 		Assert.Equal(new Game_Position(0, 0, 2), actor("Brasidas").get_position());
 		Assert.Equal(2, actor("Sentry").get_health());
 		Assert.Equal(9, actor("Crusader").get_health());
 		Assert.Equal(2f, actor("Scylax").get_combat_resource_package().get_resource("intensity").m_amount);
+		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hop(Clone)"));
 		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
+		Assert.True(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
 	}
 
 	private static bool has_buff(Actor target, string buff) {
@@ -191,24 +203,6 @@ public class Effects_Tests : Scene_Tests {
 		confirm_plan();
 		frames(100);
 		Assert.Equal("Barrel", GameObject.Find("particles/EPT_Hit_Normal(Clone)").GetComponent<Particle>().get_follow_target().GetComponentInParent<Actor>().name);
-	}
-
-	// Planning tints the other actors dark, shows a clicked barrel's reach and draws the column before the king see-through; the volley's projectile and hit particles are pooled by type; Scylax's orb comes with his intensity.
-	[Fact]
-	public void models_are_tinted_particles_pooled_and_scylax_s_orbs_follow_his_intensity() {
-		training();
-		click("actor 1 1");
-		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), actor("Crusader").get_model().get_sprite_renderer().color);
-		Assert.Equal(3002, GameObject.Find("combat_path/level_mesh/visgroup1").GetComponent<MeshRenderer>().sharedMaterial.renderQueue);
-		click("actor 1 1");
-		click("actor 3 1");
-		Assert.Contains(Object.FindObjectsOfType(typeof(MeshRenderer)), cap => cap.name == "enemy_movement" && ((MeshRenderer)cap).enabled);
-		click("actor 3 1");
-		first_turn_plan();
-		frames(220);
-		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hop(Clone)"));
-		Assert.NotNull(GameObject.Find("combat_path/particles/EPT_Hit_Armored(Clone)"));
-		Assert.True(GameObject.Find("team_player/Scylax/scylax_model(Clone)/orbs").transform.GetChild(0).gameObject.activeSelf);
 	}
 }
 
