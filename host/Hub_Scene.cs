@@ -51,14 +51,18 @@ public static partial class Scenes
 			state_machine(hotspot);
 			label("label", hotspot, "talk");
 		}
+		// Shown while a menu is open: a clear image over the whole screen, in front of the hotspots; the menu buttons, drawn after it, still switch menus.
+		GameObject blocker = button("blocker", hub, hub_ui, "on_blocker_pressed");
+		Image blocker_image = blocker.AddComponent<Image>();
+		blocker_image.rectTransform.sizeDelta = ((RectTransform)hub.transform).sizeDelta;
+		blocker_image.color = Color.clear;
+		blocker.SetActive(false);
 		GameObject menu = node("menu", hub);
 		List<Button_State_Machine> buttons = new List<Button_State_Machine>();
 		foreach (string name in new[] { "settings", "story", "party" })
 			buttons.Add(state_machine(button(name, menu, hub_ui, "on_" + name + "_button_pressed")));
 		GameObject highlight = image("highlight", buttons[1].gameObject, 1f).gameObject;
 		highlight.SetActive(false);
-		GameObject blocker = button("blocker", hub, hub_ui, "on_blocker_pressed");
-		blocker.SetActive(false);
 		Image fade = image("fade", hub, 0f);
 		fade.gameObject.AddComponent<Animator>();
 		fade.gameObject.AddComponent<Fade_Clips>();

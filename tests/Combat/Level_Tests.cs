@@ -72,12 +72,13 @@ public class Level_Tests : Scene_Tests {
 		diona.set_position(new Game_Position(6, 0, 4));
 		diona.commit_position_change(true);
 		Assert.True(Combat_Path.GS().get_trigger_listener().is_trigger_set_enabled("alarm"));
-		Assert.Equal(new[] { "road" }, Combat_Path.GS().get_active_checkpoints());
-		Assert.True(Objective_Controller.GS().is_main_objective_satisfied());
+		Assert.Empty(Combat_Path.GS().get_active_checkpoints());
 
 		start_battle();
 		confirm_plan();
 		frames(150);
+		Assert.Equal(new[] { "road" }, Combat_Path.GS().get_active_checkpoints());
+		Assert.True(Objective_Controller.GS().is_main_objective_satisfied());
 		Assert.Equal(world(6, 0, 4) + new Vector3(0f, 0.001f, 0f), Combat_Path.GS().get_active_waypoint_position());
 		Assert.Equal(E_team.player, Combat_Path.GS().get_winning_team());
 		click("battle_menu/buttons/button_3");

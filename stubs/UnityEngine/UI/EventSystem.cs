@@ -99,17 +99,34 @@ namespace UnityEngine.EventSystems {
 			return true;
 		}
 
-		// The UI is raycast before the world: the pointer on an object outside every canvas is on the UI raycast target in front
-		// of it instead, if a shown one covers its whole canvas (a blocker).
+		// The UI is raycast before the world, and in a canvas what is drawn later (later in hierarchy order) is in front: the pointer
+		// on an object outside every canvas, or on UI drawn before a shown raycast target that covers its whole canvas (a blocker),
+		// is on that target instead.
 		static GameObject in_front(GameObject target) {
-			if (target == null || target.GetComponentInParent<Canvas>() != null) return target;
+			if (target == null) return target;
+			Canvas target_canvas = target.GetComponentInParent<Canvas>();
 			foreach (UI.Graphic graphic in FindObjectsOfType(typeof(UI.Graphic))) {
 				Canvas canvas = graphic.GetComponentInParent<Canvas>();
 				RectTransform area = canvas == null ? null : canvas.transform as RectTransform;
 				if ((object)area != null && graphic.isActiveAndEnabled && graphic.raycastTarget && can_hit(graphic.gameObject)
-				  && graphic.rectTransform.rect.width >= area.rect.width && graphic.rectTransform.rect.height >= area.rect.height) return graphic.gameObject;
+				  && graphic.rectTransform.rect.width >= area.rect.width && graphic.rectTransform.rect.height >= area.rect.height
+				  && (target_canvas == null || canvas == target_canvas && drawn_before(target.transform, graphic.transform))) return graphic.gameObject;
 			}
 			return target;
+		}
+
+		// Hierarchy order: a parent before its children, each before its next sibling.
+		static bool drawn_before(Transform a, Transform b) {
+			List<int> a_order = hierarchy_order(a), b_order = hierarchy_order(b);
+			for (int index = 0; index < a_order.Count && index < b_order.Count; index++)
+				if (a_order[index] != b_order[index]) return a_order[index] < b_order[index];
+			return a_order.Count < b_order.Count;
+		}
+
+		static List<int> hierarchy_order(Transform t) {
+			List<int> order = new List<int>();
+			for (; t != null; t = t.parent) order.Insert(0, t.GetSiblingIndex());
+			return order;
 		}
 
 		static List<T> handlers<T>(GameObject go) where T : class {
