@@ -302,6 +302,7 @@ namespace N_combat_path {
 
 			undo_fate_changes();
 			apply_fate_prior_to_actor(selected_actor);
+			step.update_move_source_position(get_step_for_actor(selected_actor).get_move_source_position());
 
 			step.set_ability(selected_ability);
 
@@ -330,6 +331,7 @@ namespace N_combat_path {
 
 			undo_fate_changes();
 			apply_fate_prior_to_actor(selected_actor);
+			step.update_move_source_position(get_step_for_actor(selected_actor).get_move_source_position());
 
 			//Check Validity
 			if (selected_position == Game_Position.INVALID) {
@@ -402,6 +404,7 @@ namespace N_combat_path {
 
 				undo_fate_changes();
 				apply_fate_prior_to_actor(selected_actor);
+				step.update_move_source_position(get_step_for_actor(selected_actor).get_move_source_position());
 				apply_fate_step_movement(step);
 
 				//Check Validity
