@@ -285,7 +285,11 @@ namespace N_combat_path
 			List<Combat_Path_Data.Actor_Data> spawned_actors = new List<Combat_Path_Data.Actor_Data>();
 			if ( m_self_effect_to_trigger != null )
 			{
-				spawned_actors.Add( m_self_effect_to_trigger.get_spawned_actor( source_actor, target_position, source_actor.get_position() ) );
+				Combat_Path_Data.Actor_Data self_spawned_actor = m_self_effect_to_trigger.get_spawned_actor( source_actor, target_position, source_actor.get_position() );
+				if ( !Combat_Path_Data.Actor_Data.Comparer.IsEqual( self_spawned_actor, Combat_Path_Data.Actor_Data.INVALID ) )
+				{
+					spawned_actors.Add( self_spawned_actor );
+				}
 			}
 
 			List<Game_Position> affected_tiles = get_affected_tiles( source_actor, target_position );
@@ -315,7 +319,11 @@ namespace N_combat_path
 			List<Combat_Path_Data.Gadget_Data> spawned_gadgets = new List<Combat_Path_Data.Gadget_Data>();
 			if ( m_self_effect_to_trigger != null )
 			{
-				spawned_gadgets.Add( m_self_effect_to_trigger.get_spawned_gadget( source_actor, target_position, source_actor.get_position() ) );
+				Combat_Path_Data.Gadget_Data self_spawned_gadget = m_self_effect_to_trigger.get_spawned_gadget( source_actor, target_position, source_actor.get_position() );
+				if ( !Combat_Path_Data.Gadget_Data.Comparer.IsEqual( self_spawned_gadget, Combat_Path_Data.Gadget_Data.INVALID ) )
+				{
+					spawned_gadgets.Add( self_spawned_gadget );
+				}
 			}
 
 			List<Game_Position> affected_tiles = get_affected_tiles( source_actor, target_position );
