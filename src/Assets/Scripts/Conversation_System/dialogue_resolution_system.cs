@@ -324,8 +324,11 @@ namespace N_dialogue_resolution
 
             m_dialogue_chunks = m_narrative_map_descriptions;
 
-            if ( GS().get_detail_manager().has_reply() )
+            Int32 previous_reply_id = GS().get_detail_manager().get_reply_id();
+            bool had_reply = GS().get_detail_manager().has_reply();
+            if ( had_reply )
             {
+                GS().get_detail_manager().wipe_reply();
             }
 
             GS().get_detail_manager().set_detail( C_Detail_Attribute.SITUATION, C_Detail_Value.NARRATIVE_MAP_LOCATION, "true" );
@@ -333,6 +336,11 @@ namespace N_dialogue_resolution
             description = GS().resolve_dialogue();
 
             m_dialogue_chunks = temp_chunk_list;
+
+            if ( had_reply )
+            {
+                GS().get_detail_manager().set_detail( C_Detail_Attribute.REPLY_ID, previous_reply_id, true );
+            }
 
             return description;
         }
