@@ -298,6 +298,10 @@ namespace N_player_progress_data
 		public void unlock_social_hub( string social_hub_id )
 		{
 			int level = this.get_social_hub_level( social_hub_id );
+			if ( level < 0 )
+			{
+				return;
+			}
 
 			int index = 0;
 			for (;index < MAX_SOCIAL_HUBS_PER_LAYER; ++index)
@@ -1148,6 +1152,10 @@ namespace N_player_progress_data
 		private social_hub_unlock_data find_social_hub_unlock_data( string social_hub_id )
 		{
 			int level = this.get_social_hub_level( social_hub_id );
+			if ( level < 0 )
+			{
+				return null;
+			}
 
 			foreach( social_hub_unlock_data	sh_data in this.unlocked_social_hubs[ level ] )
 			{
