@@ -31,7 +31,7 @@ namespace N_combat_path
                 if ( ability_resource != null )
                 {
                     Combat_Resource actor_resource = actor_resources.get_resource(ability_resource.m_name);
-                    if ( actor_resource != null && ability_resource.m_amount > actor_resource.m_amount )
+                    if ( actor_resource != null )
                     {
                         m_text.text = "x" + actor_resource.m_amount;
                     }
@@ -49,6 +49,8 @@ namespace N_combat_path
                 if ( ability_resource != null )
                 {
                     Combat_Resource actor_resource = actor_resources.get_resource(ability_resource.m_name); ;
+                    if ( actor_resource != null )
+                    {
                     turns_remaining = (int) ( ability_resource.m_amount - actor_resource.m_amount );
                     m_text.text = turns_remaining.ToString();  
 
@@ -56,6 +58,7 @@ namespace N_combat_path
                     {
                         m_cooldown_fill_image.fillAmount = 1.00f - (actor_resource.m_amount / ability_resource.m_amount);
                         m_cooldown_fill_image.enabled = true;
+                    }
                     }
                 }
               
