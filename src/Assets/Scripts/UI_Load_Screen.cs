@@ -71,7 +71,7 @@ public class UI_Load_Screen : MonoBehaviour
 	
 	private IEnumerator fade_out_coroutine(int duration_ms, after_fade_action action)
 	{
-		int t = 0;
+		float t = 0.0f;
 		
 		m_image.raycastTarget = true;
 		
@@ -80,7 +80,7 @@ public class UI_Load_Screen : MonoBehaviour
 			Color c = m_image.color;
 			c.a = m_fade_out_curve.Evaluate(t / (1.0f * duration_ms));
 			m_image.color = c;
-			t += (int)(1000.0f * Time.deltaTime);
+			t += 1000.0f * Time.deltaTime;
 			
 			yield return null;
 		}
