@@ -66,7 +66,7 @@ public class UI_Healthbar : MonoBehaviour {
 		if (m_dirty && m_actor != null) {
 			// Check to see if the health changed
 			int new_health = m_actor.get_health();
-			if (new_health != m_current_target_health) {
+			if (m_display_health == null || new_health != m_current_target_health) {
 				float last_health = m_display_health != null ? m_display_health.evaluate() : new_health;
 				m_display_health = new EasedValue(Ease.FromType(m_ease_type), m_animation_duration, last_health, new_health);
 				m_current_target_health = new_health;
