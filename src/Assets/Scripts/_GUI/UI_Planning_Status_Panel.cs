@@ -69,14 +69,15 @@ public class UI_Planning_Status_Panel : MonoBehaviour {
 				m_countdown_label.enabled = true;
 				m_countdown_count.text    = string.Empty + m_current_countdown;
 				m_confirm_label.enabled   = false;
+				m_dirty = false;
 			} else if (m_confirm_button.is_finished_sliding()) {
 				m_confirm_button.slide_out ();
 				// text
 				m_countdown_count.enabled = false;
 				m_countdown_label.enabled = false;
 				m_confirm_label.enabled   = true;
+				m_dirty = false;
 			}
-			m_dirty = false;
 		}
 	}
 }
