@@ -38,6 +38,7 @@ public class UI_Slide_Panel : MonoBehaviour {
 		if (m_slide_out_dependencies == null) {
 			m_slide_out_dependencies = new List<UI_Slide_Panel>();
 		}
+		recompute_anim_id_hashes();
 	}
 	
 	public void set_animation_ids(string slide_in_anim_id, string slide_out_anim_id)
