@@ -71,7 +71,7 @@ namespace N_application {
                 switch ( clip_type ) {
                     case Timeline_Clip.E_Type.Instantaneous: {
                         int clip_time = wrapper.get_start_time();
-                        if ( start_time <= clip_time && end_time >= clip_time ) {
+                        if ( range_intersects( start_time, end_time, clip_time, clip_time ) ) {
                             if ( start_time <= end_time ) {
                                 clip.process( 0.0f, 1.0f );
                             }
