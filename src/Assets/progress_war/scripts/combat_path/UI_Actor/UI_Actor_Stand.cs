@@ -225,7 +225,7 @@ namespace N_combat_path
         //----------------------------------------------------------------    
         private void attach_to_actor_model(Actor_Model model)
         {
-            if (m_is_ui_mode == false)
+            if (m_is_ui_mode == false && model != null)
             {
                 //
                 // offset this transform so it sits on top of the actor
