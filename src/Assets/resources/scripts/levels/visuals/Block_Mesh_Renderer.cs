@@ -109,6 +109,10 @@ public class Block_Mesh_Renderer : MonoBehaviour
             GameObject.DestroyImmediate(visual_group.Value.gameObject);
         }
 
+        foreach(Mesh block_mesh in m_id_mesh_map.Values)
+        {
+            GameObject.DestroyImmediate(block_mesh);
+        }
         m_id_mesh_map.Clear();
         m_visual_group_renderer_map.Clear();
 
