@@ -91,7 +91,10 @@ namespace N_combat_path
                 foreach (GameObject go in m_doodad_instances)
                 {
                     SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
-                    renderer.sharedMaterial.SetColor("_Color", color);
+                    MaterialPropertyBlock block = new MaterialPropertyBlock();
+                    renderer.GetPropertyBlock(block);
+                    block.SetColor("_Color", color);
+                    renderer.SetPropertyBlock(block);
                 }
             }
         }
