@@ -39,6 +39,11 @@ public class Focus_On_Actor_Event : USEventBase
                 }
             }
 
+            if(v_gameplay_camera_transform == null)
+            {
+                m_camera_transform = null;
+            }
+
             if(m_camera_transform != null)
             {
                 m_start_position = m_camera_transform.position;
