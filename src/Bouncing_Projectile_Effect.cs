@@ -14,21 +14,37 @@ public class Bouncing_Projectile_Effect : Effect
 
 	public override N_combat_path.E_Damage_Type get_effect_damage_type()
 	{
+		if( m_effect_on_bounce == null )
+		{
+			return N_combat_path.E_Damage_Type.None;
+		}
 		return m_effect_on_bounce.get_effect_damage_type();
 	}
 
 	public override List<N_combat_path.Effect_Output_Modifier> get_output_modifiers( Actor source_actor, N_combat_path.Game_Position ability_target_position, N_combat_path.Game_Position effect_position )
 	{
+		if( m_effect_on_bounce == null )
+		{
+			return new List<N_combat_path.Effect_Output_Modifier>();
+		}
 		return m_effect_on_bounce.get_output_modifiers( source_actor, ability_target_position, effect_position );
 	}
 
 	public override int get_effect_damage( Actor source_actor )
 	{
+		if( m_effect_on_bounce == null )
+		{
+			return 0;
+		}
 		return m_effect_on_bounce.get_effect_damage( source_actor );
 	}
 
 	public override int get_effect_healing( Actor source_actor )
 	{
+		if( m_effect_on_bounce == null )
+		{
+			return 0;
+		}
 		return m_effect_on_bounce.get_effect_healing( source_actor );
 	}
 
