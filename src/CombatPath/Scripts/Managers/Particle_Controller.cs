@@ -183,6 +183,10 @@ namespace N_combat_path
 				if (instance == null)
 				{
 					Particle prefab = get_particle_prefab(particle_type);
+					if (prefab == null)
+					{
+						return null;
+					}
 					instance = Instantiate<Particle>(prefab, Vector3.one, Quaternion.identity) as Particle;
 					instance.transform.SetParent(m_particle_anchor, false);
 					instance_list.Add(instance);
