@@ -41,8 +41,11 @@ namespace N_combat_path
 
 					dependencies.add_specific_actor_dependency( time, target, new_pos );
 
-					N_application.Timeline on_lift_off_timeline = m_damage_effect.get_effect_timeline( source_actor, new_pos, new_pos, ref position_sequence, ref dependencies );
-					timeline.add_timeline( time, on_lift_off_timeline );
+					if( m_damage_effect != null )
+					{
+						N_application.Timeline on_lift_off_timeline = m_damage_effect.get_effect_timeline( source_actor, new_pos, new_pos, ref position_sequence, ref dependencies );
+						timeline.add_timeline( time, on_lift_off_timeline );
+					}
 
 					Jump_Actor_Model_Clip dash_jump_clip = new Jump_Actor_Model_Clip( target, new_pos, landing_pos, Jump_Actor_Model_Clip.E_Jump_Type.EJT_Normal, m_horizontal_speed, m_height_ratio_to_travel_distance );
 
