@@ -21,20 +21,24 @@ public class Fire_Projectile_Effect : Effect
 		}
 
 		int move_clip_time = timeline.get_duration();
-		Move_Projectile_Model_Clip projectile_model_clip = new Move_Projectile_Model_Clip( m_projectile_particle, source_actor.get_position(), effect_position , m_projectile_speed, m_projectile_height_ratio_to_travel_distance );
-		projectile_model_clip.set_source_offset(source_actor.get_model().get_projectile_exit_offset());
-		timeline.add_clip( move_clip_time, projectile_model_clip );
-		// Achievement for firing down from a large height
-		if( m_check_for_nephele_achievement )
+		int target_impact_time = move_clip_time;
+		if( source_actor != null )
 		{
-			int height_diff = Base_Level.GS().get_height( source_actor.get_position() ) - Base_Level.GS().get_height( effect_position );
-			if( height_diff >= 10 )
+			Move_Projectile_Model_Clip projectile_model_clip = new Move_Projectile_Model_Clip( m_projectile_particle, source_actor.get_position(), effect_position , m_projectile_speed, m_projectile_height_ratio_to_travel_distance );
+			projectile_model_clip.set_source_offset(source_actor.get_model().get_projectile_exit_offset());
+			timeline.add_clip( move_clip_time, projectile_model_clip );
+			// Achievement for firing down from a large height
+			if( m_check_for_nephele_achievement )
 			{
-				timeline.add_clip( move_clip_time, new Set_Achievement_Clip( N_game.Game_Achievements.E_Combat_Event.ECE_Challenge_Nephele ) );
+				int height_diff = Base_Level.GS().get_height( source_actor.get_position() ) - Base_Level.GS().get_height( effect_position );
+				if( height_diff >= 10 )
+				{
+					timeline.add_clip( move_clip_time, new Set_Achievement_Clip( N_game.Game_Achievements.E_Combat_Event.ECE_Challenge_Nephele ) );
+				}
 			}
-		}
 
-		int target_impact_time = projectile_model_clip.get_duration();
+			target_impact_time = projectile_model_clip.get_duration();
+		}
 		Actor target = Base_Level.GS().get_inhabitant( effect_position );
 		if( target != null )
 		{
