@@ -11,8 +11,11 @@ public class Swap_Position_Effect : Effect
         N_combat_path.Game_Position source_actor_position = source_actor.get_position();
         Actor inhabitant = N_combat_path.Base_Level.GS().get_inhabitant( effect_tile );
 
-        source_actor.set_position( effect_tile );
-        inhabitant.set_position( source_actor_position );
+        if( source_actor.can_be_moved() && inhabitant.can_be_moved() )
+        {
+            source_actor.set_position( effect_tile );
+            inhabitant.set_position( source_actor_position );
+        }
 
         source_actor.set_facing( N_combat_path.Base_Level.get_direction_to_position( effect_tile, source_actor_position ) );
         inhabitant.set_facing( N_combat_path.Base_Level.get_direction_to_position( source_actor_position, effect_tile ) );
