@@ -144,6 +144,7 @@ public class Tutorial_System : MonoBehaviour
         else
         {
             m_slide_open = false;
+            m_slide_queue.Clear();
 
             if (Social_Hub_UI.GS() != null)
             {
