@@ -90,7 +90,7 @@ namespace N_combat_path
 
                 foreach (Buff_Entry entry in m_buffs)
                 {
-                    if (entry.instance.is_instance_of(buff) && actor == entry.buff_actor)
+                    if (entry.instance.is_instance_of(buff) && actor == entry.buff_actor && !m_to_remove.Contains(entry))
                     {
                         is_buff_already_applied = true;
                         if (buff.get_reapply_extends_duration_of_unique_buff())
@@ -104,7 +104,7 @@ namespace N_combat_path
                 {
                     foreach (Buff_Entry entry in m_to_add)
                     {
-                        if (entry.instance.is_instance_of(buff) && actor == entry.buff_actor)
+                        if (entry.instance.is_instance_of(buff) && actor == entry.buff_actor && !m_to_remove.Contains(entry))
                         {
                             is_buff_already_applied = true;
                             break;
@@ -340,6 +340,14 @@ namespace N_combat_path
         private void remove_buffs_for_actor(Actor actor)
         {
             foreach (Buff_Entry entry in m_buffs)
+            {
+                if (actor == entry.instance.get_buff_actor())
+                {
+                    remove_buff_entry(entry);
+                }
+            }
+
+            foreach (Buff_Entry entry in m_to_add)
             {
                 if (actor == entry.instance.get_buff_actor())
                 {
