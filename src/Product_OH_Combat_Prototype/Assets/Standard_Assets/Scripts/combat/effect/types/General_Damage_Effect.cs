@@ -180,7 +180,7 @@ namespace N_combat_path
                 }
             }
 
-            if (m_damage_info.damage_category == E_Damage_Category.Collision)
+            if (m_damage_info.damage_category == E_Damage_Category.Collision && target.m_defensive_types != null)
             {
                 for (int defense_type_index = 0; defense_type_index < target.m_defensive_types.Length; ++defense_type_index)
                 {
