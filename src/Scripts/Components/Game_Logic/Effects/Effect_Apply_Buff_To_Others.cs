@@ -26,7 +26,7 @@ public class Apply_Buff_To_Others_Effect : Effect
             Buff_Controller buff_controller = Combat_Path.GS().get_buff_controller();
             foreach (Actor other_actor in Combat_Path.GS().get_actor_list())
             {
-                if (other_actor.is_alive() && Actor.test_targetable_team(source_actor, m_team_to_buff, other_actor))
+                if (other_actor.is_alive() && Actor.test_targetable_team(source_actor, m_team_to_buff, other_actor) && (m_should_apply_to_self || other_actor != source_actor))
                 {
                     Buff buff_instance = buff_controller.apply_buff(m_buff_to_apply, source_actor, other_actor, m_duration);
                     initialize_buff_instance(buff_instance, source_actor, other_actor, Base_Level.GS().get_inhabitant(ability_target_position));
