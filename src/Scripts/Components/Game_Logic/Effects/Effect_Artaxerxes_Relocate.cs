@@ -88,6 +88,11 @@ public class Artaxerxes_Relocate_Effect : Effect
             }
         }
 
+        if (target_artubak == null)
+        {
+            return current_position;
+        }
+
         Game_Position position = Base_Level.GS().get_closest_empty_position(target_artubak.get_position());
         if (position == Game_Position.INVALID)
         {
