@@ -175,6 +175,7 @@ public class Bounce_Effect : Effect
 
         E_Direction direction = initial_direction;
         Game_Position search_position = start_position;
+        int turn_count = 0;
         bounce_path.Clear();
         while (true)
         {
@@ -210,10 +211,21 @@ public class Bounce_Effect : Effect
             {
                 // we don't record tiles we cannot visit and we turn clockwise
                 direction = Base_Level.get_next_direction_CW(direction);
+                ++turn_count;
+                if (turn_count >= 4)
+                {
+                    // every direction is blocked, so stay where we are
+                    if (bounce_path.Count == 0)
+                    {
+                        bounce_path.Add(search_position);
+                    }
+                    break;
+                }
             }
             else
             {
                 // record it, increment our search position, and move on
+                turn_count = 0;
                 bounce_path.Add(next_position);
                 search_position = next_position;
             }
