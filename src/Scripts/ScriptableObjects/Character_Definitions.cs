@@ -223,6 +223,7 @@ namespace N_combat_path
                 foreach (var custom_ability_option in m_custom_ability_options)
                 {
                     if (request_primary_abilities != custom_ability_option.get_is_primary_ability()) continue;
+                    if (index == result.Length) System.Array.Resize(ref result, index + 1);
                     result[index] = custom_ability_option.get_ability_info();
                     ++index;
                 }
