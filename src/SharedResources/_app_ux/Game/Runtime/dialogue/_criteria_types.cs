@@ -19,7 +19,7 @@ namespace N_criteria_shared
 		public detail( String_Detail string_detail )
 		{
 			m_attribute_id.name_checksum = string_detail.m_attribute.GetHashCode();
-			m_data = string_detail.m_value.GetHashCode();
+			m_data = N_criteria_system.Criteria_System.convert_attribute_string_to_data( string_detail.m_value );
 			m_temporary = string_detail.get_temporary_as_bool();
 		}
 		
