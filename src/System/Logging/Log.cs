@@ -76,7 +76,9 @@ namespace N_application {
 		[Conditional("DEBUG")]
 		public static void register_channel(string channel, E_Level level){
 			verify_initialization ();
-			m_self_reference.m_channel_level_map [channel] = level;
+			if (m_self_reference != null) {
+				m_self_reference.m_channel_level_map [channel] = level;
+			}
 		}
 
 		[Conditional("DEBUG")]
