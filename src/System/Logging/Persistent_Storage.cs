@@ -72,6 +72,7 @@ namespace N_application {
 				}
 			}
 			catch(Exception e){
+				return_value = false;
 			}
 
 			return return_value;
