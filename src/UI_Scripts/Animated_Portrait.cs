@@ -46,6 +46,8 @@ public class Animated_Portrait
     {
         m_is_animating = true;
         m_timer_start = UnityEngine.Time.realtimeSinceStartup;
+        m_prev_kf.position = m_position;
+        m_prev_kf.scale = m_scale;
         m_target_kf = target_kf;
     }
 
