@@ -48,9 +48,18 @@ public class UI_Clickable_Text_Helper : MonoBehaviour , IPointerClickHandler
                 {
                     // If in here, we know we're on this line!
 
+                    int line_end = chars.Length;
+                    foreach (UILineInfo other_line in lines)
+                    {
+                        if (other_line.startCharIdx > line.startCharIdx && other_line.startCharIdx < line_end)
+                        {
+                            line_end = other_line.startCharIdx;
+                        }
+                    }
+
                     bool is_processing_performative = false;
                     for (int i = line.startCharIdx;
-                         i < chars.Length && i < m_text_ui.text.Length; 
+                         i < chars.Length && i < m_text_ui.text.Length && i < line_end; 
                          i++)
                     {
                         if(is_processing_performative)
