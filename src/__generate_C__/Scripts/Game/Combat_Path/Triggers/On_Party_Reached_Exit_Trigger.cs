@@ -47,7 +47,7 @@ namespace N_combat_path
                         continue;
                     }
 
-                    bool failed_to_find_active_position = false;
+                    bool failed_to_find_active_position = active_characters.Count == 0;
 
                     foreach (Actor actor in active_characters)
                     {
