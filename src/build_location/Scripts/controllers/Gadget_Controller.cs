@@ -40,7 +40,9 @@ public class Gadget_Controller : MonoBehaviour {
 		clear_planning_gadgets();
 		var active_positions = new List<Game_Position>(m_position_gadget_map.Keys);
 		foreach (var position in active_positions) {
-			remove_gadget(null, position, null, false);
+			while (m_position_gadget_map.ContainsKey(position)) {
+				remove_gadget(null, position, null, false);
+			}
 		}
 	}
 
