@@ -76,7 +76,7 @@ public class Timeline_Composer {
 
 		direction_hints = new List<Direction_Hint>();
 
-		if (mode == E_Playback_Mode.EPM_All_Simultaneous) {
+		if (mode == E_Playback_Mode.EPM_All_Simultaneous && m_actor_timelines.Count > 0) {
 			Timeline_Dependency_List final_dependencies = new Timeline_Dependency_List();
 			foreach (var actor in Combat_Path.GS().get_actor_list()) {
 				if (actor.is_alive()) {
