@@ -18,7 +18,13 @@ namespace N_combat_path {
                 m_description_string_id);
 
             int index;
-            while((index = result.LastIndexOf('%')) != -1) {
+            int search_end = result.Length - 1;
+            while(search_end >= 0 && (index = result.LastIndexOf('%', search_end)) != -1) {
+
+                if(index + 2 >= result.Length) {
+                    search_end = index - 1;
+                    continue;
+                }
 
                 string substring = result.Substring(index, 3);
                 string replacement_string = string.Empty;
@@ -30,6 +36,7 @@ namespace N_combat_path {
                         break;
                 }
                 result = result.Replace(substring, replacement_string);
+                search_end = result.Length - 1;
             }
             return result;
         }
