@@ -189,6 +189,11 @@ public class Timeline_Dependency_List
 
         if(unsatisfied_dependency)
         {
+          if(satisfaction_time <= dependency_test_time)
+          {
+            // No later time in the sequence satisfies this dependency.
+            return int.MaxValue;
+          }
           earliest_satisfaction_time = satisfaction_time - dependency.time;
           break;
         }
