@@ -153,7 +153,7 @@ namespace N_combat_path
             {
                 if (m_move_type == E_Move_Type.EMT_Normal_Movement)
                 {
-                    bool is_hop_transition = get_is_hop_transition(m_path.m_positions[0], m_path.m_positions[1]);
+                    bool is_hop_transition = m_path.m_positions.Count > 1 && get_is_hop_transition(m_path.m_positions[0], m_path.m_positions[1]);
                     if (is_hop_transition)
                     {
                         m_actor.get_model().queue_animation(Actor_Model.E_Animation_Type.EAT_hop);
