@@ -138,7 +138,8 @@ public class Effects_Tests : Scene_Tests {
 		Assert.True(Game_State_Machine.GS().is_in_combat_planning());
 	}
 
-	// Unique buffs are applied once; a buff of one turn ends with it and takes its change back; a temporary health buff reloads over its saved maximum (as the save loader reads it back).
+	// Unique buffs are applied once; a buff of one turn ends with it and takes its change back; Nephele's blessing goes to her allies, not to her;
+	// a temporary health buff reloads over its saved maximum (as the save loader reads it back).
 	[Fact]
 	public void buffs_stack_once_when_unique_end_with_their_turns_and_reload() {
 		training();
@@ -154,6 +155,10 @@ public class Effects_Tests : Scene_Tests {
 		buffs.resolve_buff_changes();
 		Assert.False(buffs.actor_has_buff_category(brasidas, Buff.E_Buff_Category.EBC_Defense_Up));
 		Assert.Equal(E_Defense_Type.Armored, brasidas.m_defensive_types[0]);
+		Resources.Load<Ability_Info>("Abilities/blessing").get_ability(nephele).GetComponent<Apply_Buff_To_Others_Effect>().process(nephele, nephele.get_position(), nephele.get_position());
+		buffs.resolve_buff_changes();
+		Assert.True(has_buff(brasidas, "blessed"));
+		Assert.False(has_buff(nephele, "blessed"));
 		nephele.set_health(10);
 		Buff blessed = buffs.apply_buff(Resources.Load<Buff>("Buffs/blessed"), nephele, nephele, 2);
 		Persistent_Storage.Generic_Data_Store saved = new Persistent_Storage.Generic_Data_Store();
