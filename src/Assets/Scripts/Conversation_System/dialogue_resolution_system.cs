@@ -325,8 +325,7 @@ namespace N_dialogue_resolution
             m_dialogue_chunks = m_narrative_map_descriptions;
 
             Int32 previous_reply_id = GS().get_detail_manager().get_reply_id();
-            bool had_reply = GS().get_detail_manager().has_reply();
-            if ( had_reply )
+            if ( GS().get_detail_manager().has_reply() )
             {
                 GS().get_detail_manager().wipe_reply();
             }
@@ -337,10 +336,7 @@ namespace N_dialogue_resolution
 
             m_dialogue_chunks = temp_chunk_list;
 
-            if ( had_reply )
-            {
-                GS().get_detail_manager().set_detail( C_Detail_Attribute.REPLY_ID, previous_reply_id, true );
-            }
+            GS().get_detail_manager().set_detail( C_Detail_Attribute.REPLY_ID, previous_reply_id, true );
 
             return description;
         }
