@@ -16,7 +16,7 @@ public class Bouncing_Projectile_Effect : Effect
 	{
 		if( m_effect_on_bounce == null )
 		{
-			return N_combat_path.E_Damage_Type.None;
+			return base.get_effect_damage_type();
 		}
 		return m_effect_on_bounce.get_effect_damage_type();
 	}
@@ -25,7 +25,7 @@ public class Bouncing_Projectile_Effect : Effect
 	{
 		if( m_effect_on_bounce == null )
 		{
-			return new List<N_combat_path.Effect_Output_Modifier>();
+			return base.get_output_modifiers( source_actor, ability_target_position, effect_position );
 		}
 		return m_effect_on_bounce.get_output_modifiers( source_actor, ability_target_position, effect_position );
 	}
@@ -34,7 +34,7 @@ public class Bouncing_Projectile_Effect : Effect
 	{
 		if( m_effect_on_bounce == null )
 		{
-			return 0;
+			return base.get_effect_damage( source_actor );
 		}
 		return m_effect_on_bounce.get_effect_damage( source_actor );
 	}
@@ -43,7 +43,7 @@ public class Bouncing_Projectile_Effect : Effect
 	{
 		if( m_effect_on_bounce == null )
 		{
-			return 0;
+			return base.get_effect_healing( source_actor );
 		}
 		return m_effect_on_bounce.get_effect_healing( source_actor );
 	}
