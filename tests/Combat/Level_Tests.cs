@@ -169,6 +169,9 @@ public class Level_Tests : Scene_Tests {
 		Assert.True(vent.GetComponent<Animator>().is_trigger_set("hiss"));
 		Assert.NotEqual(Quaternion.identity, vent.transform.Find("valve").localRotation);
 		Assert.NotEqual(Vector3.zero, vent.transform.Find("lid").localPosition);
+		vent.transform.Find("lid").GetComponent<Game_Object_Shaker>().m_magnitude = 0f;
+		frames(1);
+		Assert.Equal(Vector3.zero, vent.transform.Find("lid").localPosition);
 		Test_Board.set(vent.GetComponent<Camera_Shake_Animation_Helper>(), "m_is_shaking", true);
 		frames(1);
 		Assert.Equal(0.1f, Camera_Controller.GS().get_active_camera_shaker().m_magnitude);

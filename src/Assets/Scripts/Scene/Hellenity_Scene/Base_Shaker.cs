@@ -31,6 +31,12 @@ public class Game_Object_Shaker : MonoBehaviour
             // Update cached offset
             m_previous_offset = new_offset;
         }
+        else
+        {
+            // Remove the last offset once the shake has ended
+            transform.localPosition -= m_previous_offset;
+            m_previous_offset = Vector3.zero;
+        }
     }
 
     private Vector3 m_previous_offset = Vector3.zero;
